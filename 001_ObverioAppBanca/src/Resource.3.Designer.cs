@@ -1,0 +1,13 @@
+namespace Obverio.App.Banca {
+    public partial class Resource {
+        public partial class Style {
+            
+            static Style() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Style() {
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Obverio.App.Banca.Views.Controls
+{
+    /// <summary>
+    /// Adds no behaviour; a separate type lets styles or handlers target it.
+    /// </summary>
+    public class BorderlessEditor : Editor
+    {
+        public BorderlessEditor() : base()
+        {
+        }
+    }
+}
