@@ -2,7 +2,6 @@
 
 namespace Obverio.App.Banca
 {
-	[System.CodeDom.Compiler.GeneratedCodeAttribute ("Xamarin.Android.Build.Tasks", "13.1.99.94")]
 	public partial class Resource
 	{
 		public partial class Color
