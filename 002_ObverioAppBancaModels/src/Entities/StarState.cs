@@ -6,5 +6,5 @@ namespace Obverio.App.Banca.Models.Entities;
 public enum StarState
 {
     Empty,
-    Full
+    Star
 }

@@ -7,5 +7,5 @@ public enum ProveedorTarjeta
 {
     Desconocida = -1,
     Visa = 0,
-    Mastercard = 1
+    MasterCard = 1
 }

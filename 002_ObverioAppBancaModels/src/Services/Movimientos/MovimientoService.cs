@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Obverio.App.Banca.Models.Entities;
-using Obverio.App.Banca.Models.Entities.Movimientos.ComprobanteResponse;
+using static Obverio.App.Banca.Models.Entities.Movimientos.ComprobanteResponse;
 using Obverio.App.Banca.Models.Helpers;
 using Obverio.App.Banca.Models.Services.RequestProvider;
 using Obverio.App.Banca.Models.Services.Settings;

@@ -72,12 +72,11 @@ namespace Obverio.App.Banca.Models.Services.PagoServicios
             // only its Result is handed back.
             var response = await _requestProvider.PostAsync<ResponseGeneric<ComprobanteServicio>>(uri, pagoServicio, _settingsService.Token);
 
-            // On a server error the caller gets an empty ComprobanteServicio rather than null, and
-            // the error message is dropped. A failed payment therefore shows only as an empty
-            // receipt.
+            // On a server error the caller gets a ComprobanteServicio carrying the error flag and
+            // the server's message, which the payment page shows.
             if (response.Error)
             {
-                var oComprobanteServicio = new ComprobanteServicio();
+                var oComprobanteServicio = new ComprobanteServicio { error = true, message = response.Message };
 
                 return oComprobanteServicio;
             }

@@ -1,5 +1,4 @@
 using Obverio.App.Banca.Models.Entities;
-using Obverio.App.Banca.Models.Entities.RecuperaPassword;
 using Obverio.App.Banca.Models.Helpers;
 using Obverio.App.Banca.Models.Services.RequestProvider;
 using Obverio.App.Banca.Models.Services.Settings;

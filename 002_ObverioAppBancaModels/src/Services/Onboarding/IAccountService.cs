@@ -1,0 +1,5 @@
+namespace Obverio.App.Banca.Models.Services.Onboarding;
+
+public interface IAccountService
+{
+}
