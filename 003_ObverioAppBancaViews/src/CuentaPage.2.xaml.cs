@@ -1,6 +1,3 @@
-using CommunityToolkit.Maui.Views;
-using Obverio.App.Banca.Models.Enums.InfoContenido;
-using Obverio.App.Banca.ViewModels;
 using Obverio.App.Banca.Views.Views.Controls;
 using Microsoft.Maui.Controls.Internals;
 
@@ -8,13 +5,6 @@ namespace Obverio.App.Banca.Views;
 
 public partial class CuentaPage : ContentPage
 {
-	public CuentaPage(CuentaSelectedViewModel viewModel)
-	{
-        InitializeComponent();
-        BindingContext = viewModel;
-
-    }
-
     /// <summary>
     /// Builds the account card view tree in code; every binding is a string path resolved against
     /// the inherited BindingContext, so a renamed view-model property fails silently and leaves the

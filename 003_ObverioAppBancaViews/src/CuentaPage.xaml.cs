@@ -30,6 +30,11 @@ public partial class CuentaPage : ContentPage
 
         InitializeComponent();
 
+        // The card, action tiles and movement views are built in code (CuentaPage.2/.3/.4).
+        carouselCards.ItemTemplate = new DataTemplate(CrearPlantillaTarjeta);
+        accionesView.Content = (View)CreateAccionesTemplate().CreateContent();
+        BindableLayout.SetItemTemplate(movimientosList, new DataTemplate(CreateMovimientoTemplate));
+
         // Keeps the visible card in place when the cards collection updates during a refresh.
         carouselCards.ItemsUpdatingScrollMode = ItemsUpdatingScrollMode.KeepItemsInView;
     }

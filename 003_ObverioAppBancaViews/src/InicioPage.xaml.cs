@@ -1,14 +1,12 @@
 using Obverio.App.Banca.Views.ViewModels;
 using Plugin.Fingerprint;
-using Obverio.App.Banca.Models.Localizations;
 using Obverio.App.Banca.Models.Entities;
-using Obverio.App.Banca.Models.Services.Interfaces;
 using Obverio.App.Banca.Models.Services.Settings;
 using Plugin.Fingerprint.Abstractions;
 using Obverio.App.Banca.Views.Controls;
+using Obverio.App.Banca.Views.Views;
 using Obverio.App.Banca.Models;
 using Obverio.App.Banca.Models.Helpers;
-using Obverio.App.Banca.Models.Services.Uri;
 
 namespace Obverio.App.Banca.Views;
 
@@ -31,6 +29,11 @@ public partial class InicioPage : ContentPageBase
 
         // Inicialización del XAML
         InitializeComponent();
+
+        // The shortcut tiles and the discount cards are built in code (InicioPage.3 and
+        // InicioPage.xaml.g.cs).
+        collectionOpciones.ItemTemplate = new DataTemplate(new cq { parentValues = new object[] { this }, root = this }.LoadDataTemplate);
+        collectionDescuentos.ItemTemplate = new DataTemplate(new cp { parentValues = new object[] { this }, root = this }.LoadDataTemplate);
 
         // Inicia expiracion de sesion
         if (GlobalSetting.Logeado)

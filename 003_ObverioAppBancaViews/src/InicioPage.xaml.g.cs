@@ -2,7 +2,6 @@
 using System;
 using Obverio.App.Banca.Helpers;
 using Obverio.App.Banca.Models;
-using Obverio.App.Banca.ViewModels;
 using Obverio.App.Banca.Views.Controls;
 using Obverio.App.Banca.Views.Views;
 using Obverio.App.Banca.Views.Views.Controls;
@@ -201,7 +200,7 @@ public partial class InicioPage : ContentPageBase {
 
   }
 
-  private sealed class cq {
+  private sealed partial class cq {
     internal object[] parentValues;
 
     internal InicioPage root;

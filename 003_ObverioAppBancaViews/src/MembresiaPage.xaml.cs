@@ -1,5 +1,4 @@
 using Obverio.App.Banca.Helpers;
-using Obverio.App.Banca.Models.Model.Global;
 using Obverio.App.Banca.Models.Services.Settings;
 using Obverio.App.Banca.Views.ViewModels;
 

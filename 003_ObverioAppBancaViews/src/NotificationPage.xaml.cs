@@ -1,3 +1,4 @@
+using Obverio.App.Banca.Views.Views;
 namespace Obverio.App.Banca.Views;
 
 public partial class NotificationPage : ContentPage

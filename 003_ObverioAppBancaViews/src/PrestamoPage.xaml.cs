@@ -1,8 +1,5 @@
 using CommunityToolkit.Maui.Views;
 using Obverio.App.Banca.Models;
-using Obverio.App.Banca.Services;
-using Obverio.App.Banca.Utils;
-using Obverio.App.Banca.ViewModels;
 using SkiaSharp.Views.Maui.Controls.Hosting;
 using System.Runtime.InteropServices.JavaScript;
 

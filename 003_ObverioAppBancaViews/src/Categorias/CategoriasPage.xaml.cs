@@ -29,7 +29,7 @@ public partial class CategoriasPage : ContentPage
     private void TapGestureRecognizer_Tapped(object sender , TappedEventArgs e) {
         // The tapped Grid's BindingContext is the Categories item from CategoriaList.
         var tap = (sender as Microsoft.Maui.Controls.Element).BindingContext;
-        _viewModel.Categoria = (Models.Entities.Categorias.Categories)tap;
+        _viewModel.Categoria = (global::Obverio.App.Banca.Models.Entities.Categorias.Categories)tap;
         _viewModel.DetalleCategoriaCommand.Execute(null);
     }
 

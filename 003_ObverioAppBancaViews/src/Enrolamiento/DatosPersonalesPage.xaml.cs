@@ -18,6 +18,41 @@ using VisibilityConverter = global::Obverio.App.Banca.Converters.VisibilityConve
 [XamlFilePath("Views\\Enrolamiento\\DatosPersonalesPage.xaml")]
 public partial class DatosPersonalesPage : ContentPage
 {
+	private readonly global::Obverio.App.Banca.Views.ViewModels.Enrolamiento.DatosPersonalesViewModel _viewModel;
+
+	private DatosPersonalesPage Root;
+	private OutlinedEntry EntryNombres;
+	private OutlinedEntry EntryApellidoPaterno;
+	private OutlinedEntry EntryApellidoMaterno;
+	private OutlinedDatePicker EntryFechaNacimiento;
+	private OutlinedEntry EntryNacionalidad;
+	private OutlinedEntry EntryCurp;
+	private OutlinedEntry EntryNoIdentificacion;
+	private OutlinedEntry EntryPaisResidencia;
+	private OutlinedEntry EntryCodigoPostal;
+	private OutlinedEntry EntryMunicipio;
+	private OutlinedEntry EntryEstado;
+	private OutlinedEntry EntryCalle;
+	private OutlinedEntry EntryNoExterior;
+	private OutlinedEntry EntryNoInterior;
+	private Border MainBorder;
+	private OutlinedEntry EntrySimilitudFacial;
+	private DrawerView BuscarActividadEconomica;
+
+	public DatosPersonalesPage(global::Obverio.App.Banca.Views.ViewModels.Enrolamiento.DatosPersonalesViewModel viewModel)
+	{
+		_viewModel = viewModel;
+		BindingContext = _viewModel;
+		InitializeComponent();
+	}
+
+	protected override void OnAppearing()
+	{
+		base.OnAppearing();
+		// Loads the nationality catalog; the pickers stay empty until this runs.
+		_viewModel.RefreshCommand.Execute(null);
+	}
+
 	/// <summary>
 	/// Builds the page in code; every field listed above must be assigned here or the nullability
 	/// contract breaks. Page-local resources are looked up before application resources, and a key
@@ -388,5 +423,27 @@ public partial class DatosPersonalesPage : ContentPage
 		rootGrid.Children.Add(loading);
 
 		Content = rootGrid;
+	}
+
+	/// <summary>
+	/// Row of the economic-activity list: the activity's name.
+	/// </summary>
+	private sealed class dl
+	{
+		internal object[] parentValues;
+
+		internal DatosPersonalesPage root;
+
+		internal object LoadDataTemplate()
+		{
+			var label = new Label
+			{
+				FontSize = 16d,
+				Margin = new Thickness(10)
+			};
+			label.SetBinding(Label.TextProperty, new Binding("Actividad"));
+			label.SetDynamicResource(Label.TextColorProperty, "Gray900");
+			return new ViewCell { View = label };
+		}
 	}
 }

@@ -1,8 +1,4 @@
-using Obverio.App.Banca.Models.Services.Cliente;
-using Obverio.App.Banca.Models.Services.Cuenta;
-using Obverio.App.Banca.Models.Services.Movimiento;
 using Obverio.App.Banca.Models.Services.Settings;
-using Obverio.App.Banca.Views.Commands;
 using Obverio.App.Banca.Views.Services.Dialog;
 using Obverio.App.Banca.Views.Services.Navigation;
 using Obverio.App.Banca.Views.ViewModels.Base;

@@ -17,7 +17,6 @@ using Obverio.App.Banca.Models.Services.CodigoSeguridad;
 using Obverio.App.Banca.Views.Views;
 using Obverio.App.Banca.Views.Views.PopUps;
 using Obverio.App.Banca.Models.Entities.Inicio;
-using Obverio.App.Banca.Models.Exceptions;
 using Obverio.App.Banca.Models.Helpers;
 using Microsoft.Maui.Controls;
 using Obverio.App.Banca.Models.Services.Tarjeta;

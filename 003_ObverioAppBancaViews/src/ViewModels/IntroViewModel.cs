@@ -19,7 +19,6 @@ using System.Windows.Input;
 using Mopups.Interfaces;
 using Plugin.Fingerprint.Abstractions;
 using Microsoft.Maui.Storage;
-using Java.Net;
 using CommunityToolkit.Mvvm.Input;
 using Mopups.Pages;
 

@@ -7,10 +7,8 @@ using Obverio.App.Banca.Models.Services.Membresias;
 using System.Windows.Input;
 using CommunityToolkit.Mvvm.Input;
 using Mopups.Interfaces;
-using CommunityToolkit.Maui.Core.Extensions;
 using Obverio.App.Banca.Models.Entities.Membresias;
 using Obverio.App.Banca.Views.Views.PopUps;
-using Obverio.App.Banca.Models.Entities.Savings;
 
 namespace Obverio.App.Banca.Views.ViewModels
 {

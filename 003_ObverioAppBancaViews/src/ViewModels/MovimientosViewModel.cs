@@ -14,7 +14,6 @@ using Obverio.App.Banca.Models.Services.Settings;
 using Obverio.App.Banca.Views.Services.Dialog;
 using Obverio.App.Banca.Views.Services.Navigation;
 using Obverio.App.Banca.Views.ViewModels.Base;
-using Obverio.App.Banca.Views.Views.Movimientos;
 using Obverio.App.Banca.Views.Views.PopUps;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Maui.Controls;

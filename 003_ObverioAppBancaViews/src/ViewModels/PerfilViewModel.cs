@@ -130,7 +130,7 @@ namespace Obverio.App.Banca.Views.ViewModels
                 SettingsService.Logeado = false;
                 // The global flag is cleared together with the stored flag so both agree after
                 // logout.
-                Models.Services.Settings.GlobalSetting.Logeado = false;
+                global::Obverio.App.Banca.Models.Services.Settings.GlobalSetting.Logeado = false;
                 SessionExpiredManager.StopSessionExpire();
                 await Shell.Current.GoToAsync("//Login");
             });

@@ -96,7 +96,7 @@ namespace Obverio.App.Banca.Views.ViewModels
                 {
                     // Needs CuentaAhorro and its IdCuentaAhorro to be set; if they are missing the
                     // exception lands in the catch and shows the error popup.
-                    var medios = await _speiService.RecibirGetAsync(CuentaAhorro.IdCuentaAhorro!.Value);
+                    var medios = await _speiService.RecibirGetAsync(CuentaAhorro.IdCuentaAhorro);
 
                     // A null result leaves the list empty, so HasMediosPago becomes false.
                     medios?.ForEach(x => MediosPago.Add(x));

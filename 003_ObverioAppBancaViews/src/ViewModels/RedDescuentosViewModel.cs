@@ -1,9 +1,7 @@
 using CommunityToolkit.Mvvm.Input;
-using Obverio.App.Banca.Models.DTO.DescuentosCategorias;
 using Obverio.App.Banca.Models.Entities;
 using Obverio.App.Banca.Models.Entities.Categorias;
 using Obverio.App.Banca.Models.Entities.DescuentosCategorias;
-using Obverio.App.Banca.Models.Extensions;
 using Obverio.App.Banca.Models.Services.DescuentosCategorias;
 using Obverio.App.Banca.Models.Services.Settings;
 using Obverio.App.Banca.Views.Models;
@@ -11,7 +9,6 @@ using Obverio.App.Banca.Views.Services.Dialog;
 using Obverio.App.Banca.Views.Services.Navigation;
 using Obverio.App.Banca.Views.ViewModels.Base;
 using Obverio.App.Banca.Views.Views;
-using Obverio.App.Banca.Views.Views.DescuentosCategorias;
 using Obverio.App.Banca.Views.Views.PopUps;
 using Microsoft.Maui.Devices.Sensors;
 using Mopups.Interfaces;

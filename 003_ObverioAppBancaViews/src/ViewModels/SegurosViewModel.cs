@@ -24,7 +24,7 @@ namespace Obverio.App.Banca.Views.ViewModels
         #region "Campos"
         private List<Seguro> _seguros;
         private Seguro _selectedSeguro;
-        private Models.Entities.Inicio.Membresia _membresia;
+        private global::Obverio.App.Banca.Models.Entities.Inicio.Membresia _membresia;
         private bool _hasSeguros;
 
         #endregion
@@ -61,7 +61,7 @@ namespace Obverio.App.Banca.Views.ViewModels
             }
         }
 
-        public Models.Entities.Inicio.Membresia Membresia
+        public global::Obverio.App.Banca.Models.Entities.Inicio.Membresia Membresia
         {
             get => _membresia;
             set => SetProperty(ref _membresia, value);

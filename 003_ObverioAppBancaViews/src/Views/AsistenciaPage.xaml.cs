@@ -35,7 +35,7 @@ public partial class AsistenciaPage : ContentPageBase
     {
         if (sender is Border border)
         {
-            var bondingContext = border.BindingContext as Models.Entities.Membresias.AsistenciaCobertura;
+            var bondingContext = border.BindingContext as global::Obverio.App.Banca.Models.Entities.Membresias.AsistenciaCobertura;
             if (bondingContext != null)
             {
                 PhoneDialer.Open(bondingContext.Telefono);
@@ -51,7 +51,7 @@ public partial class AsistenciaPage : ContentPageBase
     {
         if (sender is Border border)
         {
-            var bondingContext = border.BindingContext as Models.Entities.Membresias.AsistenciaCobertura;
+            var bondingContext = border.BindingContext as global::Obverio.App.Banca.Models.Entities.Membresias.AsistenciaCobertura;
             if (bondingContext != null)
             {
                 // Link opening goes through the view model command, unlike calling, which uses

@@ -1,6 +1,4 @@
-using Obverio.App.Banca.ViewModels;
 using Obverio.App.Banca.Views.Controls;
-using Obverio.App.Banca.Views.Pages;
 using Obverio.App.Banca.Models.Entities.Membresias;
 using Obverio.App.Banca.Views.ViewModels;
 

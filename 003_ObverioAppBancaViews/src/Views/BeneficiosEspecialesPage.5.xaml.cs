@@ -4,26 +4,12 @@ using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Controls.Xaml;
 using Microsoft.Maui.Graphics;
 using Microsoft.Extensions.DependencyInjection;
-using Maui.InfiniteScrolling;
-using Obverio.App.Banca.Models;
-using Obverio.App.Banca.ViewModels;
 using Obverio.App.Banca.Views.Views.Controls;
-using Obverio.App.Banca.Views.Views.Barriviera;
-using Obverio.App.Banca.Services;
-using Obverio.App.Banca.Models.Enums;
-using Obverio.App.Banca.Models.CallInterface;
-using static System.Net.Mime.MediaTypeNames;
-using Obverio.App.Banca.Models.ServiceInterface;
 
 namespace Obverio.App.Banca.Views.Views;
 
 public partial class BeneficiosEspecialesPage : ContentPageBase
 {
-	public BeneficiosEspecialesPage()
-	{
-		InitializeComponent();
-	}
-
 	/// <summary>
 	/// Looks in the page's own resources first, then in the application resources. The
 	/// application-level indexer throws when a key exists in neither, so every key used below must

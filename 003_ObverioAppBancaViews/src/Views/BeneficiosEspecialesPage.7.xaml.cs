@@ -5,7 +5,7 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Graphics;
 
-public partial class BeneficiosEspecialesPage : global::Obverio.App.Banca.Views.Views.ContentPageBase
+public partial class BeneficiosEspecialesPage : ContentPageBase
 {
     /// <summary>
     /// Builds the card for one item. Every binding path below resolves against that item's
@@ -143,17 +143,5 @@ public partial class BeneficiosEspecialesPage : global::Obverio.App.Banca.Views.
         stackLayout.Children.Add(button_1);
 
         return stackLayout;
-    }
-
-    /// <summary>
-    /// Looks in the page's own resources first, then in the application's. If the key is in
-    /// neither, the application indexer throws, so every style or color key used here must exist in
-    /// one of them.
-    /// </summary>
-    private object FindStaticResource(string key)
-    {
-        if (Resources.TryGetValue(key, out var value))
-            return value;
-        return Application.Current.Resources[key];
     }
 }

@@ -16,6 +16,11 @@ public partial class BeneficiosEspecialesPage : ContentPageBase
         BindingContext = _viewModel;
 
         InitializeComponent();
+
+        // The item views are built in code (.3, .5 and .7 pieces).
+        collectionBeneficiosEspeciales.ItemTemplate = CreateBeneficioTemplate();
+        collectionCupones.ItemTemplate = new DataTemplate(LoadBeneficioEspecialTemplate);
+        carouselFolios.ItemTemplate = new DataTemplate(LoadDataTemplate);
     }
 
     protected override void OnAppearing()

@@ -1,11 +1,8 @@
 using CommunityToolkit.Maui.Views;
 using CommunityToolkit.Mvvm.Messaging;
 using Obverio.App.Banca.Helpers;
-using Obverio.App.Banca.Models.Request.Email;
-using Obverio.App.Banca.Models.Response.Email;
 using Obverio.App.Banca.Views.ViewModels;
 using Microsoft.Maui.ApplicationModel;
-using Obverio.App.Banca.Services;
 
 namespace Obverio.App.Banca.Views.Views;
 

@@ -9,10 +9,6 @@ namespace Obverio.App.Banca.Views.Views;
 public partial class RedDescuentoPage : ContentPage
 {
   private readonly RedDescuentoViewModel _vm;
-  [System.CodeDom.Compiler.GeneratedCode("Microsoft.Maui.Controls.SourceGen", "1.0.0.0")]private global::Microsoft.Maui.Controls.Maps.Map maps;
-  [System.CodeDom.Compiler.GeneratedCode("Microsoft.Maui.Controls.SourceGen", "1.0.0.0")]private global::Obverio.App.Banca.Views.Views.Controls.DrawerView CuponPopup;
-  [System.CodeDom.Compiler.GeneratedCode("Microsoft.Maui.Controls.SourceGen", "1.0.0.0")]private global::Obverio.App.Banca.Views.Views.Controls.RatingControl Calificacion;
-  [System.CodeDom.Compiler.GeneratedCode("Microsoft.Maui.Controls.SourceGen", "1.0.0.0")]private global::Obverio.App.Banca.Views.Views.Controls.DrawerView CanjeCuponPopup;
   public RedDescuentoPage(RedDescuentoViewModel vm)
   {
     _vm = vm;

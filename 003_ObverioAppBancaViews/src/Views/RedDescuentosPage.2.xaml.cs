@@ -1,13 +1,9 @@
 using System.Runtime.InteropServices.JavaScript;
 using Obverio.App.Banca.Converters;
-using Obverio.App.Banca.Models.app.Banks.Descuento;
-using Obverio.App.Banca.ViewModels.ListViewModels;
-using Obverio.App.Banca.ViewModels.SearchViewModel;
 using Obverio.App.Banca.Views.Controls;
-using Obverio.App.Banca.Views.Extensions;
 using Obverio.App.Banca.Views.Views.Controls;
 using Microsoft.Maui.Controls.Shapes;
-using InputButtonType = Obverio.App.Banca.Views.Controls.InputButtonType;
+using TitleBar = Obverio.App.Banca.Views.Controls.TitleBar;
 
 namespace Obverio.App.Banca.Views.Views;
 using Controls;
@@ -23,12 +19,6 @@ public partial class RedDescuentosPage : ContentPageBase
 	private Border BtnCategorias;
 	private Border BtnLike;
 	private FloatingView FloatingView;
-
-	public RedDescuentosPage()
-	{
-		InitializeComponent();
-		this.BindingContext = App.DeviceHelper.ActivatorUtilitiesGet<RedDescuentoViewModel>();
-	}
 
     private T FindResource<T>(string key)
     {
@@ -359,67 +349,5 @@ public partial class RedDescuentosPage : ContentPageBase
         rootGrid.Children.Add(loading);
 
         Content = rootGrid;
-    }
-    
-    private void BtnLike_OnTapped(object sender, TappedEventArgs e)
-    {
-        SwipeView.SwipeRight();
-    }
-
-    private void BtnDislike_OnTapped(object sender, TappedEventArgs e)
-    {
-        SwipeView.SwipeLeft();
-    }
-
-    private void SwipeCardView_OnDragging(object? sender, DraggingCardEventArgs e)
-    {
-        // Each drag step rebuilds one button's scale from the other's current scale, so values
-        // carry over between events. Example: DragAmount 100 from 1/1 gives dislike 1.5, like 1.0;
-        // the clamps hold each added step within one unit.
-        BtnDislike.Scale = BtnLike.Scale + Math.Min(1f, (float)(e.DragAmount / 200));
-        BtnLike.Scale = BtnDislike.Scale - Math.Max(-1f, (float)(e.DragAmount / 200));
-        BtnDislike.Rotation = BtnDislike.Scale * 10;
-        BtnLike.Rotation = BtnLike.Scale * -10;
-    }
-
-    private void SwipeView_OnSwiped(object? sender, SwipedCardEventArgs e)
-    {
-        // Resets scale and tilt after every swipe, so the next card starts with buttons at rest
-        // whatever the last drag left.
-        BtnDislike.Scale =  BtnLike.Scale = 1;
-        BtnDislike.Rotation = BtnLike.Rotation = 0;
-    }
-
-    private void BorderlessPicker_SelectedIndexProveedor(object sender, EventArgs e)
-    {
-        // A cleared picker has no ProveedorDto selected; default is passed so the view model still
-        // hears of it.
-        if (((BorderlessPicker)sender).SelectedItem is ProveedorDto proveedor )
-        {
-            (BindingContext as RedDescuentoViewModel).ProveedorIsChange(proveedor);
-        }
-        else
-        {
-            (BindingContext as RedDescuentoViewModel).ProveedorIsChange(default);
-        }
-       
-    }
-
-    /// <summary>
-    /// async void, as event handlers must be; an exception thrown after the await is not returned
-    /// to the picker.
-    /// </summary>
-    private async void BorderlessPicker_SelectedIndexCategoria(object sender, EventArgs e)
-    {
-       
-        if (((BorderlessPicker)sender).SelectedItem is Categoria categoria)
-        {
-            await (BindingContext as RedDescuentoViewModel).CategoriaIsChange(categoria);
-        }
-        else
-        {
-            await (BindingContext as RedDescuentoViewModel).CategoriaIsChange(default);
-        }
-    
     }
 }

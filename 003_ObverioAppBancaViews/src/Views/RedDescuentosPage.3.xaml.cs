@@ -1,23 +1,17 @@
-using Obverio.App.Banca.Helpers;
-using Obverio.App.Banca.Models;
-using Obverio.App.Banca.ViewModels;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Shapes;
-using Obverio.App.Banca.Views.Extensions;
-using Mopups.Infrastructure;
 using Microsoft.Maui.Graphics;
 
 namespace Obverio.App.Banca.Views.Views;
 
 public partial class RedDescuentosPage : ContentPageBase
 {
-    public RedDescuentosPage(RedDescuentosPageVm viewModel)
+    /// <summary>
+    /// The card of one discount. This factory runs once per item, so every card gets its own
+    /// controls, and the string bindings below resolve against that item's properties.
+    /// </summary>
+    private View LoadDataTemplate()
     {
-        InitializeComponent();
-        // This factory runs once per item, so every card gets its own controls, and the string
-        // bindings below resolve against that item's properties.
-        DataTemplate corporateCard = new DataTemplate(() =>
-        {
             var image = new Image { HeightRequest = 300 };
             // The image background follows the theme's White resource. It shows through until the
             // image loads or if the source fails.
@@ -152,7 +146,5 @@ public partial class RedDescuentosPage : ContentPageBase
             // changes.
             cardBorder.SetDynamicResource(VisualElement.BackgroundColorProperty, "Gray100");
             return cardBorder;
-        });
-        BindingContext = viewModel;
     }
 }

@@ -50,7 +50,7 @@ public partial class SegurosPage : ContentPageBase
 
         if(selected is not null)
         {
-            _viewModel.SelectedSeguro = (Models.Entities.Membresias.Seguro)selected;
+            _viewModel.SelectedSeguro = (global::Obverio.App.Banca.Models.Entities.Membresias.Seguro)selected;
         }
     }
 

@@ -17,7 +17,6 @@ using Obverio.App.Banca.Models.Services.Settings;
 using Obverio.App.Banca.Views.Models;
 using Obverio.App.Banca.Views.Services.Dialog;
 using Obverio.App.Banca.Views.Services.Navigation;
-using Obverio.App.Banca.Views.Validations;
 using Obverio.App.Banca.Views.ViewModels.Base;
 using Obverio.App.Banca.Views.Views.PopUps;
 using Microsoft.Maui.Controls;

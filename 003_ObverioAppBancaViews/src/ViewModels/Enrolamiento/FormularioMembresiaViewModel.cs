@@ -11,7 +11,6 @@ using Obverio.App.Banca.Views.Services.Dialog;
 using Obverio.App.Banca.Views.Services.Navigation;
 using Obverio.App.Banca.Views.ViewModels.Base;
 using Obverio.App.Banca.Views.Views;
-using Obverio.App.Banca.Views.Views.Bienvenida;
 using Microsoft.Maui.ApplicationModel;
 using Mopups.Interfaces;
 using System.Collections.ObjectModel;

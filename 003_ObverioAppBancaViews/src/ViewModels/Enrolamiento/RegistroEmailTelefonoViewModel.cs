@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Core.Extensions;
 using CommunityToolkit.Mvvm.Input;
 using Obverio.App.Banca.Models.Entities;
 using Obverio.App.Banca.Models.Entities.Onboarding;
@@ -7,12 +6,10 @@ using Obverio.App.Banca.Models.Services.Onboarding;
 using Obverio.App.Banca.Models.Services.Settings;
 using Obverio.App.Banca.Views.Enrolamiento;
 using Obverio.App.Banca.Views.Models;
-using Obverio.App.Banca.Views.ResourcesPages;
 using Obverio.App.Banca.Views.Services.Dialog;
 using Obverio.App.Banca.Views.Services.Navigation;
 using Obverio.App.Banca.Views.ViewModels.Base;
 using Obverio.App.Banca.Views.Views;
-using Obverio.App.Banca.Views.Views.ONB;
 using Obverio.App.Banca.Views.Views.PopUps;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Devices;

@@ -13,7 +13,6 @@ using Mopups.Pages;
 using System.Collections.ObjectModel;
 using CommunityToolkit.Mvvm.Input;
 using Obverio.App.Banca.Models.Helpers;
-using Obverio.App.Banca.Views.Data;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Devices.Sensors;
 

@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Core.Primitives;
 using CommunityToolkit.Mvvm.Input;
 using Obverio.App.Banca.Models.Entities;
 using Obverio.App.Banca.Models.Entities.Onboarding;
@@ -6,7 +5,6 @@ using Obverio.App.Banca.Models.Helpers;
 using Obverio.App.Banca.Models.Services.Onboarding;
 using Obverio.App.Banca.Models.Services.Settings;
 using Obverio.App.Banca.Views.Controls;
-using Obverio.App.Banca.Views.Core.Methods;
 using Obverio.App.Banca.Views.Models;
 using Obverio.App.Banca.Views.Services.Dialog;
 using Obverio.App.Banca.Views.Services.Navigation;

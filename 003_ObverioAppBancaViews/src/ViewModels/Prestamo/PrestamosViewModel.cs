@@ -1,20 +1,13 @@
 using CommunityToolkit.Mvvm.Input;
 using Obverio.App.Banca.Models.Entities;
 using Obverio.App.Banca.Models.Entities.Credito;
-using Obverio.App.Banca.Models.Enums;
 using Obverio.App.Banca.Models.Services.Credito;
 using Obverio.App.Banca.Models.Services.Inicio;
 using Obverio.App.Banca.Models.Services.Settings;
-using Obverio.App.Banca.Views.Models.InfoPage;
-using Obverio.App.Banca.Views.Resources.Localizations;
 using Obverio.App.Banca.Views.Services.Dialog;
 using Obverio.App.Banca.Views.Services.Navigation;
 using Obverio.App.Banca.Views.ViewModels.Base;
-using Obverio.App.Banca.Views.Views.MainTabPage;
-using Obverio.App.Banca.Views.Views.MisTarjetasPage;
 using Obverio.App.Banca.Views.Views.PopUps;
-using Obverio.App.Banca.Views.Views.TipoPersona;
-using Obverio.App.Banca.Views.Views.TransferenciasPage;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Mopups.Interfaces;
@@ -442,7 +435,7 @@ namespace Obverio.App.Banca.Views.ViewModels.Prestamo
                 };
                 // The request is handed to the summary page under the key nameof(InfoPrestamo).
                 // The receiving page has to read the same key.
-                await Shell.Current.GoToAsync(nameof(Views.CreditoPage.ResumenTransaccionPage), false, navigationParameter);
+                await Shell.Current.GoToAsync(nameof(Views.Prestamo.ResumenTransaccionPage), false, navigationParameter);
             });
         }
 

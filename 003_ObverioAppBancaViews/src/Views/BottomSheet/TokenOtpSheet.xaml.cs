@@ -3,7 +3,6 @@ using Microsoft.Maui.Controls.Xaml;
 
 namespace Obverio.App.Banca.Views.Views.BottomSheet
 {
-    [XamlFilePath("Views\\BottomSheet\\TokenOtpSheet.xaml")]
     public partial class TokenOtpSheet : The49.Maui.BottomSheet.BottomSheet
     {
         private PerfilViewModel _vm;

@@ -19,6 +19,7 @@ namespace Obverio.App.Banca.Views.Views.Controls
                 defaultValue: string.Empty
             );
 
+#if ANDROID
             // The factory is static and global, so every WebView handler created after this type
             // initializes gets this Android view, not only AuthenticatedWebView.
             WebViewHandler.PlatformViewFactory = handler =>
@@ -49,6 +50,7 @@ namespace Obverio.App.Banca.Views.Views.Controls
                     handler.PlatformView.LoadUrl(targetUrl, headers);
                 }
             });
+#endif
         }
 
         public string? Token { get => GetValue(TokenProperty) as string; set => SetValue(TokenProperty, value); }

@@ -1,9 +1,6 @@
 using Obverio.App.Banca.Models;
-using Obverio.App.Banca.ViewModels.Enrolamiento;
-using Obverio.App.Banca.ViewModels.MensajesSistema;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
-using Obverio.App.Banca.Models.Dtos.Enrolamiento;
 
 namespace Obverio.App.Banca.Views.Views.Enrolamiento;
 [global::Microsoft.Maui.Controls.Xaml.XamlFilePathAttribute("Views\\Enrolamiento\\FormularioMembresiaPage.xaml")]

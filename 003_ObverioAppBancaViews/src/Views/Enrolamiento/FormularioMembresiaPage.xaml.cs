@@ -6,13 +6,36 @@ using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Graphics;
 using Obverio.App.Banca.Views.Controls;
 using Obverio.App.Banca.Views.Views.Controls;
+using Obverio.App.Banca.Views.ViewModels.Enrolamiento;
+using TitleBar = Obverio.App.Banca.Views.Controls.TitleBar;
 
 namespace Obverio.App.Banca.Views.Views.Enrolamiento;
 public partial class FormularioMembresiaPage : ContentPageBase
 {
-    public FormularioMembresiaPage()
+    private readonly FormularioMembresiaViewModel _viewModel;
+
+    private OutlinedEntry EntryName;
+    private OutlinedEntry EntryFirstLastName;
+    private OutlinedEntry EntrySecondLastName;
+    private OutlinedEntry EntryEmail;
+    private OutlinedEntry EntryStreet;
+    private OutlinedEntry EntryNumberExt;
+    private OutlinedEntry EntryTown;
+    private OutlinedEntryMask Entrydate;
+    private DrawerView TerminosPopup;
+
+    public FormularioMembresiaPage(FormularioMembresiaViewModel viewModel)
     {
+        _viewModel = viewModel;
+        BindingContext = _viewModel;
         InitializeComponent();
+    }
+
+    protected override void OnAppearing()
+    {
+        base.OnAppearing();
+        // Loads the country codes and the customer's data for the model passed on navigation.
+        _viewModel.RefreshCommand.Execute(null);
     }
 
     private void InitializeComponent()
@@ -126,14 +149,7 @@ public partial class FormularioMembresiaPage : ContentPageBase
         phoneEntry.HasClearButton = true;
         phoneEntry.Style = FindStaticResource<Style>("PhoneEntry");
 
-        var countryItemTemplate = new DataTemplate();
-        var countryItemTemplateLoader = new CountryItemTemplateLoader
-        {
-            parentValues = new object[] { countryItemTemplate, phoneEntry, formLayout, formScrollView, contentGrid, rootGrid, this },
-            root = this
-        };
-        countryItemTemplate.LoadTemplate = countryItemTemplateLoader.LoadDataTemplate;
-        phoneEntry.ItemTemplate = countryItemTemplate;
+        phoneEntry.ItemTemplate = CreateCodigoItemTemplate();
 
         var selectedCountryLayout = new HorizontalStackLayout
         {

@@ -41,7 +41,7 @@ public partial class ServicioProveedorPage : ContentPageBase {
         var servicio = (sender as Element).BindingContext;
 
         if (servicio != null) {
-            _viewModel.SelectedServicio = (Models.Entities.PagoServicios.Servicio)servicio;
+            _viewModel.SelectedServicio = (global::Obverio.App.Banca.Models.Entities.PagoServicios.Servicio)servicio;
         }
     }
 }

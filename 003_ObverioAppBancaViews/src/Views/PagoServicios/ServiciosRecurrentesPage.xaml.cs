@@ -1,7 +1,6 @@
 using System.CodeDom.Compiler;
 
 using Obverio.App.Banca.Models.Entities.PagoServicios;
-using Obverio.App.Banca.Views.Helpers.EventHandler;
 using Obverio.App.Banca.Views.ViewModels.PagoServicios;
 
 namespace Obverio.App.Banca.Views.Views.PagoServicios;

@@ -17,12 +17,12 @@ public partial class PopUpPage : PopupPage
     private TaskCompletionSource<string> taskCompletionSource;
     public Task<string> PopupClosedTask => taskCompletionSource.Task;
 
-    public PopUpPage(string v,string message)
+    public PopUpPage(string title,string message)
     {
         InitializeComponent();
-        Title.Text = v;
+        Title.Text = title;
         Message.Text = message;
-        Console.WriteLine("TagPop"+v+"\n"+message);
+        Console.WriteLine("TagPop"+title+"\n"+message);
     }
     protected override void OnAppearing()
     {

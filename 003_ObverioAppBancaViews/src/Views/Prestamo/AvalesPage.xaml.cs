@@ -2,8 +2,6 @@ using Obverio.App.Banca.Views.ViewModels.Prestamo;
 using Obverio.App.Banca.Views.Views.Controls;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.ApplicationModel;
-using Obverio.App.Banca.Views.Views.TagEnrolment;
-using static Android.App.PendingIntent;
 using Obverio.App.Banca.Views.Controls;
 
 namespace Obverio.App.Banca.Views.Views.Prestamo;

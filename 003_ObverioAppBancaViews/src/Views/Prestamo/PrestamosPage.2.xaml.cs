@@ -1,72 +1,9 @@
-using CommunityToolkit.Maui.Views;
-using CommunityToolkit.Mvvm.ComponentModel;
-using Obverio.App.Banca.Helpers;
-using Obverio.App.Banca.Models.Entities.Autenticacion;
-using Obverio.App.Banca.Models.Entities.Prestamo;
-using Obverio.App.Banca.Models.Entities.Ticket;
-using Obverio.App.Banca.Services.Consumo_API;
-using Obverio.App.Banca.Views.Controls;
-using Obverio.App.Banca.Views.Popups;
-using Obverio.App.Banca.Views.Popups.Prestamo;
-using Obverio.App.Banca.Views.Templates;
-using Obverio.App.Banca.Views.Views.Controls;
 using Microsoft.Maui.Controls.Shapes;
-using Mopups.Services;
-using System.Collections.ObjectModel;
 
 namespace Obverio.App.Banca.Views.Views.Prestamo
 {
     public partial class PrestamosPage : ContentPage
     {
-        Mopups.Services.MopupService popupService = Mopups.Services.MopupService.Instance;
-
-        /// <summary>
-        /// Collection de datos.
-        /// </summary>
-        private ObservableCollection<Prestamos> _collection;
-
-        /// <summary>
-        /// Código del éxito en una petición a la API.
-        /// </summary>
-        private const string IDOK = "000000";
-
-        /// <summary>
-        /// Parámetros utilizados en el servicio.
-        /// </summary>
-        private Parametros _parametros;
-
-        /// <summary>
-        /// Parámetro utilizado por el menú superior.
-        /// </summary>
-        private readonly Params _param = new()
-        {
-            Page = PageProyect.Prestamos,
-            TextTitle = "Mis préstamos",
-            SegundaPagina = false,
-        };
-
-        /// <summary>
-        /// Respuesta del API.
-        /// </summary>
-        private Respuestas _respuesta;
-
-        /// <summary>
-        /// Constructor.
-        /// </summary>
-        public PrestamosPage()
-        {
-            InitializeComponent();
-
-            // The top menu takes its close action from these parameters, so it is assigned here
-            // before the page is shown.
-            _param.ParamEvent = EventCloseWindow;
-
-            // The system back button and bar are hidden, leaving the custom top menu as the only
-            // way to leave this page.
-            NavigationPage.SetHasBackButton(this, false);
-            NavigationPage.SetHasNavigationBar(this, false);
-        }
-
         /// <summary>
         /// Plantilla de elemento con el alias y la CLABE de la cuenta.
         /// </summary>
@@ -167,62 +104,6 @@ namespace Obverio.App.Banca.Views.Views.Prestamo
                 // List templates expect a Cell, so the card is wrapped in a ViewCell.
                 return new ViewCell { View = tarjeta };
             });
-        }
-
-        /// <summary>
-        /// Metodo presionar SfListView ClabeCuenta.
-        /// </summary>
-        public void TapGestureRecognizer_SelectedClabe(object sender, TappedEventArgs e)
-        {
-            DatosComprobante comp = new()
-            {
-                Concepto = "solicitud de préstamo",
-                DatosAdeudo = new()
-                {
-                    Cuenta = "012345678901",
-                    Nombre = "Juan Pérez López",
-                    RFC = "XAXX010101000",
-                    Referencia = "ASA46",
-                    Sucursal = "Celaya",
-                    Monto = 1500.00f,
-                },
-                DatosPago = new()
-                {
-                    Cuenta = "012345678901",
-                    Nombre = "Juan Pérez López",
-                    RFC = "XAXX010101000",
-                    Referencia = "ASA46",
-                    Sucursal = "Celaya",
-                    Monto = 1500.00f,
-                },
-            };
-
-            PopupComprobanteTransMisCuentasV2 pop = new("Comprobante", comp);
-
-            // Back closes this popup through its own CloseWindow rather than popping the shared
-            // stack.
-            pop.BackButtonPressed += (object sender, EventArgs e) =>
-            {
-                pop.CloseWindow();
-            };
-
-            MopupService.Instance.PushAsync(pop);
-        }
-
-        /// <summary>
-        /// Metodo presionar SfListView ClabeCuenta.
-        /// </summary>
-        public void TapGestureRecognizer_SelectedClabe2(object sender, TappedEventArgs e)
-        {
-            var pop = new Popups.Prestamo.PopupPrestamoBancaDigital();
-            pop.BackButtonPressed += (sender, e) =>
-            {
-                // This pops whatever popup is on top of the Mopups stack, which is this one only
-                // while nothing has been pushed above it.
-                MopupService.Instance.PopAsync();
-            };
-
-            MopupService.Instance.PushAsync(pop);
         }
     }
 }

@@ -1,31 +1,9 @@
-using Obverio.App.Banca.Controllers;
-using Obverio.App.Banca.Model.apptransaccion.Grupo;
-using Obverio.App.Banca.ViewModels.Prestamo;
 using Microsoft.Maui.Controls.Shapes;
 
 namespace Obverio.App.Banca.Views.Views.Prestamo;
 
 public partial class PrestamosPage : ContentPage
 {
-
-	private static PrestamosPage _singleton;
-
-	public static PrestamosPage singleton
-    {
-		get { return _singleton; }
-		set { _singleton = value; }
-	}
-
-	
-
-	/// <summary>
-	/// The grupo argument is not used here; the page only builds its XAML content.
-	/// </summary>
-	public PrestamosPage(Grupos grupo)
-    {
-		InitializeComponent();
-	}
-
 	private DataTemplate CreatePlazoTemplate()
 	{
 		// The factory runs once per list row, so each card gets its own tap recognizer, label and
@@ -60,20 +38,5 @@ public partial class PrestamosPage : ContentPage
 
 			return new ViewCell { View = border };
 		});
-	}
-
-	public void TapGestureRecognizer_SelectedPlazo(object sender, TappedEventArgs e)
-	{
-		// Every child of lstPrestamos is cast to CheckBox, so a child of any other type throws
-		// InvalidCastException. Only checked boxes are cleared, and the tapped card's own data is
-		// not read.
-		for (int i = 0; i < lstPrestamos.Count; i++)
-		{
-			var item = (CheckBox)lstPrestamos.Children[i];
-			if (item.IsChecked)
-			{
-				item.IsChecked = false;
-			}
-		}
 	}
 }

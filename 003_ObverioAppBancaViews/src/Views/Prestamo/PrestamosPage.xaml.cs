@@ -15,6 +15,9 @@ public partial class PrestamosPage : ContentPage
         // against the view model as they are created.
         BindingContext = _viewModel;
         InitializeComponent();
+        // The account and term rows are built in code (PrestamosPage.2 and PrestamosPage.3).
+        clabesList.ItemTemplate = CrearPlantillaCuentaClabe();
+        plazosList.ItemTemplate = CreatePlazoTemplate();
     }
 
     protected override void OnAppearing()

@@ -1,9 +1,5 @@
 using Obverio.App.Banca.Helpers;
-using Obverio.App.Banca.Models.Entities.Documentos;
-using Obverio.App.Banca.Models.Entities.Home;
 using Obverio.App.Banca.Models.Entities.Trabajo;
-using Obverio.App.Banca.Models.Responses.Tabla;
-using Obverio.App.Banca.Models.Responses.Trabajo;
 using Obverio.App.Banca.Views.Models;
 using Obverio.App.Banca.Views.ViewModels.Trabajo;
 using Mopups .Services;

@@ -71,6 +71,7 @@ namespace Obverio.App.Banca
         //Aplica estilos directamente a algunos controles
         public void SetHandlers()
         {
+#if ANDROID
             // Every page handler runs this mapping, but only ContentPageBase pages get the
             // screenshot handler; a page mapped more than once gets one more subscription each
             // time.
@@ -144,7 +145,7 @@ namespace Obverio.App.Banca
             SwitchHandler.Mapper.AppendToMapping("CustomSwitch", (handler, view) =>
             {
             });
-
+#endif
         }
 
         async void SetMainPage()

@@ -199,6 +199,7 @@ public partial class AppShell : Shell
 		Routing.RegisterRoute("FormularioMembresiaPage", typeof(FormularioMembresiaPage));
 		Routing.RegisterRoute("SelfiePage", typeof(SelfiePage));
 		Routing.RegisterRoute("ContrasenaPage", typeof(ContrasenaPage));
+		Routing.RegisterRoute("BienvenidoPage", typeof(BienvenidoPage));
 		Routing.RegisterRoute("PrestamosPage", typeof(PrestamosPage));
 		Routing.RegisterRoute("ResumenTransaccionPage", typeof(ResumenTransaccionPage));
 		Routing.RegisterRoute("AvalesPage", typeof(AvalesPage));

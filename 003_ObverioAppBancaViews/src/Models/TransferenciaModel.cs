@@ -1,0 +1,5 @@
+namespace Obverio.App.Banca.Views.Models;
+
+public class TransferenciaModel
+{
+}

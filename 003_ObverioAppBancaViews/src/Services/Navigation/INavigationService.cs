@@ -1,0 +1,6 @@
+namespace Obverio.App.Banca.Views.Services.Navigation;
+
+public interface INavigationService
+{
+    Task InitializeAsync();
+}

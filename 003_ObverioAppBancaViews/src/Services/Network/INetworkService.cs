@@ -1,0 +1,6 @@
+namespace Obverio.App.Banca.Views.Services.Network;
+
+public interface INetworkService
+{
+    string GetIpAddress();
+}

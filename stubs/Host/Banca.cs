@@ -1,0 +1,212 @@
+// Stands in for the Android phone that runs Obverio App Banca: starts it as Android does (MainApplication, then the
+// Window, then MainActivity.OnCreate) and brings it the device's events: a tapped push notification, a QR seen by
+// the camera, a photo taken by the camera pages, a fingerprint answer, a permission answer, a touch.
+using System.Reflection;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+using Mopups.Services;
+using Plugin.Fingerprint;
+using Plugin.Fingerprint.Abstractions;
+using The49.Maui.BottomSheet;
+using ZXing.Net.Maui.Controls;
+using Obverio.App.Banca.Models.Services.Settings;
+using Obverio.App.Banca.Views.Controls;
+using Obverio.App.Banca.Views.Views.Controls;
+
+namespace Obverio.App.Banca.Host;
+
+public class BancaPhone : Phone
+{
+    public MainActivity Activity { get; private set; }
+    string _cameraSees;
+    readonly HashSet<object> _cameras = new();
+
+    BancaPhone(string dataDir) : base(dataDir) { }
+
+    /// <summary>Starts the app against <paramref name="endpoint"/> (the API gateway), keeping the device's data in <paramref name="dataDir"/>.</summary>
+    public static BancaPhone Start(string endpoint, string dataDir, Action<BancaPhone> device = null)
+    {
+        var phone = new BancaPhone(dataDir);
+        device?.Invoke(phone);
+        phone.Boot(() =>
+            {
+                var app = new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
+                app.OnCreate();
+                return app.Services;
+            },
+            beforeApp: () => GlobalSetting.DefaultEndpoint = endpoint,
+            afterWindow: () =>
+            {
+                phone.Activity = new MainActivity();
+                phone.Call("OnCreate", (Bundle)null);
+            });
+        return phone;
+    }
+
+    void Call(string callback, object arg) =>
+        typeof(MainActivity).GetMethod(callback, BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(Activity, new[] { arg });
+
+    // bottom sheets, then popups over them, then the platform's alerts
+    protected override IEnumerable<Element> Overlays() =>
+        BottomSheet.OpenSheets.Cast<Element>().Concat(MopupService.Instance.PopupStack).Concat(base.Overlays());
+
+    protected override bool BackOverlay()
+    {
+        if (base.BackOverlay()) return true;
+        if (MopupService.Instance.PopupStack.LastOrDefault() is { } top)
+        {
+            if (!top.SendBackButtonPressed()) _ = MopupService.Instance.PopAsync();
+            return true;
+        }
+        if (BottomSheet.OpenSheets.LastOrDefault() is not { } sheet) return false;
+        if (sheet.IsCancelable) _ = sheet.DismissAsync();
+        return true;
+    }
+
+    // ---- device events ----
+
+    /// <summary>The user taps a push notification: Android hands its Intent to MainActivity.OnNewIntent.</summary>
+    public string Notify(string pageToOpen, string parameters = null, string title = null, string message = null) => Act(() =>
+    {
+        var intent = new Intent();
+        intent.PutExtra("pageToOpen", pageToOpen);
+        intent.PutExtra("parameters", parameters);
+        intent.PutExtra("title", title);
+        intent.PutExtra("message", message);
+        Call("OnNewIntent", intent);
+    });
+
+    /// <summary>The user touches the screen (Android calls OnUserInteraction before the touch goes to the app).</summary>
+    public string Touch() => Act(() => Activity.OnUserInteraction());
+
+    /// <summary>The camera sees this file: answers the pending capture (MediaPicker, a camera page) or the next one.</summary>
+    public string Photo(string file) => Act(() =>
+    {
+        if (!File.Exists(file)) throw new HostException($"no existe el archivo {file}");
+        _cameraSees = Path.GetFullPath(file);
+        if (TakePhoto(_cameraSees)) return;
+        foreach (var c in CameraViews())
+            if (c is FaceCameraPage face && face.Mode != FaceDetectionMode.Unknown) face.SetFaceResult(File.ReadAllBytes(_cameraSees), face.Mode);
+    });
+
+    /// <summary>The camera of the page on screen decodes a QR code with this text.</summary>
+    public string Qr(string text) => Act(() =>
+    {
+        if (!Walk(CurrentPage).OfType<CameraBarcodeReaderView>().Any(r => r.Detect(text)))
+            throw new HostException("no hay un lector de QR activo en la pantalla");
+    });
+
+    /// <summary>The user answers the fingerprint sensor: ok, fail or cancel.</summary>
+    public string Finger(string answer) => Act(() =>
+    {
+        var status = answer switch
+        {
+            "ok" => FingerprintAuthenticationResultStatus.Succeeded,
+            "fail" => FingerprintAuthenticationResultStatus.Failed,
+            "cancel" => FingerprintAuthenticationResultStatus.Canceled,
+            _ => throw new HostException("finger ok|fail|cancel"),
+        };
+        if (!((FingerprintImplementation)CrossFingerprint.Current).Answer(status))
+            throw new HostException("el lector de huella no está pidiendo nada");
+    });
+
+    protected override IEnumerable<string> DeviceNotes()
+    {
+        if (((FingerprintImplementation)CrossFingerprint.Current).PendingRequest is { } f)
+            yield return $"(dispositivo) lector de huella: {f.Title} — {f.Reason}: finger ok|fail|cancel";
+        foreach (var note in base.DeviceNotes()) yield return note;
+    }
+
+    protected override string Describe(Element e) => e switch
+    {
+        CameraBarcodeReaderView r => r.IsDetecting ? "(cámara leyendo QR: qr <texto>)" : "(cámara QR en pausa)",
+        CustomCameraPage or FaceCameraPage => $"(cámara{(_cameraSees == null ? "" : " ve " + Path.GetFileName(_cameraSees))}: photo <archivo>)",
+        _ => base.Describe(e),
+    };
+
+    IEnumerable<View> CameraViews() => Walk(CurrentPage).OfType<View>().Where(v => v is CustomCameraPage or FaceCameraPage);
+
+    /// <summary>The platform side of the camera pages: a photo asked for is the one the camera sees.</summary>
+    protected override void OnScreen()
+    {
+        foreach (var c in CameraViews())
+        {
+            if (!_cameras.Add(c)) continue;
+            if (c is CustomCameraPage cam)
+                cam.OnTakePhoto += (_, _) =>
+                {
+                    if (_cameraSees == null) { Say("(dispositivo) la cámara no ve nada: escriba  photo <archivo>"); return; }
+                    var bytes = File.ReadAllBytes(_cameraSees);
+                    using var bmp = SkiaSharp.SKBitmap.Decode(bytes);
+                    cam.SetPhotoResult(bytes, bmp?.Width ?? -1, bmp?.Height ?? -1);
+                };
+            else if (c is FaceCameraPage face)
+                face.OnSetFaceDetectionMode += (_, _) =>
+                {
+                    if (_cameraSees != null) face.SetFaceResult(File.ReadAllBytes(_cameraSees), face.Mode);
+                };
+        }
+    }
+
+    // ---- typed commands ----
+
+    public const string Help = """
+        show                          la pantalla
+        tap <texto|nombre|#n>         toca un botón, algo tocable o el elemento n de una lista
+        type <entrada> = <texto>      escribe en una entrada (por nombre o marcador)
+        toggle <nombre|etiqueta>      cambia un interruptor o casilla
+        pick <selector> = <opción>    elige una opción (o una fecha dd/MM/yyyy)
+        back                          botón atrás
+        push <pageToOpen> | <parameters> | <title> | <message>   toca una notificación
+        qr <texto>                    la cámara lee un código QR
+        photo <archivo>               la cámara ve esta foto
+        finger ok|fail|cancel         respuesta del lector de huella
+        permission <Nombre> grant|deny   respuesta a un permiso (LocationWhenInUse, Camera…)
+        gps <lat> <lon>               posición del dispositivo
+        touch                         el usuario toca la pantalla
+        wait <segundos>               deja pasar el tiempo
+        quit
+        """;
+
+    /// <summary>Carries out one typed command and returns the screen.</summary>
+    public string Run(string line)
+    {
+        line = line.Trim();
+        var sp = line.IndexOf(' ');
+        var verb = (sp < 0 ? line : line[..sp]).ToLowerInvariant();
+        var rest = sp < 0 ? "" : line[(sp + 1)..].Trim();
+        string Left() => rest.Split('=', 2)[0].Trim();
+        string Right() => rest.Contains('=') ? rest.Split('=', 2)[1].Trim() : throw new HostException("falta  = <valor>");
+        switch (verb)
+        {
+            case "show": return Show();
+            case "tap": return Tap(rest);
+            case "type": return Type(Left(), Right());
+            case "toggle": return Toggle(rest);
+            case "pick": return Pick(Left(), Right());
+            case "back": return Back();
+            case "push":
+                var p = rest.Split('|').Select(x => x.Trim()).Concat(new string[4]).ToArray();
+                return Notify(p[0], p[1], p[2], p[3]);
+            case "qr": return Qr(rest);
+            case "photo": return Photo(rest);
+            case "finger": return Finger(rest);
+            case "permission":
+                var w = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                if (w.Length != 2) throw new HostException("permission <Nombre> grant|deny");
+                if (w[1] == "deny") Denied.Add(w[0]); else Denied.Remove(w[0]);
+                return Show();
+            case "gps":
+                var g = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(x => double.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                Position = new Location(g[0], g[1]);
+                return Show();
+            case "touch": return Touch();
+            case "wait":
+                Thread.Sleep(TimeSpan.FromSeconds(double.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)));
+                Settle();
+                return Show();
+            default: throw new HostException("orden desconocida; escriba  help");
+        }
+    }
+}
