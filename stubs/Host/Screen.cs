@@ -62,10 +62,15 @@ public partial class Phone
     void Write(Element root, StringBuilder sb)
     {
         if (root is Page p) sb.AppendLine($"== {(string.IsNullOrEmpty(p.Title) ? p.GetType().Name : p.Title)} ({p.GetType().Name}) ==");
+        string bullet = null;
         foreach (var (e, depth) in Visible(root))
         {
+            // a list item: its first line gets the bullet (► the carousel's current one)
+            if (_itemInfo.TryGetValue(e, out var it)) bullet = (it.current ? "► " : "- ") + (Tappable(e) ? "(tocar) " : "");
             var line = Describe(e);
-            if (line != null) sb.Append(' ', 2 * depth).AppendLine(line);
+            if (line == null) continue;
+            sb.Append(' ', 2 * Math.Max(0, depth - 1)).Append(bullet ?? (depth > 0 ? "  " : "")).AppendLine(line);
+            bullet = null;
         }
     }
 
@@ -101,7 +106,6 @@ public partial class Phone
             case Span sp: return null;
         }
         if (e.GetType().Name == "Loading") return "(cargando…)";
-        if (_itemInfo.TryGetValue(e, out var it)) return (it.current ? "► " : "- ") + "elemento" + tap;
         return tap == "" ? null : "(tocar)" + n;
     }
 
@@ -133,10 +137,11 @@ public partial class Phone
             case ItemsView iv:
                 if (iv is StructuredItemsView { Header: View h }) yield return (h, depth);
                 var any = false;
+                var i = 0;
                 foreach (var item in Flatten(iv.ItemsSource, iv is GroupableItemsView { IsGrouped: true }))
                 {
                     any = true;
-                    var current = iv is CarouselView cv && Equals(cv.CurrentItem, item);
+                    var current = iv is CarouselView cv && (cv.CurrentItem == null ? cv.Position == i++ : Equals(cv.CurrentItem, item));
                     yield return (Realize(iv, iv.ItemTemplate, item, current), depth + 1);
                 }
                 if (!any && iv.EmptyView is View ev) yield return (ev, depth);

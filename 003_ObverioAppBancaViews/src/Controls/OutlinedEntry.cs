@@ -27,6 +27,7 @@ public class OutlinedEntry : ContentView
     public static readonly BindableProperty IconSizeProperty = BindableProperty.Create(nameof(IconSize), typeof(double), typeof(OutlinedEntry), 20d);
     public static readonly BindableProperty IconColorProperty = BindableProperty.Create(nameof(IconColor), typeof(Color), typeof(OutlinedEntry), Colors.Gray);
     public static readonly BindableProperty IsIconVisibleProperty = BindableProperty.Create(nameof(IsIconVisible), typeof(bool), typeof(OutlinedEntry), false);
+    public static readonly BindableProperty TextColorProperty = BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(OutlinedEntry));
 
     public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
     public string Placeholder { get => (string)GetValue(PlaceholderProperty); set => SetValue(PlaceholderProperty, value); }
@@ -47,6 +48,7 @@ public class OutlinedEntry : ContentView
     public double IconSize { get => (double)GetValue(IconSizeProperty); set => SetValue(IconSizeProperty, value); }
     public Color IconColor { get => (Color)GetValue(IconColorProperty); set => SetValue(IconColorProperty, value); }
     public bool IsIconVisible { get => (bool)GetValue(IsIconVisibleProperty); set => SetValue(IsIconVisibleProperty, value); }
+    public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
 
     /// <summary>
     /// Raised with this control as sender when the text changes.
@@ -78,6 +80,7 @@ public class OutlinedEntry : ContentView
         _entry.SetBinding(Entry.FontFamilyProperty, new Binding(nameof(TextFontFamily), source: this));
         _entry.SetBinding(View.MarginProperty, new Binding(nameof(TextMargin), source: this));
         _entry.SetBinding(InputView.IsReadOnlyProperty, new Binding(nameof(ReadOnly), source: this));
+        _entry.SetBinding(InputView.TextColorProperty, new Binding(nameof(TextColor), source: this));
         _entry.TextChanged += (sender, e) => TextChanged?.Invoke(this, e);
         _entry.Focused += (sender, e) =>
         {

@@ -128,7 +128,7 @@ public partial class DatosPersonalesPage : ContentPage
 		NavigationPage.SetHasNavigationBar(this, false);
 		Title = "DatosPersonalesPage";
 		Shell.SetNavBarIsVisible(this, false);
-		Resources.Add("VisibilityConverter", new VisibilityConverter());
+		Resources.Add("VisibilityConverter", new global::Obverio.App.Banca.Converters.VisibilityConverter());
 
 		var rootGrid = new Grid
 		{

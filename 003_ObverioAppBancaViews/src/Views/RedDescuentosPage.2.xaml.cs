@@ -33,7 +33,7 @@ public partial class RedDescuentosPage : ContentPageBase
 
     private void InitializeComponent()
     {
-        Resources.Add("VisibilityConverter", new VisibilityConverter());
+        Resources.Add("VisibilityConverter", new global::Obverio.App.Banca.Converters.VisibilityConverter());
         SetDynamicResource(BackgroundColorProperty, "DefaultPageBackground");
         Title = "RedDescuentosPage";
         Shell.SetTabBarIsVisible(this, false);
