@@ -1,6 +1,7 @@
 // Stands in for the Android phone that runs Obverio App Banca: starts it as Android does (MainApplication, then the
 // Window, then MainActivity.OnCreate) and brings it the device's events: a tapped push notification, a QR seen by
 // the camera, a photo taken by the camera pages, a fingerprint answer, a permission answer, a touch.
+using System.Globalization;
 using System.Reflection;
 using Android.Content;
 using Android.OS;
@@ -10,6 +11,7 @@ using Plugin.Fingerprint;
 using Plugin.Fingerprint.Abstractions;
 using The49.Maui.BottomSheet;
 using ZXing.Net.Maui.Controls;
+using Obverio.App.Banca.Models.Helpers;
 using Obverio.App.Banca.Models.Services.Settings;
 using Obverio.App.Banca.Views.Controls;
 using Obverio.App.Banca.Views.Views.Controls;
@@ -20,7 +22,7 @@ public class BancaPhone : Phone
 {
     public MainActivity Activity { get; private set; }
     string _cameraSees;
-    readonly HashSet<object> _cameras = new();
+    readonly HashSet<View> _cameras = new(), _waiting = new();
 
     BancaPhone(string dataDir) : base(dataDir) { }
 
@@ -29,6 +31,14 @@ public class BancaPhone : Phone
     {
         var phone = new BancaPhone(dataDir);
         device?.Invoke(phone);
+        // a phone started again in the same process: a new process of the app, whose static state starts empty,
+        // and what an earlier app left on screen is gone
+        foreach (var p in typeof(GlobalSetting).GetProperties(BindingFlags.Static | BindingFlags.Public))
+            p.SetValue(null, p.PropertyType.IsValueType ? Activator.CreateInstance(p.PropertyType) : null);
+        SessionExpiredManager.StopSessionExpire();
+        foreach (var popup in MopupService.Instance.PopupStack.ToList()) _ = MopupService.Instance.RemovePageAsync(popup);
+        foreach (var sheet in BottomSheet.OpenSheets.ToList()) _ = sheet.DismissAsync();
+        ((FingerprintImplementation)CrossFingerprint.Current).Answer(FingerprintAuthenticationResultStatus.Canceled);
         phone.Boot(() =>
             {
                 var app = new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
@@ -44,6 +54,7 @@ public class BancaPhone : Phone
         return phone;
     }
 
+    // Android calls the activity's protected callbacks
     void Call(string callback, object arg) =>
         typeof(MainActivity).GetMethod(callback, BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(Activity, new[] { arg });
 
@@ -80,21 +91,38 @@ public class BancaPhone : Phone
     /// <summary>The user touches the screen (Android calls OnUserInteraction before the touch goes to the app).</summary>
     public string Touch() => Act(() => Activity.OnUserInteraction());
 
-    /// <summary>The camera sees this file: answers the pending capture (MediaPicker, a camera page) or the next one.</summary>
+    /// <summary>The camera sees this file: it answers the open camera (MediaPicker) or the camera views waiting for a
+    /// photo (a capture of CustomCameraPage, the current challenge of FaceCameraPage), and later captures.</summary>
     public string Photo(string file) => Act(() =>
     {
-        if (!File.Exists(file)) throw new HostException($"no existe el archivo {file}");
-        _cameraSees = Path.GetFullPath(file);
+        _cameraSees = File.Exists(file) ? Path.GetFullPath(file) : throw new HostException($"no existe el archivo {file}");
         if (TakePhoto(_cameraSees)) return;
-        foreach (var c in CameraViews())
-            if (c is FaceCameraPage face && face.Mode != FaceDetectionMode.Unknown) face.SetFaceResult(File.ReadAllBytes(_cameraSees), face.Mode);
+        foreach (var c in _waiting.ToList()) Shoot(c);
     });
+
+    void Shoot(View camera)
+    {
+        _waiting.Remove(camera);
+        var bytes = File.ReadAllBytes(_cameraSees);
+        if (camera is FaceCameraPage face) { face.SetFaceResult(bytes, face.Mode); return; }
+        using var bmp = SkiaSharp.SKBitmap.Decode(bytes);
+        ((CustomCameraPage)camera).SetPhotoResult(bytes, bmp?.Width ?? -1, bmp?.Height ?? -1);
+    }
 
     /// <summary>The camera of the page on screen decodes a QR code with this text.</summary>
     public string Qr(string text) => Act(() =>
     {
         if (!Walk(CurrentPage).OfType<CameraBarcodeReaderView>().Any(r => r.Detect(text)))
             throw new HostException("no hay un lector de QR activo en la pantalla");
+    });
+
+    /// <summary>The user signs with a finger on the signature pad on screen: one stroke goes into its Lines.</summary>
+    public string Sign() => Act(() =>
+    {
+        var pad = Walk(Top).OfType<CommunityToolkit.Maui.Views.DrawingView>().LastOrDefault() ?? throw new HostException("no hay un recuadro de firma en la pantalla");
+        var line = new CommunityToolkit.Maui.Views.DrawingLine();
+        for (var x = 0; x <= 200; x += 10) line.Points.Add(new PointF(20 + x, 100 + (float)(40 * Math.Sin(x / 25.0))));
+        pad.Lines.Add(line);
     });
 
     /// <summary>The user answers the fingerprint sensor: ok, fail or cancel.</summary>
@@ -115,37 +143,34 @@ public class BancaPhone : Phone
     {
         if (((FingerprintImplementation)CrossFingerprint.Current).PendingRequest is { } f)
             yield return $"(dispositivo) lector de huella: {f.Title} — {f.Reason}: finger ok|fail|cancel";
+        foreach (var c in _waiting) yield return $"(dispositivo) la cámara espera una foto{(c is FaceCameraPage face ? " del reto " + face.Mode : "")}: photo <archivo>";
         foreach (var note in base.DeviceNotes()) yield return note;
     }
 
     protected override string Describe(Element e) => e switch
     {
         CameraBarcodeReaderView r => r.IsDetecting ? "(cámara leyendo QR: qr <texto>)" : "(cámara QR en pausa)",
+        CommunityToolkit.Maui.Views.DrawingView d => $"(recuadro de firma, {d.Lines.Count} trazos: firma)",
         CustomCameraPage or FaceCameraPage => $"(cámara{(_cameraSees == null ? "" : " ve " + Path.GetFileName(_cameraSees))}: photo <archivo>)",
         _ => base.Describe(e),
     };
 
-    IEnumerable<View> CameraViews() => Walk(CurrentPage).OfType<View>().Where(v => v is CustomCameraPage or FaceCameraPage);
-
-    /// <summary>The platform side of the camera pages: a photo asked for is the one the camera sees.</summary>
+    /// <summary>The platform side of the camera views on screen: a capture takes what the camera sees; each face challenge
+    /// waits for the photo of the user doing it.</summary>
     protected override void OnScreen()
     {
-        foreach (var c in CameraViews())
+        foreach (var c in Walk(CurrentPage).Concat(Overlays().SelectMany(Walk)).OfType<View>().Where(v => v is CustomCameraPage or FaceCameraPage))
         {
             if (!_cameras.Add(c)) continue;
-            if (c is CustomCameraPage cam)
-                cam.OnTakePhoto += (_, _) =>
-                {
-                    if (_cameraSees == null) { Say("(dispositivo) la cámara no ve nada: escriba  photo <archivo>"); return; }
-                    var bytes = File.ReadAllBytes(_cameraSees);
-                    using var bmp = SkiaSharp.SKBitmap.Decode(bytes);
-                    cam.SetPhotoResult(bytes, bmp?.Width ?? -1, bmp?.Height ?? -1);
-                };
-            else if (c is FaceCameraPage face)
-                face.OnSetFaceDetectionMode += (_, _) =>
-                {
-                    if (_cameraSees != null) face.SetFaceResult(File.ReadAllBytes(_cameraSees), face.Mode);
-                };
+            // the camera page's shutter (a tappable shape with no name) is the "Disparador"
+            if (c is CustomCameraPage && c.Parent is Layout l)
+                foreach (var s in Walk(l).OfType<Microsoft.Maui.Controls.Shapes.Shape>().Where(s => s.GestureRecognizers.Count > 0 && string.IsNullOrEmpty(s.StyleId))) s.StyleId = "Disparador";
+            if (c is CustomCameraPage cam) cam.OnTakePhoto += (_, _) => { _waiting.Add(cam); if (_cameraSees != null) Shoot(cam); };
+            else
+            {
+                ((FaceCameraPage)c).OnSetFaceDetectionMode += (_, _) => _waiting.Add(c);
+                if (((FaceCameraPage)c).Mode != FaceDetectionMode.Unknown) _waiting.Add(c);
+            }
         }
     }
 
@@ -160,6 +185,7 @@ public class BancaPhone : Phone
         back                          botón atrás
         push <pageToOpen> | <parameters> | <title> | <message>   toca una notificación
         qr <texto>                    la cámara lee un código QR
+        firma                         firma con el dedo en el recuadro de firma
         photo <archivo>               la cámara ve esta foto
         finger ok|fail|cancel         respuesta del lector de huella
         permission <Nombre> grant|deny   respuesta a un permiso (LocationWhenInUse, Camera…)
@@ -190,23 +216,21 @@ public class BancaPhone : Phone
                 var p = rest.Split('|').Select(x => x.Trim()).Concat(new string[4]).ToArray();
                 return Notify(p[0], p[1], p[2], p[3]);
             case "qr": return Qr(rest);
+            case "firma": return Sign();
             case "photo": return Photo(rest);
             case "finger": return Finger(rest);
-            case "permission":
-                var w = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-                if (w.Length != 2) throw new HostException("permission <Nombre> grant|deny");
-                if (w[1] == "deny") Denied.Add(w[0]); else Denied.Remove(w[0]);
+            case "permission" when rest.Split(' ') is [var name, var answer and ("grant" or "deny")]:
+                if (answer == "deny") Denied.Add(name); else Denied.Remove(name);
                 return Show();
-            case "gps":
-                var g = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(x => double.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
-                Position = new Location(g[0], g[1]);
+            case "gps" when rest.Split(' ') is [var lat, var lon]:
+                Position = new Location(double.Parse(lat, CultureInfo.InvariantCulture), double.Parse(lon, CultureInfo.InvariantCulture));
                 return Show();
             case "touch": return Touch();
             case "wait":
-                Thread.Sleep(TimeSpan.FromSeconds(double.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)));
+                Thread.Sleep(TimeSpan.FromSeconds(double.Parse(rest, CultureInfo.InvariantCulture)));
                 Settle();
                 return Show();
-            default: throw new HostException("orden desconocida; escriba  help");
+            default: throw new HostException("orden desconocida o incompleta; escriba  help");
         }
     }
 }

@@ -1,67 +1,64 @@
-// Stands in for the phone's device services, MAUI Essentials: Preferences (a file in the phone's data folder), AppInfo,
-// DeviceInfo, DeviceDisplay, Geolocation and Geocoding (the position the phone is given), Launcher, Share, PhoneDialer,
-// Clipboard, Screenshot, FileSystem, MediaPicker (the camera: a file the user gives), Map, MainThread, and the
-// permission answers (Lib.Harmony on BasePlatformPermission: granted unless the user denies).
+// Stands in for the phone's device services, MAUI Essentials: Preferences (a file in the phone's data folder, so a
+// second start remembers), AppInfo, DeviceInfo, DeviceDisplay, Geolocation and Geocoding (the position the phone is
+// given), Launcher, Share, PhoneDialer, Clipboard, Screenshot, FileSystem, MediaPicker (the camera: a file the user
+// gives), Map, MainThread, and the answers to permission requests (Lib.Harmony: granted unless the user denies).
 using System.Globalization;
 using System.Reflection;
 using System.Text.Json;
 using HarmonyLib;
+using SkiaSharp;
 
 namespace Obverio.App.Banca.Host;
 
 public partial class Phone
 {
+    public Location Position { get; set; } = new(19.4326, -99.1332);
+    /// <summary>The address reverse geocoding finds at the phone's position.</summary>
+    public Placemark Place { get; set; } = new() { CountryName = "México", AdminArea = "Ciudad de México", Locality = "Cuauhtémoc", SubLocality = "Centro", Thoroughfare = "Av. Juárez", SubThoroughfare = "10" };
+    public string AppVersion { get; set; } = "1.0.0";
+    /// <summary>Permissions the user denies (LocationWhenInUse, Camera…); the others are granted.</summary>
+    public HashSet<string> Denied { get; } = new(StringComparer.OrdinalIgnoreCase);
+
+    TaskCompletionSource<FileResult> _photo;
+
     void SetUpDevice()
     {
-        Position ??= new Location(19.4326, -99.1332);
-        Place ??= new Placemark { CountryName = "México", AdminArea = "CDMX", Locality = "Ciudad de México", SubLocality = "Centro", Thoroughfare = "Av. Juárez", SubThoroughfare = "1" };
-        Essential(typeof(Preferences), new FilePreferences(Path.Combine(DataDir, "preferences.json")));
-        Essential(typeof(AppInfo), new DeviceAppInfo(this));
-        Essential(typeof(DeviceInfo), new AndroidDeviceInfo());
-        Essential(typeof(DeviceDisplay), new Display());
-        Essential(typeof(Geolocation), new Gps(this));
-        Essential(typeof(Geocoding), new Geocoder(this));
-        Essential(typeof(Launcher), new DeviceLauncher(this));
-        Essential(typeof(Share), new DeviceShare(this));
-        Essential(typeof(PhoneDialer), new Dialer(this));
-        Essential(typeof(Clipboard), new DeviceClipboard());
-        Essential(typeof(Screenshot), new DeviceScreenshot(this));
-        Essential(typeof(FileSystem), new DeviceFileSystem(DataDir));
-        Essential(typeof(MediaPicker), new Camera(this));
-        Essential(typeof(Map), new Maps(this));
+        foreach (var (type, impl) in new (Type, object)[]
+        {
+            (typeof(Preferences), new FilePreferences(Path.Combine(DataDir, "preferences.json"))),
+            (typeof(AppInfo), new DeviceAppInfo(this)), (typeof(DeviceInfo), new AndroidDevice()), (typeof(DeviceDisplay), new Display()),
+            (typeof(Geolocation), new Gps(this)), (typeof(Geocoding), new Geocoder(this)), (typeof(Launcher), new DeviceLauncher(this)),
+            (typeof(Share), new DeviceShare(this)), (typeof(PhoneDialer), new Dialer(this)), (typeof(Clipboard), new DeviceClipboard()),
+            (typeof(Screenshot), new DeviceScreenshot(this)), (typeof(FileSystem), new DeviceFileSystem(DataDir)),
+            (typeof(MediaPicker), new Camera(this)), (typeof(Map), new Maps(this)),
+        })
+            type.GetMethods(BindingFlags.Static | BindingFlags.NonPublic).Single(m => m.Name is "SetDefault" or "SetCurrent").Invoke(null, new[] { impl });
         typeof(MainThread).GetMethod("SetCustomImplementation", BindingFlags.Static | BindingFlags.NonPublic)!
             .Invoke(null, new object[] { (Func<bool>)(() => !_ui.IsDispatchRequired), (Action<Action>)(a => _ui.Dispatch(a)) });
-        PatchPermissions();
+        if (!_patched)
+        {
+            _patched = true;
+            var harmony = new Harmony("obverio.host.permissions");
+            var answer = new HarmonyMethod(typeof(Phone).GetMethod(nameof(PermissionAnswer), BindingFlags.Static | BindingFlags.NonPublic));
+            harmony.Patch(typeof(Permissions.BasePlatformPermission).GetMethod("CheckStatusAsync"), answer);
+            harmony.Patch(typeof(Permissions.BasePlatformPermission).GetMethod("RequestAsync"), answer);
+        }
     }
-
-    static void Essential(Type t, object impl) =>
-        t.GetMethods(BindingFlags.Static | BindingFlags.NonPublic).Single(m => m.Name is "SetDefault" or "SetCurrent").Invoke(null, new[] { impl });
 
     static bool _patched;
-    static void PatchPermissions()
-    {
-        if (_patched) return;
-        _patched = true;
-        var harmony = new Harmony("obverio.host.permissions");
-        var prefix = new HarmonyMethod(typeof(Phone).GetMethod(nameof(PermissionAnswer), BindingFlags.Static | BindingFlags.NonPublic));
-        foreach (var name in new[] { "CheckStatusAsync", "RequestAsync" })
-            harmony.Patch(typeof(Permissions.BasePlatformPermission).GetMethod(name), prefix);
-    }
 
     static bool PermissionAnswer(object __instance, ref Task<PermissionStatus> __result)
     {
-        var denied = Current?.Denied.Contains(__instance.GetType().Name) == true;
-        __result = Task.FromResult(denied ? PermissionStatus.Denied : PermissionStatus.Granted);
+        __result = Task.FromResult(Current?.Denied.Contains(__instance.GetType().Name) == true ? PermissionStatus.Denied : PermissionStatus.Granted);
         return false;
     }
 
-    /// <summary>The camera: the next <see cref="TakePhoto"/> answers the app's capture.</summary>
+    /// <summary>Answers the open camera or gallery (MediaPicker) with a file, or cancels it (null); false when none is open.</summary>
     public bool TakePhoto(string file)
     {
         var pending = Interlocked.Exchange(ref _photo, null);
-        if (pending == null) return false;
-        pending.TrySetResult(file == null ? null : new FileResult(Path.GetFullPath(file)));
-        return true;
+        pending?.TrySetResult(file == null ? null : new FileResult(Path.GetFullPath(file)));
+        return pending != null;
     }
 
     sealed class FilePreferences : IPreferences
@@ -100,8 +97,8 @@ public partial class Phone
 
     sealed class DeviceAppInfo(Phone p) : IAppInfo
     {
-        public string PackageName => "com.obverio.app.banca";
-        public string Name => "Obverio App Banca";
+        public string PackageName => "com.dorvedor.beneficiosandroid.zensarix";
+        public string Name => "Zensarix";
         public string VersionString => p.AppVersion;
         public Version Version => Version.Parse(p.AppVersion);
         public string BuildString => "1";
@@ -111,13 +108,13 @@ public partial class Phone
         public LayoutDirection RequestedLayoutDirection => LayoutDirection.LeftToRight;
     }
 
-    sealed class AndroidDeviceInfo : IDeviceInfo
+    sealed class AndroidDevice : IDeviceInfo
     {
         public string Model => "Host";
         public string Manufacturer => "Obverio";
         public string Name => "host";
-        public string VersionString => "14";
-        public Version Version => new(14, 0);
+        public string VersionString => "13";
+        public Version Version => new(13, 0);
         public DevicePlatform Platform => DevicePlatform.Android;
         public DeviceIdiom Idiom => DeviceIdiom.Phone;
         public DeviceType DeviceType => DeviceType.Virtual;
@@ -162,15 +159,15 @@ public partial class Phone
 
     sealed class DeviceShare(Phone p) : IShare
     {
-        public Task RequestAsync(ShareTextRequest request) { p.Say("(dispositivo) compartir texto: " + request.Text + " " + request.Uri); return Task.CompletedTask; }
-        public Task RequestAsync(ShareFileRequest request) { p.Say("(dispositivo) compartir archivo: " + request.File?.FullPath); return Task.CompletedTask; }
-        public Task RequestAsync(ShareMultipleFilesRequest request) { p.Say("(dispositivo) compartir " + request.Files?.Count + " archivos"); return Task.CompletedTask; }
+        public Task RequestAsync(ShareTextRequest request) { p.Say($"(dispositivo) comparte el texto: {request.Text} {request.Uri}"); return Task.CompletedTask; }
+        public Task RequestAsync(ShareFileRequest request) { p.Say("(dispositivo) comparte el archivo " + request.File?.FullPath); return Task.CompletedTask; }
+        public Task RequestAsync(ShareMultipleFilesRequest request) { p.Say($"(dispositivo) comparte {request.Files?.Count} archivos"); return Task.CompletedTask; }
     }
 
     sealed class Dialer(Phone p) : IPhoneDialer
     {
         public bool IsSupported => true;
-        public void Open(string number) => p.Say("(dispositivo) llamar a " + number);
+        public void Open(string number) => p.Say("(dispositivo) llama a " + number);
     }
 
     sealed class DeviceClipboard : IClipboard
@@ -185,60 +182,56 @@ public partial class Phone
     sealed class DeviceScreenshot(Phone p) : IScreenshot
     {
         public bool IsCaptureSupported => true;
-        public Task<IScreenshotResult> CaptureAsync() => Task.FromResult<IScreenshotResult>(new Shot(p.Ui(p.Screen)));
+        public Task<IScreenshotResult> CaptureAsync() => Task.FromResult<IScreenshotResult>(new Shot(p.Ui(p.Screen).Split('\n')));
     }
 
-    /// <summary>A screenshot: the screen as text, drawn into a PNG.</summary>
-    sealed class Shot(string text) : IScreenshotResult
+    /// <summary>A screenshot: the screen as text, drawn into an image.</summary>
+    sealed class Shot(string[] lines) : IScreenshotResult
     {
-        readonly string[] _lines = text.Split('\n');
-        public int Width => 540;
-        public int Height => 20 * _lines.Length + 20;
+        public int Width => 720;
+        public int Height => 24 * lines.Length + 24;
         public Task<Stream> OpenReadAsync(ScreenshotFormat format = ScreenshotFormat.Png, int quality = 100)
         {
-            var ms = new MemoryStream();
-            using (var bmp = new SkiaSharp.SKBitmap(Width, Height))
-            using (var canvas = new SkiaSharp.SKCanvas(bmp))
-            using (var font = new SkiaSharp.SKFont { Size = 14 })
-            using (var paint = new SkiaSharp.SKPaint { Color = SkiaSharp.SKColors.Black })
+            using var bmp = new SKBitmap(Width, Height);
+            using (var canvas = new SKCanvas(bmp))
+            using (var font = new SKFont { Size = 16 })
+            using (var ink = new SKPaint { Color = SKColors.Black })
             {
-                canvas.Clear(SkiaSharp.SKColors.White);
-                for (int i = 0; i < _lines.Length; i++) canvas.DrawText(_lines[i], 8, 20 * (i + 1), font, paint);
-                bmp.Encode(ms, format == ScreenshotFormat.Jpeg ? SkiaSharp.SKEncodedImageFormat.Jpeg : SkiaSharp.SKEncodedImageFormat.Png, quality);
+                canvas.Clear(SKColors.White);
+                for (int i = 0; i < lines.Length; i++) canvas.DrawText(lines[i], 10, 24 * (i + 1), font, ink);
             }
+            var ms = new MemoryStream();
+            bmp.Encode(ms, format == ScreenshotFormat.Jpeg ? SKEncodedImageFormat.Jpeg : SKEncodedImageFormat.Png, quality);
             ms.Position = 0;
             return Task.FromResult<Stream>(ms);
         }
         public async Task CopyToAsync(Stream destination, ScreenshotFormat format = ScreenshotFormat.Png, int quality = 100) =>
             await (await OpenReadAsync(format, quality)).CopyToAsync(destination);
-        public Task<byte[]> ToPixelBufferAsync() => Task.FromResult(new byte[Width * Height * 4]);
     }
 
     sealed class DeviceFileSystem(string dir) : IFileSystem
     {
-        public string CacheDirectory => Path.Combine(dir, "cache");
-        public string AppDataDirectory => Path.Combine(dir, "files");
-        string Packaged(string f) => Path.Combine(AppContext.BaseDirectory, f);
-        public Task<Stream> OpenAppPackageFileAsync(string filename) => Task.FromResult<Stream>(File.OpenRead(Packaged(filename)));
-        public Task<bool> AppPackageFileExistsAsync(string filename) => Task.FromResult(File.Exists(Packaged(filename)));
+        public string CacheDirectory => Directory.CreateDirectory(Path.Combine(dir, "cache")).FullName;
+        public string AppDataDirectory => Directory.CreateDirectory(Path.Combine(dir, "files")).FullName;
+        public Task<Stream> OpenAppPackageFileAsync(string filename) => Task.FromResult<Stream>(File.OpenRead(Path.Combine(AppContext.BaseDirectory, filename)));
+        public Task<bool> AppPackageFileExistsAsync(string filename) => Task.FromResult(File.Exists(Path.Combine(AppContext.BaseDirectory, filename)));
     }
 
+    /// <summary>The camera and the gallery: the app waits until the user gives a file (photo) or goes back.</summary>
     sealed class Camera(Phone p) : IMediaPicker
     {
         public bool IsCaptureSupported => true;
-        Task<FileResult> Open(string what)
+        Task<FileResult> Open()
         {
-            var tcs = new TaskCompletionSource<FileResult>(TaskCreationOptions.RunContinuationsAsynchronously);
-            p._photo = tcs;
-            p.Say($"(dispositivo) {what}: escriba  foto <archivo>  (o  atrás  para cancelar)");
-            return tcs.Task;
+            p._photo = new TaskCompletionSource<FileResult>(TaskCreationOptions.RunContinuationsAsynchronously);
+            return p._photo.Task;
         }
-        public Task<FileResult> PickPhotoAsync(MediaPickerOptions options = null) => Open("galería abierta");
-        public Task<FileResult> CapturePhotoAsync(MediaPickerOptions options = null) => Open("cámara abierta");
-        public Task<FileResult> PickVideoAsync(MediaPickerOptions options = null) => Open("galería abierta");
-        public Task<FileResult> CaptureVideoAsync(MediaPickerOptions options = null) => Open("cámara abierta");
-        public async Task<List<FileResult>> PickPhotosAsync(MediaPickerOptions options = null) => new() { await Open("galería abierta") };
-        public async Task<List<FileResult>> PickVideosAsync(MediaPickerOptions options = null) => new() { await Open("galería abierta") };
+        public Task<FileResult> PickPhotoAsync(MediaPickerOptions options = null) => Open();
+        public Task<FileResult> CapturePhotoAsync(MediaPickerOptions options = null) => Open();
+        public Task<FileResult> PickVideoAsync(MediaPickerOptions options = null) => Open();
+        public Task<FileResult> CaptureVideoAsync(MediaPickerOptions options = null) => Open();
+        public async Task<List<FileResult>> PickPhotosAsync(MediaPickerOptions options = null) => new() { await Open() };
+        public async Task<List<FileResult>> PickVideosAsync(MediaPickerOptions options = null) => new() { await Open() };
     }
 
     sealed class Maps(Phone p) : IMap

@@ -1,6 +1,5 @@
-// Stands in for the phone's screen and touch: prints the current page (and the popup, sheet or modal page over it)
-// as text, and carries out what the user does on it (tap, type, toggle, pick, back).
-using System.Collections;
+// Stands in for the phone's screen and touch: prints the current page (and the popup, sheet or alert over it) as text,
+// and does what the user does on it (tap, type, toggle, pick, back).
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
@@ -9,44 +8,30 @@ namespace Obverio.App.Banca.Host;
 
 public partial class Phone
 {
-    /// <summary>Pages and views shown over the page, bottom first (popups, bottom sheets); set by the app part.</summary>
+    /// <summary>What is shown over the page, bottom first: the platform's alerts here, popups and sheets in the app part.</summary>
     protected virtual IEnumerable<Element> Overlays() => _dialogs;
 
-    /// <summary>The page under everything: the Shell's current page (or the window's page) and the modal pages over it.</summary>
-    public Page CurrentPage => Ui(() =>
+    /// <summary>The page on screen: the modal page on top, else the Shell's current page.</summary>
+    public Page CurrentPage => Ui(() => Window?.Navigation.ModalStack.LastOrDefault() ?? Window?.Page) switch
     {
-        var modal = Window?.Navigation.ModalStack.LastOrDefault();
-        if (modal != null) return Innermost(modal);
-        return Window?.Page == null ? null : Innermost(Window.Page);
-    });
-
-    static Page Innermost(Page p) => p switch
-    {
-        Shell s => s.CurrentPage ?? Shown(s),
-        NavigationPage n => n.CurrentPage == null ? n : Innermost(n.CurrentPage),
-        TabbedPage t => t.CurrentPage == null ? t : Innermost(t.CurrentPage),
-        FlyoutPage f => Innermost(f.Detail),
-        _ => p,
+        // the platform shows the Shell's current tab: its page is made from the content's template
+        Shell s => s.CurrentPage ?? (s.CurrentItem?.CurrentItem?.CurrentItem is IShellContentController c ? Ui(c.GetOrCreateContent) : s),
+        NavigationPage n => n.CurrentPage,
+        var p => p,
     };
 
-    /// <summary>The platform shows the Shell's current tab: its page is made from the content's template.</summary>
-    static Page Shown(Shell s) =>
-        s.CurrentItem?.CurrentItem?.CurrentItem is IShellContentController c ? c.GetOrCreateContent() : s;
+    /// <summary>What the user touches: the topmost overlay, else the page.</summary>
+    public Element Top => Ui(() => Overlays().LastOrDefault() ?? CurrentPage);
 
-    /// <summary>What the user touches: the topmost popup or sheet, else the current page.</summary>
-    public Element Top => Ui(() => Overlays().LastOrDefault() ?? (Element)CurrentPage);
-
-    // ---- screen ----
-
-    /// <summary>The screen as text (call on any thread).</summary>
+    /// <summary>The screen as text.</summary>
     public string Show() => Ui(Screen);
 
     string Screen()
     {
         ShowsAll();
-        var sb = new StringBuilder();
         var page = CurrentPage;
         if (page == null) return "(sin ventana)";
+        var sb = new StringBuilder();
         if (Window.Page is Shell shell && Window.Navigation.ModalStack.Count == 0 && Shell.GetTabBarIsVisible(page) && shell.CurrentItem?.Items.Count > 1)
             sb.AppendLine("pestañas: " + string.Join("  ", shell.CurrentItem.Items.Where(i => i.IsVisible).Select(i => i == shell.CurrentItem.CurrentItem ? $"[{i.Title}]" : i.Title)));
         Write(page, sb);
@@ -66,7 +51,7 @@ public partial class Phone
         foreach (var (e, depth) in Visible(root))
         {
             // a list item: its first line gets the bullet (► the carousel's current one)
-            if (_itemInfo.TryGetValue(e, out var it)) bullet = (it.current ? "► " : "- ") + (Tappable(e) ? "(tocar) " : "");
+            if (_items.TryGetValue(e, out var it)) bullet = (it.current ? "► " : "- ") + (Tappable(e) ? "(tocar) " : "");
             var line = Describe(e);
             if (line == null) continue;
             sb.Append(' ', 2 * Math.Max(0, depth - 1)).Append(bullet ?? (depth > 0 ? "  " : "")).AppendLine(line);
@@ -74,111 +59,90 @@ public partial class Phone
         }
     }
 
-    /// <summary>What the device is waiting for from the user (the camera, the fingerprint sensor…).</summary>
+    /// <summary>What the device waits for from the user (the camera, the fingerprint sensor…).</summary>
     protected virtual IEnumerable<string> DeviceNotes()
     {
-        if (_photo != null) yield return "(dispositivo) la cámara está abierta: photo <archivo>";
+        if (_photo != null) yield return "(dispositivo) la cámara está abierta: photo <archivo>  (back cancela)";
     }
 
     protected virtual string Describe(Element e)
     {
-        var name = NameOf(e);
-        string n = name == null ? "" : "  #" + name;
-        string tap = Tappable(e) ? "  (tocar)" : "";
-        switch (e)
+        var n = NameOf(e) is { } name ? "  #" + name : "";
+        var tap = Tappable(e) && !_items.TryGetValue(e, out _) ? "  (tocar)" : "";
+        return e switch
         {
-            case Label l:
-                var t = Text(l);
-                return string.IsNullOrWhiteSpace(t) ? (tap == "" ? null : "(tocar)" + n) : t + tap + n;
-            case Button b: return $"[{b.Text}]{(b.IsEnabled ? "" : " (inactivo)")}{n}";
-            case ImageButton ib: return $"[imagen]{n}";
-            case Entry en: return $"{Caption(en)}: \"{(en.IsPassword ? new string('•', en.Text?.Length ?? 0) : en.Text)}\"{(en.IsReadOnly ? " (solo lectura)" : "")}{n}";
-            case Editor ed: return $"{Caption(ed)}: \"{ed.Text}\"{n}";
-            case Switch sw: return $"({(sw.IsToggled ? "sí" : "no")}){n}";
-            case CheckBox cb: return $"[{(cb.IsChecked ? "x" : " ")}]{n}";
-            case RadioButton rb: return $"({(rb.IsChecked ? "•" : " ")}) {rb.Content}{n}";
-            case Picker pk: return $"▾ {pk.Title}: {(pk.SelectedIndex >= 0 && pk.SelectedIndex < pk.GetItemsAsArray().Length ? pk.GetItemsAsArray()[pk.SelectedIndex] : "-")}  (opciones: {string.Join(" | ", pk.GetItemsAsArray())}){n}";
-            case DatePicker dp: return $"▾ fecha: {dp.Date:dd/MM/yyyy}{n}";
-            case TimePicker tp: return $"▾ hora: {tp.Time}{n}";
-            case ActivityIndicator ai: return ai.IsRunning ? "(cargando…)" : null;
-            case WebView wv: return $"(web: {(wv.Source as UrlWebViewSource)?.Url ?? "html"}){n}";
-            case Image im: return tap == "" ? null : "(imagen)" + tap + n;
-            case Span sp: return null;
-        }
-        if (e.GetType().Name == "Loading") return "(cargando…)";
-        return tap == "" ? null : "(tocar)" + n;
+            _ when IsLoading(e) => "(cargando…)",
+            Label l => string.IsNullOrWhiteSpace(Text(l)) ? (tap == "" ? null : "(tocar)" + n) : Text(l) + tap + n,
+            Button b => $"[{b.Text}]{(b.IsEnabled ? "" : " (inactivo)")}{n}",
+            ImageButton => "[imagen]" + n,
+            Entry en => $"{Caption(en)}: \"{(en.IsPassword ? new string('•', en.Text?.Length ?? 0) : en.Text)}\"{n}",
+            Editor ed => $"{Caption(ed)}: \"{ed.Text}\"{n}",
+            Switch sw => $"({(sw.IsToggled ? "sí" : "no")}){n}",
+            CheckBox cb => $"[{(cb.IsChecked ? "x" : " ")}]{n}",
+            RadioButton rb => $"({(rb.IsChecked ? "•" : " ")}) {rb.Content}{n}",
+            Picker pk => $"▾ {pk.Title}: {(pk.SelectedIndex >= 0 ? pk.GetItemsAsArray().ElementAtOrDefault(pk.SelectedIndex) : "-")}  (opciones: {string.Join(" | ", pk.GetItemsAsArray())}){n}",
+            DatePicker dp => $"▾ fecha: {dp.Date:dd/MM/yyyy}{n}",
+            WebView wv => $"(web: {(wv.Source as UrlWebViewSource)?.Url ?? "html"}){n}",
+            Image => tap == "" ? null : "(imagen)" + tap + n,
+            Span => null,
+            _ => tap == "" ? null : "(tocar)" + n,
+        };
     }
+
+    /// <summary>A busy indicator (the app's Loading overlay); what it covers is not shown.</summary>
+    static bool IsLoading(Element e) => e is ActivityIndicator { IsRunning: true } || e.GetType().Name == "Loading";
+
+    /// <summary>The app is working: the page on top shows its busy indicator and waits for no answer from the user.</summary>
+    bool Busy() => Top is Page top && !Overlays().Any() && !DeviceNotes().Any() && Walk(top).Any(e => e is VisualElement { IsVisible: true } && IsLoading(e));
 
     static string Caption(InputView v) => string.IsNullOrEmpty(v.Placeholder) ? "entrada" : v.Placeholder;
 
     static string Text(Label l) => l.FormattedText != null ? string.Concat(l.FormattedText.Spans.Select(s => s.Text)) : l.Text;
 
-    /// <summary>What is on the screen under <paramref name="root"/>.</summary>
+    /// <summary>What is on the screen under <paramref name="root"/>, in reading order.</summary>
     protected IEnumerable<Element> Walk(Element root) => root == null ? Enumerable.Empty<Element>() : Visible(root).Select(x => x.Item1);
 
-    /// <summary>The visible elements under <paramref name="root"/>, in reading order, with their list depth.</summary>
     IEnumerable<(Element, int)> Visible(Element root, int depth = 0)
     {
         yield return (root, depth);
-        if (root is VisualElement { IsVisible: false }) yield break;
+        if (root is VisualElement { IsVisible: false } || IsLoading(root)) yield break;
         if (root is Label { FormattedText: { } fs })
             foreach (var s in fs.Spans) yield return (s, depth);
         foreach (var (child, d) in Children(root, depth))
-        {
-            if (child is VisualElement { IsVisible: false }) continue;
-            foreach (var x in Visible(child, d)) yield return x;
-        }
+            if (child is not VisualElement { IsVisible: false })
+                foreach (var x in Visible(child, d)) yield return x;
     }
 
     IEnumerable<(Element, int)> Children(Element e, int depth)
     {
-        switch (e)
+        if (e is ItemsView iv)
         {
-            case ItemsView iv:
-                if (iv is StructuredItemsView { Header: View h }) yield return (h, depth);
-                var any = false;
-                var i = 0;
-                foreach (var item in Flatten(iv.ItemsSource, iv is GroupableItemsView { IsGrouped: true }))
-                {
-                    any = true;
-                    var current = iv is CarouselView cv && (cv.CurrentItem == null ? cv.Position == i++ : Equals(cv.CurrentItem, item));
-                    yield return (Realize(iv, iv.ItemTemplate, item, current), depth + 1);
-                }
-                if (!any && iv.EmptyView is View ev) yield return (ev, depth);
-                else if (!any && iv.EmptyView is string es) yield return (new Label { Text = es }, depth);
-                if (iv is StructuredItemsView { Footer: View f }) yield return (f, depth);
-                yield break;
-            case ListView lv:
-                if (lv.Header is View lh) yield return (lh, depth);
-                foreach (var item in Flatten(lv.ItemsSource, lv.IsGroupingEnabled))
-                    yield return (Realize(lv, lv.ItemTemplate, item, false), depth + 1);
-                if (lv.Footer is View lf) yield return (lf, depth);
-                yield break;
-            case Shell:
-                yield break;
+            if (iv is StructuredItemsView { Header: View h }) yield return (h, depth);
+            var i = 0;
+            foreach (var item in iv.ItemsSource ?? Array.Empty<object>())
+            {
+                var current = iv is CarouselView cv && (cv.CurrentItem != null ? Equals(cv.CurrentItem, item) : cv.Position == i);
+                i++;
+                yield return (Realize(iv, iv.ItemTemplate, item, current), depth + 1);
+            }
+            if (iv is StructuredItemsView { Footer: View f }) yield return (f, depth);
         }
-        if (e is Layout l && BindableLayout.GetItemsSource(l) != null)
+        else if (e is ListView lv)
+        {
+            foreach (var item in lv.ItemsSource ?? Array.Empty<object>()) yield return (Realize(lv, lv.ItemTemplate, item, false), depth + 1);
+        }
+        else if (e is Layout l && BindableLayout.GetItemsSource(l) != null)
         {
             foreach (var c in l.Children.OfType<Element>()) yield return (c, depth + 1);
-            yield break;
         }
-        foreach (var c in ((IVisualTreeElement)e).GetVisualChildren().OfType<Element>())
-            yield return (c, depth);
+        else if (e is not Shell)
+            foreach (var c in ((IVisualTreeElement)e).GetVisualChildren().OfType<Element>()) yield return (c, depth);
     }
 
-    static IEnumerable<object> Flatten(IEnumerable source, bool grouped)
-    {
-        if (source == null) yield break;
-        foreach (var x in source)
-            if (grouped && x is IEnumerable g && x is not string)
-                foreach (var y in g) yield return y;
-            else yield return x;
-    }
-
-    // realized item views, kept so that what the screen showed is what the user taps
+    // the item views the platform realizes from the templates, kept so that what the screen showed is what the user taps
     readonly ConditionalWeakTable<Element, Dictionary<object, View>> _realized = new();
-    readonly ConditionalWeakTable<Element, ItemInfo> _itemInfo = new();
-    sealed record ItemInfo(Element owner, object item, Cell cell) { public bool current; }
+    readonly ConditionalWeakTable<Element, Item> _items = new();
+    sealed record Item(Element owner, object item, ViewCell cell) { public bool current; }
 
     View Realize(Element owner, DataTemplate template, object item, bool current)
     {
@@ -186,82 +150,67 @@ public partial class Phone
         if (!views.TryGetValue(item ?? "", out var view))
         {
             if (template is DataTemplateSelector sel) template = sel.SelectTemplate(item, owner);
-            var content = template?.CreateContent();
-            Cell cell = content as Cell;
-            if (cell != null) { cell.BindingContext = item; cell.Parent = owner; }
-            view = content switch
-            {
-                View v => v,
-                ViewCell vc => vc.View,
-                TextCell tc => new VerticalStackLayout { Children = { new Label { Text = tc.Text }, new Label { Text = tc.Detail } } },
-                _ => new Label { Text = item?.ToString() },
-            };
-            if (cell == null) { view.BindingContext = item; view.Parent = owner; }
-            views[item ?? ""] = view;
-            _itemInfo.AddOrUpdate(view, new ItemInfo(owner, item, cell));
+            var content = template?.CreateContent() ?? new Label { Text = item?.ToString() };
+            var cell = content as ViewCell;
+            ((Element)content).BindingContext = item;
+            ((Element)content).Parent = owner;
+            views[item ?? ""] = view = cell?.View ?? (View)content;
+            _items.AddOrUpdate(view, new Item(owner, item, cell));
         }
-        _itemInfo.TryGetValue(view, out var info);
+        _items.TryGetValue(view, out var info);
         info.current = current;
         return view;
     }
 
     // ---- names ----
 
-    readonly ConditionalWeakTable<Element, string> _names = new();
-    readonly ConditionalWeakTable<object, object> _scanned = new();
+    readonly ConditionalWeakTable<Element, Named> _names = new();
+    readonly ConditionalWeakTable<Element, object> _scanned = new();
+    sealed record Named(string name, Element owner);
 
-    /// <summary>The element's x:Name (from the fields XAML and code-built pages keep, or StyleId).</summary>
+    /// <summary>The element's x:Name, from the fields that XAML and code-built pages keep (or its StyleId); inside a named
+    /// control of the app, the control's name first ("EntryEmail._entry").</summary>
     string NameOf(Element e)
     {
+        static bool Ours(Type t) => !t.Assembly.FullName!.StartsWith("Microsoft.Maui");
         for (var p = e; p != null; p = p.Parent)
-            if (!p.GetType().Assembly.FullName!.StartsWith("Microsoft.Maui") && !_scanned.TryGetValue(p, out _))
+            if (Ours(p.GetType()) && !_scanned.TryGetValue(p, out _))
             {
                 _scanned.Add(p, null);
-                for (var t = p.GetType(); t != null && !t.Assembly.FullName!.StartsWith("Microsoft.Maui"); t = t.BaseType)
+                for (var t = p.GetType(); Ours(t); t = t.BaseType)
                     foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         if (typeof(Element).IsAssignableFrom(f.FieldType) && !f.Name.Contains('<') && f.GetValue(p) is Element el && el != p)
-                            _names.AddOrUpdate(el, f.Name);
+                            _names.AddOrUpdate(el, new Named(f.Name, p));
             }
-        return _names.TryGetValue(e, out var n) ? n : string.IsNullOrEmpty(e.StyleId) ? null : e.StyleId;
+        if (!_names.TryGetValue(e, out var n)) return string.IsNullOrEmpty(e.StyleId) ? null : e.StyleId;
+        return n.owner is not Page && NameOf(n.owner) is { } owner ? owner + "." + n.name : n.name;
     }
 
     // ---- touch ----
 
-    static IList<IGestureRecognizer> Gestures(Element e) => e switch
-    {
-        View v => v.GestureRecognizers,
-        Span s => s.GestureRecognizers,
-        _ => null,
-    };
+    static IList<IGestureRecognizer> Gestures(Element e) => (e as View)?.GestureRecognizers ?? (e as Span)?.GestureRecognizers;
 
     bool Tappable(Element e) => e is Button or ImageButton or CheckBox or RadioButton or Switch
         || Gestures(e)?.Any(g => g is TapGestureRecognizer) == true
-        || (_itemInfo.TryGetValue(e, out var i) && i.owner is ListView or SelectableItemsView { SelectionMode: not SelectionMode.None });
+        || (_items.TryGetValue(e, out var i) && i.owner is ListView or SelectableItemsView { SelectionMode: not SelectionMode.None });
 
-    /// <summary>Finds what the user means on the top layer: an x:Name, else a text (whole, then part), else a placeholder or title.</summary>
+    /// <summary>Finds what the user means on the top layer: an x:Name, else a text (whole, then part: label, button,
+    /// placeholder, picker title), else "#n", the n-th list item. Of several, the last, which is drawn over the others.</summary>
     Element Find(string what, Func<Element, bool> kind)
     {
         what = what.Trim();
-        var all = Visible(Top).Select(x => x.Item1).Where(e => e is not VisualElement { IsVisible: false }).ToList();
-        string Words(Element e) => e switch
-        {
-            Label l => Text(l),
-            Span s => s.Text,
-            Button b => b.Text,
-            RadioButton r => r.Content?.ToString(),
-            InputView i => i.Placeholder,
-            Picker p => p.Title,
-            _ => null,
-        };
-        var found = all.Where(e => string.Equals(NameOf(e), what, StringComparison.OrdinalIgnoreCase)).FirstOrDefault(kind)
-            ?? all.Where(e => string.Equals(Words(e)?.Trim(), what, StringComparison.OrdinalIgnoreCase)).FirstOrDefault(kind)
-            ?? all.Where(e => Words(e)?.Contains(what, StringComparison.OrdinalIgnoreCase) == true).FirstOrDefault(kind);
-        if (found == null && int.TryParse(what.TrimStart('#'), out var n))
-            found = all.Where(e => _itemInfo.TryGetValue(e, out _)).Skip(n - 1).FirstOrDefault();
+        var all = Walk(Top).Where(e => e is not VisualElement { IsVisible: false }).ToList();
+        string Words(Element e) => (e switch { Label l => Text(l), Span s => s.Text, Button b => b.Text, RadioButton r => r.Content?.ToString(), InputView i => i.Placeholder, Picker p => p.Title, _ => null })?.Trim();
+        var found = all.Where(e => string.Equals(NameOf(e), what, StringComparison.OrdinalIgnoreCase)).LastOrDefault(kind)
+            ?? all.Where(e => NameOf(e)?.Split('.').Contains(what, StringComparer.OrdinalIgnoreCase) == true).LastOrDefault(kind)
+            ?? all.Where(e => string.Equals(Words(e), what, StringComparison.OrdinalIgnoreCase)).LastOrDefault(kind)
+            ?? all.Where(e => Words(e)?.Contains(what, StringComparison.OrdinalIgnoreCase) == true).LastOrDefault(kind);
+        if (found == null && what.StartsWith('#') && int.TryParse(what[1..], out var n))
+            found = all.Where(e => _items.TryGetValue(e, out _)).ElementAtOrDefault(n - 1);
         return found;
     }
 
-    /// <summary>The element itself, or the nearest one around it that takes a tap.</summary>
+    /// <summary>The element, or the nearest one around it that takes a tap.</summary>
     Element Actionable(Element e)
     {
         for (var p = e; p != null && p is not Page; p = p.Parent)
@@ -273,48 +222,37 @@ public partial class Phone
 
     public string Tap(string what) => Act(() =>
     {
-        var e = Find(what, x => Actionable(x) != null) ?? throw new HostException($"no hay nada tocable con \"{what}\"");
-        var target = Actionable(e);
-        switch (target)
+        // the tab bar (when shown, with nothing over the page): a tab by its title
+        if (!Overlays().Any() && Window.Page is Shell shell && Shell.GetTabBarIsVisible(CurrentPage)
+            && shell.CurrentItem?.Items.FirstOrDefault(i => i.IsVisible && string.Equals(i.Title, what.Trim(), StringComparison.OrdinalIgnoreCase)) is { } tab)
+        { shell.CurrentItem.CurrentItem = tab; return; }
+        var target = Actionable(Find(what, x => Actionable(x) != null) ?? throw new HostException($"no hay nada tocable con \"{what}\""));
+        if (target is Button { IsEnabled: false } off) throw new HostException($"\"{off.Text}\" está inactivo");
+        if (target is Button b) { b.SendPressed(); b.SendReleased(); b.SendClicked(); }
+        else if (target is ImageButton ib) { ib.SendPressed(); ib.SendReleased(); ib.SendClicked(); }
+        else if (target is CheckBox cb) cb.IsChecked = !cb.IsChecked;
+        else if (target is RadioButton rb) rb.IsChecked = true;
+        else if (target is Switch sw) sw.IsToggled = !sw.IsToggled;
+        else if (Gestures(target)?.OfType<TapGestureRecognizer>().FirstOrDefault() is { } tap)
         {
-            case Button b:
-                if (!b.IsEnabled) throw new HostException($"\"{b.Text}\" está inactivo");
-                b.SendPressed(); b.SendReleased(); b.SendClicked(); break;
-            case ImageButton ib: ib.SendPressed(); ib.SendReleased(); ib.SendClicked(); break;
-            case CheckBox cb: cb.IsChecked = !cb.IsChecked; break;
-            case RadioButton rb: rb.IsChecked = true; break;
-            case Switch sw: sw.IsToggled = !sw.IsToggled; break;
-            default:
-                var tap = Gestures(target)?.OfType<TapGestureRecognizer>().FirstOrDefault();
-                if (tap != null)
-                {
-                    var view = target as View ?? (target.Parent?.Parent as View);
-                    SendTapped.Invoke(tap, SendTapped.GetParameters().Length == 1 ? new object[] { view } : new object[] { view, null });
-                }
-                else if (_itemInfo.TryGetValue(target, out var info))
-                {
-                    if (info.owner is ListView lv)
-                    {
-                        var items = Flatten(lv.ItemsSource, lv.IsGroupingEnabled).ToList();
-                        lv.SelectedItem = info.item;
-                        lv.NotifyRowTapped(0, items.IndexOf(info.item), info.cell ?? new ViewCell { View = (View)target, BindingContext = info.item });
-                    }
-                    else if (info.owner is SelectableItemsView sv)
-                    {
-                        if (sv.SelectionMode == SelectionMode.Multiple) sv.SelectedItems.Add(info.item);
-                        else sv.SelectedItem = info.item;
-                    }
-                }
-                break;
+            var view = target as View ?? target.Parent?.Parent as View; // a span: its label
+            SendTapped.Invoke(tap, SendTapped.GetParameters().Length == 1 ? new object[] { view } : new object[] { view, null });
+        }
+        else if (_items.TryGetValue(target, out var info))
+        {
+            if (info.owner is ListView lv)
+            {
+                lv.SelectedItem = info.item;
+                lv.NotifyRowTapped(0, lv.ItemsSource.Cast<object>().ToList().IndexOf(info.item), info.cell ?? new ViewCell { View = (View)target });
+            }
+            else if (info.owner is SelectableItemsView { SelectionMode: SelectionMode.Multiple } many) many.SelectedItems.Add(info.item);
+            else if (info.owner is SelectableItemsView one) one.SelectedItem = info.item;
         }
     });
 
-    /// <summary>Types <paramref name="text"/> into an entry (found by x:Name or placeholder; inside a custom control, its entry).</summary>
+    /// <summary>Types into an entry, found by x:Name, placeholder or the label before it (in a control of the app, its entry).</summary>
     public string Type(string what, string text) => Act(() =>
-    {
-        var e = Find(what, x => Input<InputView>(x) != null) ?? throw new HostException($"no hay entrada \"{what}\"");
-        Input<InputView>(e).Text = text;
-    });
+        (Input<InputView>(Find(what, x => Input<InputView>(x) != null)) ?? throw new HostException($"no hay entrada \"{what}\"")).Text = text);
 
     public string Toggle(string what) => Act(() =>
     {
@@ -323,45 +261,42 @@ public partial class Phone
         else Input<CheckBox>(e).IsChecked ^= true;
     });
 
+    /// <summary>Picks an option of a picker (by its text, whole or part), or a date (dd/MM/yyyy) of a date picker.</summary>
     public string Pick(string what, string option) => Act(() =>
     {
         var e = Find(what, x => Input<Picker>(x) != null || Input<DatePicker>(x) != null) ?? throw new HostException($"no hay selector \"{what}\"");
-        if (Input<DatePicker>(e) is { } dp) { dp.Date = DateTime.Parse(option, System.Globalization.CultureInfo.GetCultureInfo("es-MX")); return; }
+        if (Input<DatePicker>(e) is { } dp) { dp.Date = DateTime.ParseExact(option, "dd/MM/yyyy", null); return; }
         var p = Input<Picker>(e);
         var items = p.GetItemsAsArray();
         var i = Array.FindIndex(items, x => string.Equals(x, option, StringComparison.OrdinalIgnoreCase));
         if (i < 0) i = Array.FindIndex(items, x => x?.Contains(option, StringComparison.OrdinalIgnoreCase) == true);
-        if (i < 0) throw new HostException($"\"{option}\" no está entre las opciones: {string.Join(" | ", items)}");
-        p.SelectedIndex = i;
+        p.SelectedIndex = i >= 0 ? i : throw new HostException($"\"{option}\" no está entre las opciones: {string.Join(" | ", items)}");
     });
 
-    /// <summary>The element, or the first control of that kind inside it (a custom control's entry, picker…).</summary>
-    /// A label names the control that follows it in its row or group.
-    T Input<T>(Element e) where T : Element =>
-        e as T ?? (e is Label or Span
-            ? (e.Parent is Layout row ? Visible(row).Select(x => x.Item1).SkipWhile(x => x != e).OfType<T>().FirstOrDefault() : null)
-            : e is Button ? null : Visible(e).Select(x => x.Item1).OfType<T>().FirstOrDefault());
+    /// <summary>The element if it is a T, else the first T inside it (a control's entry, picker…); for a label, the
+    /// first T after it in its row or group, else the last before it (a check box and its label).</summary>
+    T Input<T>(Element e) where T : Element => e as T ?? e switch
+    {
+        null or Button => null,
+        Label or Span => e.Parent is Layout row ? Walk(row).SkipWhile(x => x != e).OfType<T>().FirstOrDefault()
+            ?? Walk(row).TakeWhile(x => x != e).OfType<T>().LastOrDefault() : null,
+        _ => Walk(e).OfType<T>().FirstOrDefault(),
+    };
 
-    /// <summary>The device's back button: closes the popup on top, else the modal page, else goes back in the Shell.</summary>
+    /// <summary>The back button: cancels the camera, else closes what is on top, else the modal page, else goes back in the Shell.</summary>
     public string Back() => Act(() =>
     {
-        if (TakePhoto(null)) return;
-        if (!BackOverlay())
-        {
-            var modal = Window.Navigation.ModalStack.LastOrDefault();
-            if (modal != null) { if (!modal.SendBackButtonPressed()) _ = Window.Navigation.PopModalAsync(); }
-            else if (!Window.Page.SendBackButtonPressed()) Say("(dispositivo) la app pasa a segundo plano");
-        }
+        if (TakePhoto(null) || BackOverlay()) return;
+        if (Window.Navigation.ModalStack.LastOrDefault() is { } modal) { if (!modal.SendBackButtonPressed()) _ = Window.Navigation.PopModalAsync(); }
+        else if (!Window.Page.SendBackButtonPressed()) Say("(dispositivo) la app pasa a segundo plano");
     });
 
-    /// <summary>Closes the topmost popup or sheet the way the back button does; false when there is none.</summary>
+    /// <summary>Closes what is on top the way the back button does; false when nothing is over the page.</summary>
     protected virtual bool BackOverlay()
     {
         if (_dialogs.Count == 0) return false;
-        var last = _dialogs[^1];
-        // the back button answers a dialog as its cancel button
-        var cancel = Visible(last).Select(x => x.Item1).OfType<Button>().LastOrDefault();
-        if (cancel != null) cancel.SendClicked(); else _dialogs.Remove(last);
+        // an alert's last button is its cancel
+        Walk(_dialogs[^1]).OfType<Button>().Last().SendClicked();
         return true;
     }
 

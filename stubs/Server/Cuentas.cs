@@ -317,7 +317,7 @@ public sealed partial class Rutas
     {
         var r = new JsonObject
         {
-            ["IdDestinatario"] = e.NuevoId(), ["IdCliente"] = c.L("IdCliente"), ["Alias"] = alias?.Trim() ?? "", ["Clabe"] = cuenta, ["NBanco"] = banco.S("nombre"),
+            ["IdDestinatario"] = e.NuevoId(), ["IdCliente"] = c.L("IdCliente"), ["Alias"] = alias?.Trim() ?? "", ["Clabe"] = cuenta, ["NBanco"] = banco.S("codigo"),
             ["NumeroTarjeta"] = cuenta.Length == 16 ? cuenta : "", ["NombreBeneficiario"] = alias?.Trim() ?? "", ["RfcBeneficiario"] = "", ["EmailBeneficiario"] = "",
             ["Tipo"] = cuenta.Length == 18 ? 1 : 2, ["IsDefault"] = 0, ["Status"] = 1, ["FechaAlta"] = J.Fecha(DateTime.Now), ["FechaActualizacion"] = J.Fecha(DateTime.Now)
         };

@@ -479,6 +479,8 @@ namespace Obverio.App.Banca.Views.ViewModels
                         IsOpenEnterSMS = false;
 
                         await GetGeolocalizacion();
+
+                        GlobalSetting.Logeado = true;
                     }
                 }
                 catch (Exception exc)

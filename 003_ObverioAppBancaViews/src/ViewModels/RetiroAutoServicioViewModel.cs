@@ -147,6 +147,7 @@ public class RetiroAutoServicioViewModel : ViewModelBase
         set { _codeVal = value; OnPropertyChanged(); }
     }
     public ICommand NuevoCodigoPopUpCommand { get; }
+    public ICommand CloseCodigoPopUpCommand { get; }
     public ICommand SendCodigoPopUpCommand { get; }
     public ICommand CloseCodeValPopUpCommand { get; }
     public ICommand SendCodeValPopUpCommand { get; }
@@ -161,6 +162,7 @@ public class RetiroAutoServicioViewModel : ViewModelBase
         ContinuarCommand = new AsyncRelayCommand(Continuar);
         CloseCodeValPopUpCommand = new AsyncRelayCommand(CloseCodeValPopUpAsync);
         NuevoCodigoPopUpCommand = new AsyncRelayCommand(NuevoCodigoPopUpAsync);
+        CloseCodigoPopUpCommand = new AsyncRelayCommand(CloseCodigoPopUpAsync);
         SendCodeValPopUpCommand = new AsyncRelayCommand(SendCodeValPopUpAsync);
         SendCodigoPopUpCommand = new AsyncRelayCommand(SendCodigoPopUpAsync);
         _codigoSeguridad = codigoSeguridadService;

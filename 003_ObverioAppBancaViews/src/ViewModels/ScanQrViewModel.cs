@@ -96,6 +96,7 @@ namespace Obverio.App.Banca.Views.ViewModels
         public ICommand LeidoCommand { get; }
         public ICommand CloseNipPopupCommand { get; }
         public ICommand AutorizarTransferenciaCommand { get; }
+        public ICommand NuevoCodigoPopUpCommand { get; }
 
 
 
@@ -121,6 +122,7 @@ namespace Obverio.App.Banca.Views.ViewModels
             this.popupNavigation = popupNavigation;
             CloseNipPopupCommand = new AsyncRelayCommand(CloseFloatingPopup);
             AutorizarTransferenciaCommand = new AsyncRelayCommand(AprobarTransaccionAsync);
+            NuevoCodigoPopUpCommand = new AsyncRelayCommand(NuevoCodigoPopUpAsync);
 
             // The check for an existing PIN runs in the background without being awaited, so
             // _existeNip stays false until it finishes. A QR read before then opens the PIN popup
@@ -274,6 +276,15 @@ namespace Obverio.App.Banca.Views.ViewModels
         public async Task CloseFloatingPopup()
         {
             IsNipPopupOpen = false;
+        }
+        /// <summary>
+        /// The page has no code-reset popup of its own: the reset is done in RecuperaCodigoPage.
+        /// </summary>
+        private async Task NuevoCodigoPopUpAsync()
+        {
+            IsNipPopupOpen = false;
+            Nip = string.Empty;
+            await Shell.Current.GoToAsync("RecuperaCodigoPage");
         }
 
 

@@ -111,7 +111,7 @@ namespace Obverio.App.Banca.Views.ViewModels
                     Membresia = SettingsService.Membresia;
                     // With no stored membership, 0 is sent as the id. In that case the loop below
                     // dereferences a null Membresia if any policies come back.
-                    List<Seguro> seguros = await _membresiasService.GetSeguros(membresia: Membresia?.Id ?? 0);
+                    List<Seguro> seguros = await _membresiasService.GetSeguros(idMembresia: Membresia?.Id ?? 0);
 
                     foreach (var seguro in seguros)
                     {

@@ -8,7 +8,7 @@ namespace Obverio.App.Banca.Models.Services.Membresias;
 /// </summary>
 public interface IMembresiasService
 {
-    Task<List<Seguro>> GetSeguros(long membresia);
+    Task<List<Seguro>> GetSeguros(long idMembresia);
     Task<List<Asistencia>> GetAsistencias(long idMembresia);
     Task<ListBeneficios> GetBeneficiosEspeciales(long idMembresia);
     /// <summary>

@@ -267,9 +267,9 @@ public class SelfieViewModel : ViewModelBase
                 }
             }
 
-            // The record is updated only when the upload flags are set, so a retry after a partial
+            // The record is updated only when the three upload flags are set, so a retry after a partial
             // failure can proceed with flags still set by earlier successful uploads.
-            if (selfieBytes && selfieBytes2 && selfieBytes)
+            if (selfieBytes && selfieBytes2 && selfieBytes3)
             {
                 UpdateDataAsync(parameters);
             }

@@ -183,6 +183,8 @@ namespace Obverio.App.Banca.Views.ViewModels.Enrolamiento
 				var OCRPassport = await _onBoardingService.OcrPasaporte(new OcrPasaporteRequest { Passport = result.Image });
 
 				OnBoardingModel.DatosPersonales ??= new DatosPersonalesOnBoarding();
+				OnBoardingModel.Documentos ??= new DocumentosOnBoarding();
+				OnBoardingModel.Documentos.PasaporteBytes = result.Image;
 				ocrPassport = true;
 				OnBoardingModel.DatosPersonales.Nombre = OCRPassport.Surname;
 				OnBoardingModel.DatosPersonales.ApellidoPaterno = OCRPassport.FirstSurname;
@@ -241,6 +243,9 @@ namespace Obverio.App.Banca.Views.ViewModels.Enrolamiento
 				OnBoardingModel.DatosPersonales.FechaNacimiento = DateTime.ParseExact(OCRFormaMigratoria.DateBirth, "dd/MM/yyyy", CultureInfo.InvariantCulture);
 				OnBoardingModel.DatosPersonales.Genero = OCRFormaMigratoria.Sex == "H" ? "M" : OCRFormaMigratoria.Sex == "M" ? "F" : String.Empty;
 				OnBoardingModel.DatosPersonales.NumIdentidicacion = OCRFormaMigratoria.Nue;
+				OnBoardingModel.Documentos ??= new DocumentosOnBoarding();
+				OnBoardingModel.Documentos.FormaMiggratoriaBytes = result.Image;
+				ocrMigratory = true;
 
 				var navigationParameters = new Dictionary<string, object>()
 				{
@@ -424,8 +429,7 @@ namespace Obverio.App.Banca.Views.ViewModels.Enrolamiento
 			// not sent and the client record is not updated.
 			await IsBusyFor(async () =>
 			{
-				// Documentos must already be set when this runs. On the passport and migration
-				// form paths, none of the shown code creates it.
+				// Documentos is set by each photo handler before this runs.
 				if (OnBoardingModel.Documentos.IneFrontBytes != null)
 				{
 					var documento = new RegistroDocumentoRequest

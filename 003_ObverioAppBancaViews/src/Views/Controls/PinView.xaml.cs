@@ -16,31 +16,31 @@ public partial class PinView : ContentView
 
         public static BindableProperty Pin1Property =
             BindableProperty.Create(nameof(Pin1), typeof(string), typeof(PinView), "",
-                BindingMode.TwoWay);
+                BindingMode.TwoWay, propertyChanged: (b, o, n) => ((PinView)b).ChangeText());
 
         public static BindableProperty Pin2Property =
             BindableProperty.Create(nameof(Pin2), typeof(string), typeof(PinView), "",
-                BindingMode.TwoWay);
+                BindingMode.TwoWay, propertyChanged: (b, o, n) => ((PinView)b).ChangeText());
 
         public static BindableProperty Pin3Property =
             BindableProperty.Create(nameof(Pin3), typeof(string), typeof(PinView), "",
-                BindingMode.TwoWay);
+                BindingMode.TwoWay, propertyChanged: (b, o, n) => ((PinView)b).ChangeText());
 
         public static BindableProperty Pin4Property =
             BindableProperty.Create(nameof(Pin4), typeof(string), typeof(PinView), "",
-                BindingMode.TwoWay);
+                BindingMode.TwoWay, propertyChanged: (b, o, n) => ((PinView)b).ChangeText());
 
         public static BindableProperty Pin5Property =
             BindableProperty.Create(nameof(Pin5), typeof(string), typeof(PinView), "",
-                BindingMode.TwoWay);
+                BindingMode.TwoWay, propertyChanged: (b, o, n) => ((PinView)b).ChangeText());
 
         public static BindableProperty Pin6Property =
             BindableProperty.Create(nameof(Pin6), typeof(string), typeof(PinView), "",
-                BindingMode.TwoWay);
+                BindingMode.TwoWay, propertyChanged: (b, o, n) => ((PinView)b).ChangeText());
 
         public static BindableProperty TextProperty =
             BindableProperty.Create(nameof(Text), typeof(string), typeof(PinView), "",
-                BindingMode.OneWay);
+                BindingMode.TwoWay);
 
         public static BindableProperty ReadOnlyProperty =
             BindableProperty.Create(nameof(ReadOnly), typeof(bool), typeof(PinView), false,
@@ -307,8 +307,7 @@ public partial class PinView : ContentView
         }
 
         /// <summary>
-        /// Each Pin setter recomputes Text. A change that arrives through the two-way box binding
-        /// writes the bindable property directly and skips this setter.
+        /// Each Pin change recomputes Text, also one that arrives through the two-way box binding.
         /// </summary>
         public string Pin1
         {
