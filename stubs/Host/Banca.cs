@@ -23,6 +23,8 @@ public class BancaPhone : Phone
     public MainActivity Activity { get; private set; }
     string _cameraSees;
     readonly HashSet<View> _cameras = new(), _waiting = new();
+    int _toasts = CommunityToolkit.Maui.Alerts.Toast.Shown.Count;
+    readonly System.Runtime.CompilerServices.ConditionalWeakTable<WebView, HashSet<string>> _webs = new();
 
     BancaPhone(string dataDir) : base(dataDir) { }
 
@@ -151,14 +153,32 @@ public class BancaPhone : Phone
     {
         CameraBarcodeReaderView r => r.IsDetecting ? "(cámara leyendo QR: qr <texto>)" : "(cámara QR en pausa)",
         CommunityToolkit.Maui.Views.DrawingView d => $"(recuadro de firma, {d.Lines.Count} trazos: firma)",
+        Microsoft.Maui.Controls.Maps.Map m => Mapa(m),
         CustomCameraPage or FaceCameraPage => $"(cámara{(_cameraSees == null ? "" : " ve " + Path.GetFileName(_cameraSees))}: photo <archivo>)",
         _ => base.Describe(e),
     };
+
+    /// <summary>A map: where it is centred and its pins (set, or made from its items).</summary>
+    static string Mapa(Microsoft.Maui.Controls.Maps.Map m)
+    {
+        var pins = m.Pins.Concat(m.ItemsSource?.OfType<Microsoft.Maui.Controls.Maps.Pin>() ?? []).ToList();
+        var centro = m.VisibleRegion is { } r ? $" en {r.Center.Latitude:0.####}, {r.Center.Longitude:0.####}" : "";
+        return $"(mapa{centro}, {pins.Count} marcas{string.Concat(pins.Where(p => !string.IsNullOrEmpty(p.Label)).Select(p => "; " + p.Label))}: mapa <lat> <lon>)";
+    }
 
     /// <summary>The platform side of the camera views on screen: a capture takes what the camera sees; each face challenge
     /// waits for the photo of the user doing it.</summary>
     protected override void OnScreen()
     {
+        // a toast the app shows: the device says it
+        while (_toasts < CommunityToolkit.Maui.Alerts.Toast.Shown.Count) Say("(dispositivo) aviso: " + CommunityToolkit.Maui.Alerts.Toast.Shown[_toasts++].Text);
+        // a web view loads the page of its address: Navigating, then Navigated
+        foreach (var w in Walk(CurrentPage).OfType<WebView>().Where(w => w.Source is UrlWebViewSource u && _webs.GetValue(w, _ => new()).Add(u.Url)))
+        {
+            var url = ((UrlWebViewSource)w.Source).Url;
+            ((IWebViewController)w).SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, w.Source, url));
+            ((IWebViewController)w).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, w.Source, url, WebNavigationResult.Success));
+        }
         foreach (var c in Walk(CurrentPage).Concat(Overlays().SelectMany(Walk)).OfType<View>().Where(v => v is CustomCameraPage or FaceCameraPage))
         {
             if (!_cameras.Add(c)) continue;
@@ -179,6 +199,7 @@ public class BancaPhone : Phone
     public const string Help = """
         show                          la pantalla
         tap <texto|nombre|#n>         toca un botón, algo tocable o el elemento n de una lista
+                                      (#n <texto>: lo que dice <texto> dentro del elemento n)
         type <entrada> = <texto>      escribe en una entrada (por nombre o marcador)
         toggle <nombre|etiqueta>      cambia un interruptor o casilla
         pick <selector> = <opción>    elige una opción (o una fecha dd/MM/yyyy)
@@ -186,11 +207,16 @@ public class BancaPhone : Phone
         push <pageToOpen> | <parameters> | <title> | <message>   toca una notificación
         qr <texto>                    la cámara lee un código QR
         firma                         firma con el dedo en el recuadro de firma
+        ruta <ruta>                   abre una ruta de la app (una página a la que nada lleva)
         photo <archivo>               la cámara ve esta foto
         finger ok|fail|cancel         respuesta del lector de huella
         permission <Nombre> grant|deny   respuesta a un permiso (LocationWhenInUse, Camera…)
         gps <lat> <lon>               posición del dispositivo
         touch                         el usuario toca la pantalla
+        scroll [nombre] [y]           desliza una lista o vista (hasta y; sin y, hasta el final)
+        swipe [texto|nombre] left|right   arrastra con el dedo una tarjeta a un lado
+        tab <título>                  toca una pestaña de la barra de pestañas
+        mapa <lat> <lon>              toca el mapa de la pantalla en ese punto
         wait <segundos>               deja pasar el tiempo
         quit
         """;
@@ -217,6 +243,7 @@ public class BancaPhone : Phone
                 return Notify(p[0], p[1], p[2], p[3]);
             case "qr": return Qr(rest);
             case "firma": return Sign();
+            case "ruta": return Act(() => _ = Shell.Current.GoToAsync(rest));
             case "photo": return Photo(rest);
             case "finger": return Finger(rest);
             case "permission" when rest.Split(' ') is [var name, var answer and ("grant" or "deny")]:
@@ -226,6 +253,17 @@ public class BancaPhone : Phone
                 Position = new Location(double.Parse(lat, CultureInfo.InvariantCulture), double.Parse(lon, CultureInfo.InvariantCulture));
                 return Show();
             case "touch": return Touch();
+            case "tab": return Tab(rest);
+            case "mapa" when rest.Split(' ') is [var mlat, var mlon]:
+                return Act(() => (Walk(Top).OfType<Microsoft.Maui.Controls.Maps.Map>().LastOrDefault() ?? throw new HostException("no hay un mapa en la pantalla"))
+                    .SendMapClicked(new Location(double.Parse(mlat, CultureInfo.InvariantCulture), double.Parse(mlon, CultureInfo.InvariantCulture))));
+            case "swipe" when rest.Split(' ') is [.., var lado and ("left" or "right")]:
+                return Swipe(rest[..^lado.Length].Trim(), lado == "right");
+            case "scroll":
+                var sc = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                var hasta = sc.Length > 0 && double.TryParse(sc[^1], CultureInfo.InvariantCulture, out var yy) ? yy : (double?)null;
+                var vista = sc.Length > (hasta == null ? 0 : 1) ? sc[0] : "";
+                return hasta == null ? Scroll(vista) : Scroll(vista, hasta.Value);
             case "wait":
                 Thread.Sleep(TimeSpan.FromSeconds(double.Parse(rest, CultureInfo.InvariantCulture)));
                 Settle();

@@ -42,10 +42,19 @@ public partial class Phone
             var answer = new HarmonyMethod(typeof(Phone).GetMethod(nameof(PermissionAnswer), BindingFlags.Static | BindingFlags.NonPublic));
             harmony.Patch(typeof(Permissions.BasePlatformPermission).GetMethod("CheckStatusAsync"), answer);
             harmony.Patch(typeof(Permissions.BasePlatformPermission).GetMethod("RequestAsync"), answer);
+            // a file the camera or gallery gave is read from the phone's storage
+            harmony.Patch(typeof(FileBase).GetMethod("PlatformOpenReadAsync", BindingFlags.Instance | BindingFlags.NonPublic),
+                new HarmonyMethod(typeof(Phone).GetMethod(nameof(ReadFile), BindingFlags.Static | BindingFlags.NonPublic)));
         }
     }
 
     static bool _patched;
+
+    static bool ReadFile(FileBase __instance, ref Task<Stream> __result)
+    {
+        __result = Task.FromResult<Stream>(File.OpenRead(__instance.FullPath));
+        return false;
+    }
 
     static bool PermissionAnswer(object __instance, ref Task<PermissionStatus> __result)
     {

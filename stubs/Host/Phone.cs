@@ -90,6 +90,7 @@ public partial class Phone : IDisposable
         foreach (var m in Window.Navigation.ModalStack) Shows(m);
         Shows(CurrentPage);
         foreach (var o in Overlays()) Shows(o);
+        LoadImages();
         OnScreen();
     }
 

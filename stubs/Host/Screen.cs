@@ -72,7 +72,7 @@ public partial class Phone
         return e switch
         {
             _ when IsLoading(e) => "(cargando…)",
-            Label l => string.IsNullOrWhiteSpace(Text(l)) ? (tap == "" ? null : "(tocar)" + n) : Text(l) + tap + n,
+            Label l => string.IsNullOrWhiteSpace(Text(l)) ? (tap == "" ? null : "(tocar)" + n) : Glyphs(Text(l)) + tap + n,
             Button b => $"[{b.Text}]{(b.IsEnabled ? "" : " (inactivo)")}{n}",
             ImageButton => "[imagen]" + n,
             Entry en => $"{Caption(en)}: \"{(en.IsPassword ? new string('•', en.Text?.Length ?? 0) : en.Text)}\"{n}",
@@ -97,6 +97,9 @@ public partial class Phone
 
     static string Caption(InputView v) => string.IsNullOrEmpty(v.Placeholder) ? "entrada" : v.Placeholder;
 
+    /// <summary>An icon font's glyphs (private use characters) are written as U+E998; the user types them so too.</summary>
+    static string Glyphs(string t) => System.Text.RegularExpressions.Regex.Replace(t, "[\uE000-\uF8FF]", m => $"U+{(int)m.Value[0]:X4}");
+
     static string Text(Label l) => l.FormattedText != null ? string.Concat(l.FormattedText.Spans.Select(s => s.Text)) : l.Text;
 
     /// <summary>What is on the screen under <paramref name="root"/>, in reading order.</summary>
@@ -118,6 +121,7 @@ public partial class Phone
         if (e is ItemsView iv)
         {
             if (iv is StructuredItemsView { Header: View h }) yield return (h, depth);
+            else if (iv is StructuredItemsView { Header: { } hd, HeaderTemplate: { } ht }) yield return (_headers.GetValue(iv, _ => Realize(ht, hd, iv)), depth);
             var i = 0;
             foreach (var item in iv.ItemsSource ?? Array.Empty<object>())
             {
@@ -142,6 +146,15 @@ public partial class Phone
     // the item views the platform realizes from the templates, kept so that what the screen showed is what the user taps
     readonly ConditionalWeakTable<Element, Dictionary<object, View>> _realized = new();
     readonly ConditionalWeakTable<Element, Item> _items = new();
+    readonly ConditionalWeakTable<ItemsView, View> _headers = new();
+
+    /// <summary>A header made from the header template, bound to the header's data.</summary>
+    static View Realize(DataTemplate template, object data, Element owner)
+    {
+        var v = (View)template.CreateContent();
+        (v.BindingContext, v.Parent) = (data, owner);
+        return v;
+    }
     sealed record Item(Element owner, object item, ViewCell cell) { public bool current; }
 
     View Realize(Element owner, DataTemplate template, object item, bool current)
@@ -190,16 +203,19 @@ public partial class Phone
 
     static IList<IGestureRecognizer> Gestures(Element e) => (e as View)?.GestureRecognizers ?? (e as Span)?.GestureRecognizers;
 
-    bool Tappable(Element e) => e is Button or ImageButton or CheckBox or RadioButton or Switch
+    bool Tappable(Element e) => e is Button or ImageButton or CheckBox or RadioButton or Switch or SwipeItemView
         || Gestures(e)?.Any(g => g is TapGestureRecognizer) == true
         || (_items.TryGetValue(e, out var i) && i.owner is ListView or SelectableItemsView { SelectionMode: not SelectionMode.None });
 
     /// <summary>Finds what the user means on the top layer: an x:Name, else a text (whole, then part: label, button,
     /// placeholder, picker title), else "#n", the n-th list item. Of several, the last, which is drawn over the others.</summary>
-    Element Find(string what, Func<Element, bool> kind)
+    Element Find(string what, Func<Element, bool> kind, Element root = null)
     {
-        what = what.Trim();
-        var all = Walk(Top).Where(e => e is not VisualElement { IsVisible: false }).ToList();
+        what = System.Text.RegularExpressions.Regex.Replace(what.Trim(), @"U\+([0-9A-Fa-f]{4})", m => ((char)Convert.ToInt32(m.Groups[1].Value, 16)).ToString());
+        // "#n text": the text inside the n-th list item
+        if (root == null && System.Text.RegularExpressions.Regex.Match(what, @"^#(\d+)\s+(.+)$") is { Success: true } m)
+            return Walk(Top).Where(e => _items.TryGetValue(e, out _)).ElementAtOrDefault(int.Parse(m.Groups[1].Value) - 1) is { } row ? Find(m.Groups[2].Value, kind, row) : null;
+        var all = Walk(root ?? Top).Where(e => e is not VisualElement { IsVisible: false }).ToList();
         string Words(Element e) => (e switch { Label l => Text(l), Span s => s.Text, Button b => b.Text, RadioButton r => r.Content?.ToString(), InputView i => i.Placeholder, Picker p => p.Title, _ => null })?.Trim();
         var found = all.Where(e => string.Equals(NameOf(e), what, StringComparison.OrdinalIgnoreCase)).LastOrDefault(kind)
             ?? all.Where(e => NameOf(e)?.Split('.').Contains(what, StringComparer.OrdinalIgnoreCase) == true).LastOrDefault(kind)
@@ -233,6 +249,7 @@ public partial class Phone
         else if (target is CheckBox cb) cb.IsChecked = !cb.IsChecked;
         else if (target is RadioButton rb) rb.IsChecked = true;
         else if (target is Switch sw) sw.IsToggled = !sw.IsToggled;
+        else if (target is SwipeItemView swipe) ((Microsoft.Maui.ISwipeItem)swipe).OnInvoked(); // swiped open, then touched
         else if (Gestures(target)?.OfType<TapGestureRecognizer>().FirstOrDefault() is { } tap)
         {
             var view = target as View ?? target.Parent?.Parent as View; // a span: its label
@@ -250,16 +267,42 @@ public partial class Phone
         }
     });
 
+    /// <summary>The finger drags what takes a pan (found as for a tap; by default the last one, on top) to the left or
+    /// right, farther than a swipe needs.</summary>
+    public string Swipe(string what, bool right) => Act(() =>
+    {
+        static PanGestureRecognizer Pan(Element x) => (x as View)?.GestureRecognizers.OfType<PanGestureRecognizer>().FirstOrDefault();
+        var e = string.IsNullOrWhiteSpace(what) ? Walk(Top).LastOrDefault(x => Pan(x) != null) : Find(what, x => Walk(x).Any(y => Pan(y) != null));
+        var view = (string.IsNullOrWhiteSpace(what) ? e : Walk(e ?? Top).FirstOrDefault(x => Pan(x) != null)) ?? throw new HostException("no hay nada que deslizar");
+        var pan = (IPanGestureController)Pan(view);
+        pan.SendPanStarted(view, 1);
+        foreach (var x in new[] { 100, 250, 400 }) pan.SendPan(view, right ? x : -x, 0, 1);
+        pan.SendPanCompleted(view, 1);
+    });
+
+    /// <summary>Touches a tab of the Shell's tab bar, by its title.</summary>
+    public string Tab(string title) => Act(() =>
+    {
+        var item = (Window.Page as Shell)?.CurrentItem ?? throw new HostException("no hay pestañas");
+        var section = item.Items.FirstOrDefault(i => i.IsVisible && string.Equals(i.Title, title.Trim(), StringComparison.OrdinalIgnoreCase))
+            ?? throw new HostException($"no hay una pestaña \"{title}\"");
+        ((IShellItemController)item).ProposeSection(section, true);
+    });
+
     /// <summary>Types into an entry, found by x:Name, placeholder or the label before it (in a control of the app, its entry).</summary>
     public string Type(string what, string text) => Act(() =>
         (Input<InputView>(Find(what, x => Input<InputView>(x) != null)) ?? throw new HostException($"no hay entrada \"{what}\"")).Text = text);
 
     public string Toggle(string what) => Act(() =>
     {
-        var e = Find(what, x => Input<Switch>(x) != null || Input<CheckBox>(x) != null) ?? throw new HostException($"no hay interruptor \"{what}\"");
+        var e = Find(what, x => Input<Switch>(x) != null || Input<CheckBox>(x) != null || Radio(x) != null) ?? throw new HostException($"no hay interruptor \"{what}\"");
         if (Input<Switch>(e) is { } s) s.IsToggled = !s.IsToggled;
+        else if (Radio(e) is { } r) r.IsChecked = true;
         else Input<CheckBox>(e).IsChecked ^= true;
     });
+
+    /// <summary>A radio button, or the one beside a label in its row ("( ) SMS").</summary>
+    static RadioButton Radio(Element e) => e as RadioButton ?? (e is Label { Parent: Layout row } ? row.OfType<RadioButton>().SingleOrDefault() : null);
 
     /// <summary>Picks an option of a picker (by its text, whole or part), or a date (dd/MM/yyyy) of a date picker.</summary>
     public string Pick(string what, string option) => Act(() =>
@@ -278,6 +321,9 @@ public partial class Phone
     T Input<T>(Element e) where T : Element => e as T ?? e switch
     {
         null or Button => null,
+        // a switch or check box: the one nearest its label, before or after it
+        Label or Span when e.Parent is Layout box && (typeof(T) == typeof(Switch) || typeof(T) == typeof(CheckBox)) =>
+            Walk(box).ToList() is var l ? l.OfType<T>().MinBy(x => Math.Abs(l.IndexOf(x) - l.IndexOf(e))) : null,
         Label or Span => e.Parent is Layout row ? Walk(row).SkipWhile(x => x != e).OfType<T>().FirstOrDefault()
             ?? Walk(row).TakeWhile(x => x != e).OfType<T>().LastOrDefault() : null,
         _ => Walk(e).OfType<T>().FirstOrDefault(),

@@ -54,7 +54,8 @@ public sealed partial class Rutas
         M("POST", "api/v1/authenticate/validacodigocelular", Libre, x =>
         {
             var c = e.Cliente(x.QL("idCliente")) ?? throw new Falla("El cliente no existe.", 404);
-            if (Estado.Tel(c.S("Telefono")) != Estado.Tel(x.Q("telefono")) || !e.UsarCodigo(x.Q("telefono"), x.Q("codigo")))
+            // the code may be the one sent by SMS or the one sent to the e-mail ("Enviar de nuevo el código" sends both)
+            if (Estado.Tel(c.S("Telefono")) != Estado.Tel(x.Q("telefono")) || !e.UsarCodigo(x.Q("telefono"), x.Q("codigo")) && !e.UsarCodigo(c.S("Email"), x.Q("codigo")))
                 throw new Falla("El código es incorrecto o ha expirado.");
             (c["Dispositivo"], c["ModeloDispositivo"]) = (x.Q("idDispositivo"), x.Q("modeloDispositivo"));
             return Ok(null, "Tu dispositivo quedó registrado.");
@@ -110,7 +111,12 @@ public sealed partial class Rutas
                     ?? throw new Falla("El número de membresía o el folio no son válidos.");
                 p = Clientes.FirstOrDefault(c => c.S("Invitacion") == inv.S("Folio"));
                 if (p?.L("OnboardingCompleto") == 1) throw new Falla("Esta membresía ya está registrada, inicia sesión.");
-                p ??= Prospecto(null, null);
+                // the company's invitation carries the member's data, which prefills the form
+                if (p == null)
+                {
+                    p = Prospecto(null, null);
+                    foreach (var (k, v) in inv["Persona"]?.AsObject() ?? new JsonObject()) p[k] = v?.DeepClone();
+                }
                 (p["Invitacion"], p["IdMembresia"], p["IdEmpresa"], p["NumeroMembresia"]) = (inv.S("Folio"), inv.L("IdMembresia"), inv.L("IdEmpresa"), inv.S("Membresia"));
                 return Registrado(p);
             }

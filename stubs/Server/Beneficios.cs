@@ -47,7 +47,7 @@ public sealed partial class Rutas
             .Where(p => p.km <= (double)(radio > 0 ? radio : 40)).OrderBy(p => p.km).Select(p =>
             {
                 var o = p.d.Sin();
-                o["Distancia"] = $"{p.km:0.0} km";
+                o["Distancia"] = Math.Round(p.km, 2);
                 o["TextoFavorito"] = x.C.A("Likes").Any(l => (long)l == p.d.L("Id")) ? "En tus favoritos" : "";
                 return o;
             });

@@ -515,7 +515,7 @@ namespace Obverio.App.Banca.Views.ViewModels
                     CodeSecurity = await _codigoSeguridad.PostRestorationSmsNipAsync(Nip);
 
 
-                    if (CodeSecurity.error == true)
+                    if (CodeSecurity.error == false)
                     {
                         await popupNavigation.PushAsync(new PopUpPage("Información", "Confirmación enviada con éxito"), true);
 

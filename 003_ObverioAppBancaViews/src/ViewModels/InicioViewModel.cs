@@ -925,11 +925,14 @@ namespace Obverio.App.Banca.Views.ViewModels
                             Console.WriteLine("Consumo Exitoso!");
                             // The four derived fields below read the old EstatusTarjeta, so the
                             // status flip must stay after them. For example, an old status of 1
-                            // gives "Desbloquear", unlock_padlock and a switch value of false, and
-                            // then the status becomes 2.
+                            // gives "Desbloquear", unlock_padlock and the switch on, as loading
+                            // shows status 2, and then the status becomes 2. The switch is set
+                            // under SettingInitialToggle so its change asks for no PIN again.
                             Inicio.CuentasAhorro[CurrentCardPosition].EstatusTarjetaBloqueo = Inicio.CuentasAhorro[CurrentCardPosition].EstatusTarjeta == 1 ? "Desbloquear" : "Bloquear";
                             Inicio.CuentasAhorro[CurrentCardPosition].BloquoImageTarjeta = Inicio.CuentasAhorro[CurrentCardPosition].EstatusTarjeta == 1 ? "unlock_padlock" : "lock_padlock";
-                            Inicio.CuentasAhorro[CurrentCardPosition].SwitchTarjetaBloqueo = Inicio.CuentasAhorro[CurrentCardPosition].EstatusTarjeta == 1 ? false : true;
+                            SettingInitialToggle = true;
+                            Inicio.CuentasAhorro[CurrentCardPosition].SwitchTarjetaBloqueo = Inicio.CuentasAhorro[CurrentCardPosition].EstatusTarjeta == 1;
+                            SettingInitialToggle = false;
                             Inicio.CuentasAhorro[CurrentCardPosition].EstatusTarjeta = Inicio.CuentasAhorro[CurrentCardPosition].EstatusTarjeta == 1 ? 2 : 1;
                             Inicio.CuentasAhorro[CurrentCardPosition].MostrarTarjetaBloqueoLabel = Inicio.CuentasAhorro[CurrentCardPosition].TipoAhorro == "3";
                             return;
@@ -1114,6 +1117,7 @@ namespace Obverio.App.Banca.Views.ViewModels
                     SettingsService.IdUser = Inicio.IdCliente;
                     SettingsService.Nombre = Inicio.NombreCliente;
                     NameUser = Inicio.NombreCliente;
+                    Descuentos = Inicio.Descuentos;
                     SettingsService.ApellidoPaterno = Inicio.ApellidoPaternoCliente;
                     SettingsService.ApellidoMaterno = Inicio.ApellidoMaternoCliente;
                     SettingsService.NombreCompleto = Inicio.NombreCompletoCliente;

@@ -336,7 +336,7 @@ public class RedDescuentoViewModel : ViewModelBase
         try 
         {
             var rateding = await _descuentoService.GetCalificacionAsync(Descuento.Id, SettingsService.IdUser);
-            if(rateding != null)
+            if(rateding?.Count > 0)
             {
                 // A value that cannot be parsed leaves result at 0, and the cast truncates, so
                 // "4.7" becomes 4.

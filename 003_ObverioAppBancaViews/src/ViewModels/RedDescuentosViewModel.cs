@@ -337,9 +337,8 @@ namespace Obverio.App.Banca.Views.ViewModels
                 // An empty shop name becomes null so the service receives no name filter; null
                 // stays null and a whitespace-only name is passed through.
                 string nombreComercio = NombreComercio == string.Empty ? null : NombreComercio;
-                // The subcategory filter sends the selected item's IdCategoria, not a separate
-                // subcategory id.
-                string subCategoria = SubCategoriaSeleccionada?.IdCategoria.ToString();
+                // The subcategory filter sends the selected subcategory's own id.
+                string subCategoria = SubCategoriaSeleccionada?.Id.ToString();
                 var descuentosResponse = await _descuentoService.SearchDescuentosAsync(currentLocation.Item1, currentLocation.Item2, idCategoria, KmsRedondaSeleccionado, idProveedor, nombreComercio, subCategoria);
 
                 // With no results the current Descuentos list and the open filter panel are left

@@ -18,8 +18,13 @@ public class Telefono
         return (phone, new Apagar(phone, server));
     }
 
+    /// <summary>The state of a server started by Iniciar: what it recorded and the messages it sent.</summary>
+    public static global::Server.Estado Estado(IDisposable server) =>
+        (global::Server.Estado)((Apagar)server).Server.Services.GetService(typeof(global::Server.Estado));
+
     sealed class Apagar(BancaPhone phone, Microsoft.AspNetCore.Builder.WebApplication server) : IDisposable
     {
+        public Microsoft.AspNetCore.Builder.WebApplication Server => server;
         public void Dispose()
         {
             phone.Dispose();

@@ -14,6 +14,6 @@ public class Descuento
     public string ImageCupon { get; set; }
     public decimal Latitud { get; set; }
     public decimal Longitud { get; set; }
-    public string Distancia { get; set; }
+    public double Distancia { get; set; }
     public string TextoFavorito { get; set; }
 }

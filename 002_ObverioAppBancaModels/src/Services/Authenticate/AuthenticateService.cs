@@ -52,6 +52,8 @@ public class AuthenticateService : IAuthenticateService
         _settingsService.cambioDispositivo = sesion.cambioDispositivo;
         _settingsService.TelefonoWhatsapp = sesion.TelefonoWhatsapp;
         _settingsService.TelefonoSoporte = sesion.TelefonoSoporte;
+        // MainActivity keeps a tapped push authorisation only while this flag is set.
+        _settingsService.Logeado = true;
     }
 
     public async Task<OptTokenResponse> OptTokenAsync()

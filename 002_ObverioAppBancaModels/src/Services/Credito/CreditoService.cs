@@ -85,9 +85,7 @@ namespace Obverio.App.Banca.Models.Services.Credito
             {
 
                 var uri = UriHelper.CombineUri(_settingsService.DefaultEndpoint, "api/credito/terminosconvenio");
-                // The result of this first request is the one used as the terms.
                 var results = await  _requestProvider.PostAsync<TerminosCondicionesPrestamo>(uri, sendInfoPrestamo, _settingsService.Token, "");
-                Console.WriteLine("DBG: request Provider " + _requestProvider.PostAsync<TerminosCondicionesPrestamo>(uri, sendInfoPrestamo, _settingsService.Token, ""));
                 // Null is returned only when an exception occurs; a missing body gives default
                 // terms.
                 if (results != null)

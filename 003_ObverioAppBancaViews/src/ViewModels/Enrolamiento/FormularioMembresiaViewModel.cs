@@ -48,6 +48,7 @@ namespace Obverio.App.Banca.Views.ViewModels.Enrolamiento
         private bool isSmsVerifyPopupOpen;
         private string terminos;
         private string _codigoValidacion;
+        private RegistroMembresiaRequest registro;
 
         #endregion Private_Fields
 
@@ -176,9 +177,10 @@ namespace Obverio.App.Banca.Views.ViewModels.Enrolamiento
                     modelo.DatosDomicilio.Calle = DatoCliente.Direccion.Calle;
                     modelo.DatosDomicilio.NumExterior = DatoCliente.Direccion.CalleNumero;
                     modelo.DatosDomicilio.Municipio = DatoCliente.Direccion.DelegacionMunicipio;
-                    // Assigning the whole model raises change notification once, so the bindings
-                    // pick up every field at the same time.
+                    // Assigning the whole model raises change notification once (also when it is the
+                    // same instance), so the bindings pick up every field at the same time.
                     OnBoarding = modelo;
+                    OnPropertyChanged(nameof(OnBoarding));
                 }
                 catch (Exception ex)
                 {
@@ -209,7 +211,7 @@ namespace Obverio.App.Banca.Views.ViewModels.Enrolamiento
                 // on the terms popup with a message.
                 if (OnBoarding.AceptoTerminosCondiciones)
                 {
-                    RegistroMembresiaRequest registro = new RegistroMembresiaRequest
+                    registro = new RegistroMembresiaRequest
                     {
                         IdCliente = OnBoarding.IdCliente,
                         Nombre = OnBoarding.DatosPersonales.Nombre,
@@ -387,6 +389,14 @@ namespace Obverio.App.Banca.Views.ViewModels.Enrolamiento
                     if (response.Error)
                     {
                         await popupNavigation.PushAsync(new PopUpPage("Información", "-" + response.Message + "-"), true);
+                        return;
+                    }
+                    // With the phone verified, the membership registration built on accepting the
+                    // terms is sent.
+                    var responseRegistro = await _registroService.RegistroMembresia(registro);
+                    if (responseRegistro.Error)
+                    {
+                        await popupNavigation.PushAsync(new PopUpPage("Información", "-" + responseRegistro.Message + "-"), true);
                         return;
                     }
                     // The SMS popup is closed before navigating, so it does not stay open over the

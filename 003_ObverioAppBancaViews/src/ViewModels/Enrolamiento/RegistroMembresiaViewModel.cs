@@ -82,6 +82,7 @@ namespace Obverio.App.Banca.Views.ViewModels.Enrolamiento
                         await popupNavigation.PushAsync(new PopUpPage("Información", "-" + responseNewRegistro.Message + "-"), true);
                         return;
                     }
+                    OnBoardingModel.IdCliente = responseNewRegistro.Result.IdCliente;
                 }
                 catch (Exception ex)
                 {

@@ -380,7 +380,7 @@ namespace Obverio.App.Banca.Views.ViewModels.Prestamo
                 try
                 {
                     CodigoSeguridadResponse codigoSeguridadResponse = await _codigoSeguridadService.PostVerifyNipAsync(Nip);
-                    if (codigoSeguridadResponse.error)
+                    if (!codigoSeguridadResponse.error)
                     {
                         PrestamoSolicitud prestamoSolicitud = new PrestamoSolicitud()
                         {
@@ -426,7 +426,8 @@ namespace Obverio.App.Banca.Views.ViewModels.Prestamo
         }
 
         /// <summary>
-        /// Guarantors are validated once. Later calls do nothing while AvalesValidados stays true.
+        /// Guarantors are validated once, then the NIP popup opens. Later calls only open the NIP
+        /// popup while AvalesValidados stays true.
         /// </summary>
         private async Task ConfirmAsync()
         {
@@ -440,6 +441,7 @@ namespace Obverio.App.Banca.Views.ViewModels.Prestamo
                     await popupNavigation.PushAsync(new PopUpPage("Información", "Los avales fueron aprobados, y que puede continuar a solicitar el credito"), true);
                     AvalesValidados = true;
                 }
+                IsNipPopupOpen = true;
             });            
         }
 

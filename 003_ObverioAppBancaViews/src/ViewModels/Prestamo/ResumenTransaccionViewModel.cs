@@ -458,10 +458,11 @@ public class ResumenTransaccionViewModel : ViewModelBase, IQueryAttributable
 
                     IsNipPopupOpen = false;
 
-                    await popupNavigation.PushAsync(new PopUpPage("Información", "-" + response.Message + "-"), true);
                     // The absolute route "//Main/Inicio" resets the navigation stack, so back does
-                    // not return to this summary after the request is sent.
+                    // not return to this summary after the request is sent. The message is pushed
+                    // after it, since leaving this page pops the top popup.
                     await Shell.Current.GoToAsync($"//Main/Inicio?newLogin=false");
+                    await popupNavigation.PushAsync(new PopUpPage("Información", "-" + response.Message + "-"), true);
 
                 }
                 else
@@ -471,8 +472,8 @@ public class ResumenTransaccionViewModel : ViewModelBase, IQueryAttributable
             }
             catch (Exception ex)
             {
-                await popupNavigation.PushAsync(new PopUpPage("Información", "Puedes revisar tu solicitud en la pestaña de 'Préstamo'"), true);
                 await Shell.Current.GoToAsync($"//Main/Inicio?newLogin=false");
+                await popupNavigation.PushAsync(new PopUpPage("Información", "Puedes revisar tu solicitud en la pestaña de 'Préstamo'"), true);
             }
 
         });

@@ -138,6 +138,18 @@ public partial class PinView : ContentView
                 if (!handleTextPropertyChanged)
                     return;
 
+                // While the boxes take the text, their changes do not rebuild it (a partial text
+                // would go back to the view model and come back split).
+                splitting = true;
+                try { SplitText(); } finally { splitting = false; }
+            }
+        }
+
+        bool splitting;
+
+        private void SplitText()
+        {
+            {
                 // Text is indexed up to CharNumber - 1 with no length check. A Text shorter than
                 // CharNumber, such as "12" with CharNumber 4, throws at Text[2].
                 if (!string.IsNullOrEmpty(Text))
@@ -403,7 +415,7 @@ public partial class PinView : ContentView
         /// </summary>
         private void ChangeText()
         {
-            if (!ReadOnly)
+            if (!ReadOnly && !splitting)
             {
                 handleTextPropertyChanged = false;
                 Text = $"{Pin1}{Pin2}{Pin3}{Pin4}{Pin5}{Pin6}";

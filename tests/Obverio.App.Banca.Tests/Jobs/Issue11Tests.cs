@@ -1,0 +1,294 @@
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using Obverio.App.Banca.Host;
+using Obverio.App.Banca.Tests.Host;
+using Obverio.App.Banca.Views;
+using Obverio.App.Banca.Views.ViewModels;
+using Obverio.App.Banca.Views.Views;
+using static Server.J;
+
+namespace Obverio.App.Banca.Tests.Jobs;
+
+/// <summary>Sending money, QR and push authorisation, security code, support (issue 11).</summary>
+[Collection(Telefono.Nombre)]
+public class Issue11Tests
+{
+    const string Qr = "6f1c2d3e-0a4b-4c5d-9e8f-1a2b3c4d5e6f", Push = "a7d4e2f1-9c3b-4e5a-b6c7-d8e9f0a1b2c3";
+
+    static (BancaPhone phone, IDisposable server, global::Server.Estado estado) Entrar()
+    {
+        var (phone, server) = Telefono.Iniciar();
+        Sesion.IniciarSesion(phone);
+        return (phone, server, Telefono.Estado(server));
+    }
+
+    /// <summary>Inicio → the Nómina card (fingerprint) → CuentaPage → "Enviar" → the chosen group.</summary>
+    static string Enviar(BancaPhone phone, string medio)
+    {
+        phone.Tap("8219");
+        phone.Finger("ok");
+        Assert.True(phone.WaitFor(() => phone.CurrentPage is CuentaPage), phone.Show());
+        phone.Tap("Enviar");
+        return phone.Tap(medio);
+    }
+
+    static JsonObject Cuenta(global::Server.Estado estado) => estado.Cliente(1001).Por("Cuentas", "IdCuentaAhorro", 2001);
+
+    static string Codigo(global::Server.Estado estado) => Regex.Match(estado.Enviados.Last(), @"es (\d+)\.").Groups[1].Value;
+
+    [Fact]
+    public void J19_J20_Transferencia_a_cuenta_nueva_la_guarda_descuenta_y_abre_el_comprobante()
+    {
+        var (phone, server, estado) = Entrar();
+        using var _ = server;
+        Enviar(phone, "Transferencia SPEI");
+        Assert.True(phone.WaitFor(() => phone.CurrentPage is TransferenciaPage), phone.Show());
+        phone.Pick("Seleccione una opción...", "SPEI con comisión");
+        phone.Tap("Nueva");
+        phone.Tap("Nueva");
+        phone.Type("Nombre del beneficiario", "Carla Méndez");
+        Assert.Contains("▾ Banco: Santander", phone.Type("CLABE / No. Tarjeta", "014180655012345674"));
+        phone.Toggle("Guardar cuenta");
+        phone.Tap("Continuar");
+        phone.Type("EntryCantidad", "1000");
+        phone.Type("Ingresa el concepto", "Regalo");
+        phone.Type("Ingresa la referencia", "42");
+        var hoja = phone.Tap("Continuar");
+        Assert.Contains("Carla Méndez", hoja);
+        Assert.Contains("Santander", hoja);
+        phone.Tap("Enviar");
+        phone.Type("Ingresa tu código de seguridad", "1234");
+        phone.Tap("Continuar");
+
+        Assert.True(phone.WaitFor(() => phone.CurrentPage is ComprobantePage), phone.Show());
+        Assert.Contains("Carla Méndez", phone.Show());
+        var cuenta = Cuenta(estado);
+        Assert.Equal(18500.75m - 1000m - 5m, cuenta.D("SaldoAhorro")); // 0.5 % fee
+        var mov = cuenta.O("Movimientos").Single(m => m.S("Concepto") == "SPEI enviado - Regalo");
+        Assert.Equal("42", mov["Detalle"].S("Referencia"));
+        Assert.Contains(estado.Cliente(1001).O("Destinatarios"), d => d.S("Clabe") == "014180655012345674" && d.S("NBanco") == "014");
+        Assert.Contains(estado.Cliente(1001).O("Ubicaciones"), u => u.S("Operacion") == "1" && u.S("Id_operacion") == mov.S("IdTransaccion"));
+
+        phone.Back();
+        Assert.True(phone.WaitFor(() => phone.CurrentPage is CuentaPage), phone.Show());
+        Assert.Contains("SPEI enviado - Regalo", phone.Show());
+        Assert.Contains("$17,495.75", phone.Show());
+    }
+
+    [Fact]
+    public void J20_Reglas_de_la_transferencia_y_NIP_incorrecto()
+    {
+        var (phone, server, estado) = Entrar();
+        using var _ = server;
+        Enviar(phone, "Transferencia SPEI");
+        Assert.True(phone.WaitFor(() => phone.CurrentPage is TransferenciaPage), phone.Show());
+        string Falla(string mensaje) { var p = phone.Tap("Continuar"); phone.Tap("Ok"); Assert.Contains(mensaje, p); return p; }
+
+        Falla("Es necesario seleccionar una cuenta destino");
+        phone.Tap("Mamá");
+        Falla("Es necesario ingresar un monto mayor a 0");
+        phone.Type("EntryCantidad", "20000");
+        Falla("El monto no puede ser  mayor al saldo total de la cuenta");
+        phone.Type("EntryCantidad", "300");
+        Falla("Es necesario ingresar un concepto");
+        phone.Type("Ingresa el concepto", "Renta-mayo");
+        Falla("No se pueden incluir caracteres especiales en el concepto.");
+        phone.Type("Ingresa el concepto", "Renta mayo");
+        Falla("Es necesario seleccionar un medio de pago");
+        phone.Pick("Seleccione una opción...", "SPEI");
+        phone.Type("Ingresa la referencia", "0123");
+        Falla("La referencia no puede iniciar con 0");
+        phone.Type("Ingresa la referencia", "");
+
+        phone.Tap("Continuar");
+        phone.Tap("Enviar");
+        phone.Type("Ingresa tu código de seguridad", "9999");
+        Assert.Contains("-El código de seguridad es incorrecto.-", phone.Tap("Continuar"));
+        Assert.Equal(18500.75m, Cuenta(estado).D("SaldoAhorro"));
+
+        phone.Tap("Ok");
+        phone.Tap("Nueva");
+        phone.Tap("Nueva");
+        phone.Type("Nombre del beneficiario", "Luis");
+        phone.Type("CLABE / No. Tarjeta", "01418065501234");
+        Assert.Contains("La Clabe o No. Tarjeta debe tener más de 15 y menos de 18 caracteres", phone.Tap("Continuar"));
+    }
+
+    [Fact]
+    public void J21_Busca_un_destinatario_y_lo_elimina_deslizando()
+    {
+        var (phone, server, estado) = Entrar();
+        using var _ = server;
+        Enviar(phone, "Transferencia SPEI");
+        Assert.True(phone.WaitFor(() => phone.CurrentPage is TransferenciaPage), phone.Show());
+        phone.Tap("Buscar");
+        var lista = phone.Type("Buscar", "bru");
+        Assert.Contains("646180000205577120", lista);
+        Assert.DoesNotContain("012180001234567815", lista);
+        Assert.Contains("Has eliminado con éxito el destinatario.", phone.Tap("Eliminar"));
+        Assert.DoesNotContain(estado.Cliente(1001).O("Destinatarios"), d => d.L("IdDestinatario") == 3002);
+        Assert.DoesNotContain("Bruno", phone.Tap("Ok"));
+    }
+
+    [Fact]
+    public void J19_J22_Retiro_sin_tarjeta_da_el_codigo_y_respeta_sus_reglas()
+    {
+        var (phone, server, estado) = Entrar();
+        using var _ = server;
+        Enviar(phone, "Retiro sin tarjeta");
+        Assert.True(phone.WaitFor(() => phone.CurrentPage is RetiroAutoServicio), phone.Show());
+        string Falla(string mensaje) { var p = phone.Tap("Continuar"); phone.Tap("Ok"); Assert.Contains(mensaje, p); return p; }
+
+        phone.Type("EntryImporte", "7000");
+        Falla("El monto máximo por día es de: $6,000.00");
+        phone.Type("EntryImporte", "500");
+        phone.Type("EntryTelefono", "55443322");
+        Falla("debes ingresar un número de teléfono de 10 dígitos.");
+        phone.Type("EntryTelefono", "5544332211");
+        phone.Type("EntryCorreoElectronico", "ana@correo");
+        Falla("debes de ingresar un correo electrónico válido");
+        phone.Type("EntryCorreoElectronico", "ana.lopez@correo.mx");
+        Falla("debes aceptar los términos y condiciones.");
+        phone.Toggle("CheckTerminos");
+        phone.Tap("Continuar");
+        phone.Type("Ingresa tu código de seguridad", "1234");
+        phone.Tap("Continuar");
+
+        Assert.True(phone.WaitFor(() => phone.CurrentPage is ComprobanteRetiroAutoPage), phone.Show());
+        Assert.Contains("Comisión: $15.00", phone.Show());
+        var vm = (ComprobanteRetiroAutoViewModel)phone.CurrentPage.BindingContext;
+        Assert.NotNull(vm.CodeImage);
+        Assert.Equal(Codigo(estado), vm.SpeiDappResponse.Result.Codigo);
+        Assert.StartsWith("[SMS 5544332211]", estado.Enviados.First(m => m.Contains("código de retiro")));
+        Assert.Equal(18500.75m - 515m, Cuenta(estado).D("SaldoAhorro"));
+    }
+
+    [Fact]
+    public void J19_Envio_desactivado_o_grupo_sin_opciones_muestra_el_aviso()
+    {
+        var (phone, server, estado) = Entrar();
+        using var _ = server;
+        estado.D["MediosPagoAgrupado"][1]["MediosPago"] = new JsonArray();
+        Assert.Contains("actualmente no cuenta con opciones disponibles", Enviar(phone, "Retiro sin tarjeta"));
+        phone.Tap("Ok");
+        estado.D["App"]["enviar"] = new JsonObject { ["habilitado"] = false, ["mensaje"] = "Envíos en mantenimiento" };
+        phone.Tap("Enviar");
+        Assert.Contains("-Envíos en mantenimiento-", phone.Tap("Transferencia SPEI"));
+        Assert.IsType<CuentaPage>(phone.CurrentPage);
+    }
+
+    [Fact]
+    public void J24_Autoriza_un_QR_con_la_huella_y_rechaza_lo_que_no_es_GUID()
+    {
+        var (phone, server, estado) = Entrar();
+        using var _ = server;
+        phone.Tap("QR");
+        Assert.Contains("El código QR no es correcto", phone.Qr("https://pago.example/123"));
+        phone.Tap("Ok");
+        Assert.True(phone.WaitFor(() => phone.CurrentPage is InicioPage), phone.Show());
+
+        phone.Tap("QR");
+        phone.Qr(Qr);
+        Assert.Contains("Transferencia realizada con éxito.", phone.Finger("ok"));
+        Assert.True(phone.WaitFor(() => phone.CurrentPage is InicioPage), phone.Show());
+        var a = estado.D.Por("Autorizaciones", "Codigo", Qr);
+        Assert.Equal("Autorizada", a.S("Estatus"));
+        Assert.Equal(18500.75m - 249.9m, Cuenta(estado).D("SaldoAhorro"));
+    }
+
+    [Fact]
+    public void J25_Notificacion_de_autorizacion_solo_con_sesion_y_se_acepta_con_la_huella()
+    {
+        var (phone, server) = Telefono.Iniciar();
+        using var _ = server;
+        var estado = Telefono.Estado(server);
+        Obverio.App.Banca.Models.Services.Settings.GlobalSetting.Logeado = false; // a new app process: no session yet
+        var parametros = "{'Codigo':'" + Push + "','FechaExpiracion':'2030-01-01T00:00:00'}";
+        Assert.True(phone.WaitFor(() => phone.CurrentPage is IntroPage), phone.Show());
+        phone.Notify("AutorizacionTransferencia", parametros, "Autoriza tu compra", "Compra en ModaMX");
+        Assert.IsType<IntroPage>(phone.CurrentPage);
+        Sesion.IniciarSesion(phone);
+        Assert.DoesNotContain("Autorizar transferencia", phone.Show());
+
+        phone.Notify("AutorizacionTransferencia", parametros, "Autoriza tu compra", "Compra en ModaMX");
+        Assert.True(phone.WaitFor(() => phone.Show().Contains("Autorizar transferencia")), phone.Show());
+        phone.Tap("Aceptar");
+        Assert.Contains("-Se autorizó el pago de $850.00 a Tienda en línea ModaMX.-", phone.Finger("ok"));
+        Assert.Equal("Autorizada", estado.D.Por("Autorizaciones", "Codigo", Push).S("Estatus"));
+    }
+
+    [Fact]
+    public void J27_Olvide_mi_codigo_desde_el_QR_lo_cambia_por_correo_y_el_nuevo_autoriza()
+    {
+        var (phone, server, estado) = Entrar();
+        using var _ = server;
+        phone.Tap("QR");
+        phone.Qr(Qr);
+        phone.Finger("cancel");
+        phone.Tap("¿Olvidaste tu código de seguridad?");
+        Assert.True(phone.WaitFor(() => phone.CurrentPage is RecuperaCodigoPage), phone.Show());
+
+        Assert.Contains("Escriba el nuevo código de seguridad", phone.Tap("Crear"));
+        phone.Tap("Ok");
+        phone.Type("Nuevo código de seguridad", "482916");
+        Assert.Contains("Seleccione un método de confirmación", phone.Tap("Crear"));
+        phone.Tap("Ok");
+        phone.Type("Nuevo código de seguridad", "482916");
+        phone.Toggle("emailSwitch");
+        phone.Tap("Crear");
+        Assert.StartsWith("[E-mail ana.lopez@correo.mx]", estado.Enviados.Last());
+        phone.Type("SecurityEntry2", Codigo(estado));
+        Assert.Contains("Tu código de seguridad ha sido cambiado con éxito", phone.Tap("Continuar"));
+        Assert.Equal("482916", estado.Cliente(1001).S("Nip"));
+
+        phone.Tap("Continuar");
+        Assert.True(phone.WaitFor(() => phone.CurrentPage is QRScanPage), phone.Show());
+        phone.Qr(Qr);
+        phone.Finger("cancel");
+        phone.Type("SecurityEntry", "482916");
+        Assert.Contains("Transferencia realizada con éxito.", phone.Tap("Continuar"));
+    }
+
+    [Fact]
+    public void J27_Sin_codigo_la_cuenta_pide_crearlo_por_SMS_y_un_envio_fallido_no_se_da_por_hecho()
+    {
+        var (phone, server, estado) = Entrar();
+        using var _ = server;
+        estado.Cliente(1001).Remove("Nip");
+        phone.Tap("8219");
+        phone.Finger("ok");
+        Assert.True(phone.WaitFor(() => phone.CurrentPage is CuentaPage), phone.Show());
+        phone.Tap("BtnBloquearTajeta");
+        Assert.True(phone.WaitFor(() => phone.Show().Contains("Recupera tu código de seguridad")), phone.Show());
+
+        phone.Type("Ingresa tu código de seguridad", "12");
+        phone.Toggle("SMS");
+        Assert.Contains("-El código de seguridad debe tener de 4 a 6 dígitos.-", phone.Tap("Crear"));
+        phone.Tap("Ok");
+        phone.Type("Ingresa tu código de seguridad", "2468");
+        phone.Toggle("SMS");
+        Assert.Contains("Confirmación enviada con éxito", phone.Tap("Crear"));
+        phone.Tap("Ok");
+        Assert.Contains("Escriba el código de validación", phone.Tap("Validar"));
+        phone.Tap("Ok");
+        phone.Type("Ingresa el código de validación", Codigo(estado));
+        Assert.Contains("Confirmación con éxito", phone.Tap("Validar"));
+        Assert.Equal("2468", estado.Cliente(1001).S("Nip"));
+    }
+
+    [Fact]
+    public void J28_Soporte_abre_WhatsApp_y_el_telefono_guardados_al_entrar()
+    {
+        var (phone, server, _) = Entrar();
+        using var __ = server;
+        phone.Tap("U+E946");
+        phone.Tap("Whatsapp");
+        Assert.Contains(phone.Log, l => l.Contains("abre https://api.whatsapp.com/send?phone=5215512340000&text="));
+        phone.Tap("8219");
+        phone.Finger("ok");
+        Assert.True(phone.WaitFor(() => phone.CurrentPage is CuentaPage), phone.Show());
+        phone.Tap("U+E946");
+        phone.Tap("Teléfono");
+        Assert.Contains(phone.Log, l => l.Contains("llama a 5555123400"));
+    }
+}
