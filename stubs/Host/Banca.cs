@@ -158,10 +158,10 @@ public class BancaPhone : Phone
         _ => base.Describe(e),
     };
 
-    /// <summary>A map: where it is centred and its pins (set, or made from its items).</summary>
+    /// <summary>A map: where it is centred and its pins.</summary>
     static string Mapa(Microsoft.Maui.Controls.Maps.Map m)
     {
-        var pins = m.Pins.Concat(m.ItemsSource?.OfType<Microsoft.Maui.Controls.Maps.Pin>() ?? []).ToList();
+        var pins = m.Pins;
         var centro = m.VisibleRegion is { } r ? $" en {r.Center.Latitude:0.####}, {r.Center.Longitude:0.####}" : "";
         return $"(mapa{centro}, {pins.Count} marcas{string.Concat(pins.Where(p => !string.IsNullOrEmpty(p.Label)).Select(p => "; " + p.Label))}: mapa <lat> <lon>)";
     }

@@ -216,7 +216,7 @@ public partial class Phone
         if (root == null && System.Text.RegularExpressions.Regex.Match(what, @"^#(\d+)\s+(.+)$") is { Success: true } m)
             return Walk(Top).Where(e => _items.TryGetValue(e, out _)).ElementAtOrDefault(int.Parse(m.Groups[1].Value) - 1) is { } row ? Find(m.Groups[2].Value, kind, row) : null;
         var all = Walk(root ?? Top).Where(e => e is not VisualElement { IsVisible: false }).ToList();
-        string Words(Element e) => (e switch { Label l => Text(l), Span s => s.Text, Button b => b.Text, RadioButton r => r.Content?.ToString(), InputView i => i.Placeholder, Picker p => p.Title, _ => null })?.Trim();
+        string Words(Element e) => (e switch { Label l => Text(l), Span s => s.Text, Button b => b.Text, RadioButton r => r.Content?.ToString(), InputView i => i.Placeholder, Picker p => p.Title, Image => "(imagen)", _ => null })?.Trim();
         var found = all.Where(e => string.Equals(NameOf(e), what, StringComparison.OrdinalIgnoreCase)).LastOrDefault(kind)
             ?? all.Where(e => NameOf(e)?.Split('.').Contains(what, StringComparer.OrdinalIgnoreCase) == true).LastOrDefault(kind)
             ?? all.Where(e => string.Equals(Words(e), what, StringComparison.OrdinalIgnoreCase)).LastOrDefault(kind)
