@@ -272,8 +272,10 @@ public partial class Phone
     public string Swipe(string what, bool right) => Act(() =>
     {
         static PanGestureRecognizer Pan(Element x) => (x as View)?.GestureRecognizers.OfType<PanGestureRecognizer>().FirstOrDefault();
-        var e = string.IsNullOrWhiteSpace(what) ? Walk(Top).LastOrDefault(x => Pan(x) != null) : Find(what, x => Walk(x).Any(y => Pan(y) != null));
-        var view = (string.IsNullOrWhiteSpace(what) ? e : Walk(e ?? Top).FirstOrDefault(x => Pan(x) != null)) ?? throw new HostException("no hay nada que deslizar");
+        // the element, or the nearest one around it that takes a pan
+        static Element Panned(Element x) { for (var p = x; p != null && p is not Page; p = p.Parent) if (Pan(p) != null) return p; return null; }
+        var view = (string.IsNullOrWhiteSpace(what) ? Walk(Top).LastOrDefault(x => Pan(x) != null) : Panned(Find(what, x => Panned(x) != null)))
+            ?? throw new HostException($"no hay nada que deslizar{(what == "" ? "" : $" con \"{what}\"")}");
         var pan = (IPanGestureController)Pan(view);
         pan.SendPanStarted(view, 1);
         foreach (var x in new[] { 100, 250, 400 }) pan.SendPan(view, right ? x : -x, 0, 1);

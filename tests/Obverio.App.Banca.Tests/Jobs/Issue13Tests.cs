@@ -1,0 +1,276 @@
+using System.Text.Json.Nodes;
+using Microsoft.Extensions.DependencyInjection;
+using Obverio.App.Banca.Host;
+using Obverio.App.Banca.Tests.Host;
+using Obverio.App.Banca.Views;
+using Obverio.App.Banca.Views.Categorias;
+using Obverio.App.Banca.Views.Views;
+using Obverio.App.Banca.Views.Views.Categorias;
+using Obverio.App.Banca.Views.Views.Controls;
+using Estado = Server.Estado;
+using static Server.J;
+
+namespace Obverio.App.Banca.Tests.Jobs;
+
+/// <summary>Issue 13: membership, benefits and coupons, insurance, assistance, the discount network (as Ana).</summary>
+[Collection(Telefono.Nombre)]
+public class Issue13Tests
+{
+    /// <summary>The server (its data arranged first) and the app, signed in as Ana on her phone.</summary>
+    sealed class Ana : IDisposable
+    {
+        public readonly BancaPhone Phone;
+        public readonly Estado Estado;
+        public readonly JsonObject Cliente, Membresia;
+        readonly Microsoft.AspNetCore.Builder.WebApplication server;
+
+        public Ana(Action<Ana> datos = null)
+        {
+            server = global::Server.ServidorApi.Iniciar("--urls", "http://127.0.0.1:0");
+            Estado = server.Services.GetRequiredService<Estado>();
+            Cliente = Estado.Cliente(1001);
+            Membresia = Estado.D.Por("Membresias", "Id", 1);
+            datos?.Invoke(this);
+            Phone = BancaPhone.Start(server.Urls.First() + "/", Directory.CreateTempSubdirectory("obverio-").FullName);
+            Sesion.IniciarSesion(Phone);
+        }
+
+        public void Dispose()
+        {
+            Phone.Dispose();
+            server.StopAsync().GetAwaiter().GetResult();
+        }
+
+        public bool Espera(string texto, int ms = 20000) => Phone.WaitFor(() => Phone.Show().Contains(texto), ms);
+
+        public void Ve(string texto) => Assert.True(Espera(texto), Phone.Show());
+
+        public JsonObject Cupon(long id) => Membresia.Por("Cupones", "Id", id);
+
+        /// <summary>The Membresía tab, past its splash.</summary>
+        public void Membresia_()
+        {
+            Phone.Tab("Membresía");
+            Ve("Mis Beneficios");
+        }
+    }
+
+    [Fact]
+    public void J29_Membresia_muestra_los_mosaicos_de_sus_banderas_y_los_terminos_en_WebView()
+    {
+        using var a = new Ana(x => x.Membresia["Seguros"] = false);
+        a.Membresia_();
+        var pantalla = a.Phone.Show();
+        Assert.Contains("MEM-000101", pantalla);
+        foreach (var m in new[] { "Beneficios Especiales", "Asistencias", "Mis préstamos", "Mi trabajo", "Red de descuentos" }) Assert.Contains(m, pantalla);
+        Assert.DoesNotContain("Seguros", pantalla);
+
+        a.Phone.Tap("Términos y condiciones");
+        Assert.True(a.Phone.WaitFor(() => a.Phone.CurrentPage is WebViewPage), a.Phone.Show());
+        a.Ve("(web: https://www.obverio.example/membresia/terminos.html)");
+        Assert.DoesNotContain("cargando", a.Phone.Show());
+    }
+
+    [Fact]
+    public void J29_Sin_membresia_solo_Beneficios_Especiales_y_los_terminos_avisan()
+    {
+        using var a = new Ana(x => x.Cliente["IdMembresia"] = 0);
+        a.Phone.Tab("Membresía");
+        a.Ve("Beneficios Especiales");
+        Assert.DoesNotContain("Red de descuentos", a.Phone.Show());
+        a.Phone.Tap("Términos y condiciones");
+        a.Ve("-Aun no cuentas con una membresía, contacta a tu administrador-");
+        Assert.IsType<MembresiaPage>(a.Phone.CurrentPage);
+    }
+
+    [Fact]
+    public void J30_Obtener_cupon_da_folio_vigencia_y_codigo_128_el_servidor_lo_cuenta_y_el_beneficio_se_abre()
+    {
+        using var a = new Ana();
+        a.Phone.Tap("Beneficios");
+        a.Ve("Obtener cupón");
+        a.Phone.Tap("Obtener cupón");
+        a.Ve("Cupón obtenido");
+        var redencion = Assert.Single(a.Cupon(601).O("Redenciones"));
+        Assert.Equal("CINE-24A1", redencion.S("Folio"));
+        Assert.Equal(4, a.Cupon(601).A("Folios").Count);
+
+        a.Phone.Tap("Ok");
+        a.Phone.Tap("Ver cupón disponible");
+        a.Ve("CINE-24A1");
+        a.Phone.Tap("Descargar imagen");
+        a.Ve("ÌCINE-24A1!Î"); // Code 128: start B, the folio, its check character, stop
+        Assert.Contains("Vigencia: " + a.Estado.Arranque.AddDays(120).ToString("dd, MMMM, yyyy", Estado.Mx), a.Phone.Show());
+        a.Phone.Tap("Cancelar");
+
+        a.Phone.Tap("Descuentos en farmacias");
+        Assert.True(a.Phone.WaitFor(() => a.Phone.CurrentPage is BeneficioEspecialPage), a.Phone.Show());
+        a.Ve("No. de Membresía: MEM-000101");
+        a.Phone.Tap("Llamar");
+        Assert.Contains("(dispositivo) llama a 5555123405", a.Phone.Log);
+        a.Phone.Tap("Términos y Condiciones");
+        a.Ve("(web: https://www.obverio.example/beneficios/farmacias)");
+    }
+
+    [Fact]
+    public void J30_Cupon_rechazado_avisa_y_los_cupones_vencidos_no_se_muestran()
+    {
+        using var a = new Ana(x => x.Cupon(602)["VigenciaDias"] = 0);
+        a.Phone.Tap("Beneficios");
+        a.Ve("Obtener cupón");
+        Assert.DoesNotContain("Café gratis", a.Phone.Show());
+
+        lock (a.Estado.Candado) a.Cupon(601).A("Folios").Clear(); // the last folios went to others meanwhile
+        a.Phone.Tap("Obtener cupón");
+        a.Ve("Ocurrio un problema al obtener el cupón");
+        Assert.Empty(a.Cupon(601).O("Redenciones"));
+    }
+
+    [Fact]
+    public void J31_Seguro_con_coberturas_llamada_enlace_y_terminos()
+    {
+        using var a = new Ana();
+        a.Phone.Tap("Seguros");
+        a.Phone.Tap("Gastos médicos por accidente");
+        Assert.True(a.Phone.WaitFor(() => a.Phone.CurrentPage is SeguroPage), a.Phone.Show());
+        a.Ve("Hasta $20,000.00 por evento.");
+        a.Phone.Tap("Llamar");
+        a.Phone.Tap("Abrir enlace");
+        Assert.Contains("(dispositivo) llama a 5555123402", a.Phone.Log);
+        Assert.Contains("(dispositivo) abre https://www.obverio.example/seguros/reembolso", a.Phone.Log);
+        a.Phone.Tap("Términos y Condiciones");
+        a.Ve("(web: https://www.obverio.example/seguros/gma-terminos.pdf)");
+    }
+
+    [Fact]
+    public void J32_Asistencia_con_llamada_y_terminos()
+    {
+        using var a = new Ana();
+        a.Phone.Tap("Asistencias");
+        a.Phone.Tap("Asistencia vial");
+        Assert.True(a.Phone.WaitFor(() => a.Phone.CurrentPage is AsistenciaPage), a.Phone.Show());
+        a.Ve("Dos servicios de grúa al año, hasta 50 km.");
+        a.Phone.Tap("Llamar");
+        Assert.Contains("(dispositivo) llama a 5555123404", a.Phone.Log);
+        a.Phone.Tap("Términos y Condiciones");
+        a.Ve("(web: https://www.obverio.example/membresia/vial.html)");
+    }
+
+    [Fact]
+    public void J33_Tarjetas_cercanas_like_al_deslizar_y_categorias_con_sus_marcas()
+    {
+        using var a = new Ana();
+        a.Membresia_();
+        a.Phone.Tap("Red de descuentos");
+        a.Ve("Cine Plaza Reforma"); // nearest to the phone first
+        a.Phone.Swipe("", right: true);
+        Assert.True(a.Phone.WaitFor(() => a.Cliente.A("Likes").Count == 1), a.Phone.Show());
+        Assert.Equal(5, (long)a.Cliente.A("Likes")[0]);
+        a.Phone.Swipe("", right: false); // Cafetería La Esquina: no like
+        a.Ve("Tacos El Güero");
+        Assert.Single(a.Cliente.A("Likes"));
+
+        a.Phone.Tap("BtnCategorias");
+        Assert.True(a.Phone.WaitFor(() => a.Phone.CurrentPage is CategoriasPage), a.Phone.Show());
+        a.Phone.Type("Buscar", "sal");
+        a.Phone.Tap("Salud");
+        Assert.True(a.Phone.WaitFor(() => a.Phone.CurrentPage is DetalleCategoriaPage), a.Phone.Show());
+        a.Ve("2 marcas; Laboratorio Clínico Vida; Farmacia Salud");
+        Assert.Contains("a 4.25 km", a.Phone.Show());
+        a.Phone.Tap("Farmacia Salud");
+        Assert.True(a.Phone.WaitFor(() => a.Phone.CurrentPage is RedDescuentoPage), a.Phone.Show());
+        a.Ve("Av. Coyoacán 1435, Del Valle");
+    }
+
+    [Fact]
+    public void J33_Filtro_por_subcategoria_punto_del_mapa_y_sin_coincidencias()
+    {
+        using var a = new Ana();
+        a.Phone.Tap("Ver categorías");
+        a.Ve("Cine Plaza Reforma");
+        a.Phone.Tap("U+E93D");
+        a.Phone.Pick("Proveedor", "Red Salud+");
+        a.Phone.Pick("Categorias", "Salud");
+        a.Phone.Pick("Subcategoría", "Laboratorios");
+        a.Phone.Tap("Buscar");
+        a.Ve("Laboratorio Clínico Vida");
+        Assert.DoesNotContain("Farmacia Salud", a.Phone.Show());
+
+        a.Phone.Tap("U+E93D");
+        a.Phone.Type("Introduce un comercio", "Zapatería");
+        a.Phone.Tap("Buscar");
+        a.Ve("No se encontrarón coincidencias");
+        a.Phone.Tap("Ok");
+
+        a.Phone.Tap("U+E954");
+        Assert.True(a.Phone.WaitFor(() => a.Phone.CurrentPage is MapPage), a.Phone.Show());
+        a.Phone.Run("mapa 20.6767 -103.3475"); // Guadalajara
+        a.Phone.Tap("Elegir Ubicación");
+        a.Ve("Tortas La Central");
+        Assert.DoesNotContain("Cine Plaza Reforma", a.Phone.Show());
+    }
+
+    [Fact]
+    public void J34_Like_mapa_y_cupon_sin_calificacion_previa_con_imagen_y_calificacion()
+    {
+        using var a = new Ana();
+        a.Phone.Tap("Tacos El Güero");
+        Assert.True(a.Phone.WaitFor(() => a.Phone.CurrentPage is RedDescuentoPage), a.Phone.Show());
+        a.Phone.Tap("U+E947");
+        a.Ve("Descuento guardado como favorito");
+        Assert.Equal(2, (long)Assert.Single(a.Cliente.A("Likes")));
+        a.Phone.Tap("Ok");
+        a.Phone.Tap("Cómo llegar");
+        Assert.Contains("(dispositivo) mapa en 19.427, -99.1677", a.Phone.Log);
+
+        a.Phone.Tap("Ver cupón");
+        a.Ve("¿Canjeaste el cupón?");
+        Assert.DoesNotContain("Ocurrió un error", a.Phone.Show());
+        a.Phone.Tap("(imagen)");
+        Assert.True(a.Phone.WaitFor(() => a.Phone.CurrentPage is ImagePage), a.Phone.Show());
+        a.Phone.Back();
+        a.Phone.Tap("Sí");
+        a.Phone.Tap("U+E96C"); // the fifth star
+        a.Phone.Tap("Calificar");
+        Assert.True(a.Phone.WaitFor(() => a.Cliente.O("Calificaciones").Any()), a.Phone.Show());
+        var cal = Assert.Single(a.Cliente.O("Calificaciones"));
+        Assert.Equal((2L, "5"), (cal.L("IdDescuento"), cal.S("Calificacion")));
+    }
+
+    [Fact]
+    public void J34_Calificacion_previa_se_actualiza_y_el_reporte_pide_foto_y_comentario()
+    {
+        using var a = new Ana(x => x.Cliente.A("Calificaciones").Add(new JsonObject { ["Id"] = 77, ["IdDescuento"] = 1, ["Calificacion"] = "3" }));
+        a.Phone.Tap("Cafetería La Esquina");
+        a.Phone.Tap("Ver cupón");
+        a.Phone.Tap("Sí");
+        a.Ve("Califica tu experiencia");
+        var estrellas = a.Phone.Show().Split('\n').SkipWhile(l => l != "Califica tu experiencia").Skip(1).Take(5);
+        Assert.Equal(new[] { "U+E981", "U+E981", "U+E981", "U+E96C", "U+E96C" }, estrellas.Select(l => l[..6]));
+        a.Phone.Tap("U+E96C");
+        a.Phone.Tap("Calificar");
+        Assert.True(a.Phone.WaitFor(() => a.Cliente.O("Calificaciones").Single().S("Calificacion") == "5"), a.Phone.Show());
+        Assert.Equal(77, a.Cliente.O("Calificaciones").Single().L("Id"));
+
+        a.Phone.Back();
+        a.Phone.Tap("Cafetería La Esquina");
+        a.Phone.Tap("Ver cupón");
+        a.Phone.Tap("No");
+        a.Phone.Tap("Enviar");
+        a.Ve("Suba la foto para continuar");
+        a.Phone.Tap("Ok");
+        var foto = Path.Combine(a.Phone.DataDir, "ticket.png");
+        File.WriteAllBytes(foto, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4z8AAAAMBAQDJ/pLvAAAAAElFTkSuQmCC"));
+        a.Phone.Tap("Tomar una foto");
+        a.Phone.Photo(foto);
+        a.Ve("[Actualizar foto]");
+        a.Phone.Tap("Enviar");
+        a.Ve("Escriba su comentario para continuar");
+        a.Phone.Tap("Ok");
+        a.Phone.Type("Escribe tu comentario", "No respetaron el descuento");
+        a.Phone.Tap("Enviar");
+        Assert.True(a.Phone.WaitFor(() => a.Estado.D.O("Reportes").Any()), a.Phone.Show());
+        var r = a.Estado.D.O("Reportes").Single();
+        Assert.Equal(("1", "No respetaron el descuento", 1L, new FileInfo(foto).Length), (r.S("TipoReporte"), r.S("ComentarioReporte"), r.L("IdDescuento"), r.L("TamanoImagen")));
+    }
+}
