@@ -91,7 +91,9 @@ public class BancaPhone : Phone
     });
 
     /// <summary>The user touches the screen (Android calls OnUserInteraction before the touch goes to the app).</summary>
-    public string Touch() => Act(() => Activity.OnUserInteraction());
+    public string Touch() => Touch(() => { });
+
+    protected override void Touched() => Activity?.OnUserInteraction();
 
     /// <summary>The camera sees this file: it answers the open camera (MediaPicker) or the camera views waiting for a
     /// photo (a capture of CustomCameraPage, the current challenge of FaceCameraPage), and later captures.</summary>

@@ -236,7 +236,7 @@ public partial class Phone
 
     static readonly MethodInfo SendTapped = typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
 
-    public string Tap(string what) => Act(() =>
+    public string Tap(string what) => Touch(() =>
     {
         // the tab bar (when shown, with nothing over the page): a tab by its title
         if (!Overlays().Any() && Window.Page is Shell shell && Shell.GetTabBarIsVisible(CurrentPage)
@@ -269,7 +269,7 @@ public partial class Phone
 
     /// <summary>The finger drags what takes a pan (found as for a tap; by default the last one, on top) to the left or
     /// right, farther than a swipe needs.</summary>
-    public string Swipe(string what, bool right) => Act(() =>
+    public string Swipe(string what, bool right) => Touch(() =>
     {
         static PanGestureRecognizer Pan(Element x) => (x as View)?.GestureRecognizers.OfType<PanGestureRecognizer>().FirstOrDefault();
         // the element, or the nearest one around it that takes a pan
@@ -283,7 +283,7 @@ public partial class Phone
     });
 
     /// <summary>Touches a tab of the Shell's tab bar, by its title.</summary>
-    public string Tab(string title) => Act(() =>
+    public string Tab(string title) => Touch(() =>
     {
         var item = (Window.Page as Shell)?.CurrentItem ?? throw new HostException("no hay pestañas");
         var section = item.Items.FirstOrDefault(i => i.IsVisible && string.Equals(i.Title, title.Trim(), StringComparison.OrdinalIgnoreCase))
@@ -292,10 +292,10 @@ public partial class Phone
     });
 
     /// <summary>Types into an entry, found by x:Name, placeholder or the label before it (in a control of the app, its entry).</summary>
-    public string Type(string what, string text) => Act(() =>
+    public string Type(string what, string text) => Touch(() =>
         (Input<InputView>(Find(what, x => Input<InputView>(x) != null)) ?? throw new HostException($"no hay entrada \"{what}\"")).Text = text);
 
-    public string Toggle(string what) => Act(() =>
+    public string Toggle(string what) => Touch(() =>
     {
         var e = Find(what, x => Input<Switch>(x) != null || Input<CheckBox>(x) != null || Radio(x) != null) ?? throw new HostException($"no hay interruptor \"{what}\"");
         if (Input<Switch>(e) is { } s) s.IsToggled = !s.IsToggled;
@@ -307,7 +307,7 @@ public partial class Phone
     static RadioButton Radio(Element e) => e as RadioButton ?? (e is Label { Parent: Layout row } ? row.OfType<RadioButton>().SingleOrDefault() : null);
 
     /// <summary>Picks an option of a picker (by its text, whole or part), or a date (dd/MM/yyyy) of a date picker.</summary>
-    public string Pick(string what, string option) => Act(() =>
+    public string Pick(string what, string option) => Touch(() =>
     {
         var e = Find(what, x => Input<Picker>(x) != null || Input<DatePicker>(x) != null) ?? throw new HostException($"no hay selector \"{what}\"");
         if (Input<DatePicker>(e) is { } dp) { dp.Date = DateTime.ParseExact(option, "dd/MM/yyyy", null); return; }
@@ -332,7 +332,7 @@ public partial class Phone
     };
 
     /// <summary>The back button: cancels the camera, else closes what is on top, else the modal page, else goes back in the Shell.</summary>
-    public string Back() => Act(() =>
+    public string Back() => Touch(() =>
     {
         if (TakePhoto(null) || BackOverlay()) return;
         if (Window.Navigation.ModalStack.LastOrDefault() is { } modal) { if (!modal.SendBackButtonPressed()) _ = Window.Navigation.PopModalAsync(); }
@@ -347,6 +347,11 @@ public partial class Phone
         Walk(_dialogs[^1]).OfType<Button>().Last().SendClicked();
         return true;
     }
+
+    /// <summary>The user's finger on the screen: the platform hears of the touch first (<see cref="Touched"/>).</summary>
+    public string Touch(Action a) => Act(() => { Touched(); a(); });
+
+    protected virtual void Touched() { }
 
     /// <summary>Does something on the UI thread, lets the app work, and returns the screen.</summary>
     public string Act(Action a)

@@ -36,7 +36,7 @@ public partial class Phone
 
     /// <summary>The user scrolls the scroll view or list named <paramref name="what"/> (or the last one on screen) to
     /// <paramref name="y"/> (its end when none is given).</summary>
-    public string Scroll(string what, double y = 100000) => Act(() =>
+    public string Scroll(string what, double y = 100000) => Touch(() =>
     {
         var v = Walk(Top).Where(e => e is ScrollView or ListView or ItemsView && (what == "" || string.Equals(NameOf(e), what, StringComparison.OrdinalIgnoreCase)))
             .LastOrDefault() ?? throw new HostException($"no hay una lista o vista desplazable \"{what}\"");
