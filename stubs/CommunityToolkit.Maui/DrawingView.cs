@@ -1,6 +1,7 @@
 // Stand-in for CommunityToolkit.Maui (Core.IDrawingLine, Views.DrawingLine, Views.DrawingView): the
 // signature pad. The lines are drawn with the finger on a device; here the host adds them to Lines.
-// GetImageStream really draws the lines with SkiaSharp into a PNG of the wanted size.
+// GetImageStream really draws the lines with SkiaSharp into a PNG of the wanted size, in the toolkit's
+// default ink (black, 5 wide: the app sets no other).
 using System.Collections.ObjectModel;
 using CommunityToolkit.Maui.Core;
 using SkiaSharp;
@@ -9,9 +10,7 @@ namespace CommunityToolkit.Maui.Core
 {
     public interface IDrawingLine
     {
-        ObservableCollection<PointF> Points { get; set; }
-        Color LineColor { get; set; }
-        float LineWidth { get; set; }
+        ObservableCollection<PointF> Points { get; }
     }
 }
 
@@ -19,9 +18,7 @@ namespace CommunityToolkit.Maui.Views
 {
     public class DrawingLine : IDrawingLine
     {
-        public ObservableCollection<PointF> Points { get; set; } = new();
-        public Color LineColor { get; set; } = Colors.Black;
-        public float LineWidth { get; set; } = 5;
+        public ObservableCollection<PointF> Points { get; } = new();
     }
 
     public class DrawingView : View
@@ -49,18 +46,18 @@ namespace CommunityToolkit.Maui.Views
 
             using var surface = SKSurface.Create(new SKImageInfo((int)desiredSize.Width, (int)desiredSize.Height));
             var canvas = surface.Canvas;
-            canvas.Clear(ToSkia(background ?? Colors.Transparent));
+            canvas.Clear(new SKColor((byte)(background.Red * 255), (byte)(background.Green * 255), (byte)(background.Blue * 255), (byte)(background.Alpha * 255)));
+            using var paint = new SKPaint
+            {
+                Color = SKColors.Black,
+                StrokeWidth = 5 * scale,
+                Style = SKPaintStyle.Stroke,
+                StrokeCap = SKStrokeCap.Round,
+                StrokeJoin = SKStrokeJoin.Round,
+                IsAntialias = true
+            };
             foreach (var line in lines)
             {
-                using var paint = new SKPaint
-                {
-                    Color = ToSkia(line.LineColor ?? Colors.Black),
-                    StrokeWidth = line.LineWidth * scale,
-                    Style = SKPaintStyle.Stroke,
-                    StrokeCap = SKStrokeCap.Round,
-                    StrokeJoin = SKStrokeJoin.Round,
-                    IsAntialias = true
-                };
                 using var path = new SKPath();
                 foreach (var p in line.Points)
                 {
@@ -74,7 +71,5 @@ namespace CommunityToolkit.Maui.Views
             using var data = image.Encode(SKEncodedImageFormat.Png, 100);
             return Task.FromResult<Stream>(new MemoryStream(data.ToArray()));
         }
-
-        static SKColor ToSkia(Color color) => new((byte)(color.Red * 255), (byte)(color.Green * 255), (byte)(color.Blue * 255), (byte)(color.Alpha * 255));
     }
 }

@@ -1,7 +1,5 @@
-// Stand-in for CommunityToolkit.Maui (Alerts.Toast, Core.IToast, Core.ToastDuration). There is no
-// screen to show a toast on: Show records it, and the host reads Toast.Shown (last = newest).
-using CommunityToolkit.Maui.Core;
-
+// Stand-in for CommunityToolkit.Maui (Alerts.Toast, Core.ToastDuration). There is no screen to show a
+// toast on: Show records it, and the host reads Toast.Shown (last = newest).
 namespace CommunityToolkit.Maui.Core
 {
     public enum ToastDuration
@@ -9,27 +7,19 @@ namespace CommunityToolkit.Maui.Core
         Short,
         Long
     }
-
-    public interface IToast
-    {
-        Task Show(CancellationToken token = default);
-    }
 }
 
 namespace CommunityToolkit.Maui.Alerts
 {
-    public class Toast : IToast
+    public class Toast
     {
         public static List<Toast> Shown { get; } = new();
 
         public string Text { get; init; }
-        public ToastDuration Duration { get; init; }
-        public double TextSize { get; init; }
 
-        public static IToast Make(string message, ToastDuration duration = ToastDuration.Short, double textSize = 14) =>
-            new Toast { Text = message, Duration = duration, TextSize = textSize };
+        public static Toast Make(string message, Core.ToastDuration duration = Core.ToastDuration.Short, double textSize = 14) => new() { Text = message };
 
-        public Task Show(CancellationToken token = default)
+        public Task Show()
         {
             Shown.Add(this);
             return Task.CompletedTask;

@@ -200,7 +200,7 @@ public class BancaPhone : Phone
 
     public const string Help = """
         show                          la pantalla
-        tap <texto|nombre|#n>         toca un botón, algo tocable o el elemento n de una lista
+        tap <texto|nombre|#n>         toca un botón, algo tocable, una pestaña o el elemento n de una lista
                                       (#n <texto>: lo que dice <texto> dentro del elemento n)
         type <entrada> = <texto>      escribe en una entrada (por nombre o marcador)
         toggle <nombre|etiqueta>      cambia un interruptor o casilla
@@ -217,7 +217,6 @@ public class BancaPhone : Phone
         touch                         el usuario toca la pantalla
         scroll [nombre] [y]           desliza una lista o vista (hasta y; sin y, hasta el final)
         swipe [texto|nombre] left|right   arrastra con el dedo una tarjeta a un lado
-        tab <título>                  toca una pestaña de la barra de pestañas
         mapa <lat> <lon>              toca el mapa de la pantalla en ese punto
         wait <segundos>               deja pasar el tiempo
         quit
@@ -252,13 +251,12 @@ public class BancaPhone : Phone
                 if (answer == "deny") Denied.Add(name); else Denied.Remove(name);
                 return Show();
             case "gps" when rest.Split(' ') is [var lat, var lon]:
-                Position = new Location(double.Parse(lat, CultureInfo.InvariantCulture), double.Parse(lon, CultureInfo.InvariantCulture));
+                Position = Lugar(lat, lon);
                 return Show();
             case "touch": return Touch();
-            case "tab": return Tab(rest);
             case "mapa" when rest.Split(' ') is [var mlat, var mlon]:
                 return Act(() => (Walk(Top).OfType<Microsoft.Maui.Controls.Maps.Map>().LastOrDefault() ?? throw new HostException("no hay un mapa en la pantalla"))
-                    .SendMapClicked(new Location(double.Parse(mlat, CultureInfo.InvariantCulture), double.Parse(mlon, CultureInfo.InvariantCulture))));
+                    .SendMapClicked(Lugar(mlat, mlon)));
             case "swipe" when rest.Split(' ') is [.., var lado and ("left" or "right")]:
                 return Swipe(rest[..^lado.Length].Trim(), lado == "right");
             case "scroll":
@@ -273,4 +271,7 @@ public class BancaPhone : Phone
             default: throw new HostException("orden desconocida o incompleta; escriba  help");
         }
     }
+
+    /// <summary>A place given as latitude and longitude ("19.43", "-99.13").</summary>
+    public static Location Lugar(string lat, string lon) => new(double.Parse(lat, CultureInfo.InvariantCulture), double.Parse(lon, CultureInfo.InvariantCulture));
 }

@@ -13,7 +13,6 @@ public partial class Phone : IDisposable
     public static Phone Current { get; private set; }
 
     public string DataDir { get; }
-    public IServiceProvider Services { get; private set; }
     public Application App { get; private set; }
     public Window Window { get; private set; }
     /// <summary>What the device did outside the app (links opened, calls, shares, errors…), oldest first.</summary>
@@ -48,10 +47,10 @@ public partial class Phone : IDisposable
     {
         Ui(() =>
         {
-            Services = createApp();
+            var services = createApp();
             beforeApp?.Invoke();
-            _context = new MauiContext(new Dialogs(Services, this));
-            App = (Application)Services.GetRequiredService<IApplication>();
+            _context = new MauiContext(new Dialogs(services, this));
+            App = (Application)services.GetRequiredService<IApplication>();
             App.Handler = new NoHandler(_context);
             Window = (Window)((IApplication)App).CreateWindow(new ActivationState(_context));
             Window.Handler = new NoHandler(_context);

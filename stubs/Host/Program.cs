@@ -1,6 +1,5 @@
 // Stands in for the phone's user: starts the app in the host and reads typed commands (see BancaPhone.Help).
 //   dotnet run --project stubs/Host -- --endpoint http://127.0.0.1:5080/ [--data DIR] [--gps LAT,LON] [--version X.Y.Z]
-using System.Globalization;
 using Obverio.App.Banca.Host;
 
 string Arg(string name, string fallback)
@@ -11,13 +10,13 @@ string Arg(string name, string fallback)
 
 var endpoint = Arg("--endpoint", "http://127.0.0.1:5080/");
 var data = Arg("--data", Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".obverio-host"));
-var gps = Arg("--gps", null)?.Split(',').Select(x => double.Parse(x, CultureInfo.InvariantCulture)).ToArray();
+var gps = Arg("--gps", null)?.Split(',');
 var version = Arg("--version", null);
 
 var phone = BancaPhone.Start(endpoint, data, p =>
 {
     p.Output = Console.WriteLine;
-    if (gps != null) p.Position = new Location(gps[0], gps[1]);
+    if (gps != null) p.Position = BancaPhone.Lugar(gps[0], gps[1]);
     if (version != null) p.AppVersion = version;
 });
 Console.WriteLine(phone.Show());

@@ -226,26 +226,26 @@ public partial class Phone
         return found;
     }
 
-    /// <summary>The element, or the nearest one around it that takes a tap.</summary>
-    Element Actionable(Element e)
+    /// <summary>The element, or the nearest one around it on its page, that is <paramref name="what"/>.</summary>
+    static Element Around(Element e, Func<Element, bool> what)
     {
         for (var p = e; p != null && p is not Page; p = p.Parent)
-            if (Tappable(p)) return p;
+            if (what(p)) return p;
         return null;
     }
+
+    /// <summary>The element, or the nearest one around it that takes a tap.</summary>
+    Element Actionable(Element e) => Around(e, Tappable);
 
     static readonly MethodInfo SendTapped = typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
 
     public string Tap(string what) => Touch(() =>
     {
         // the tab bar (when shown, with nothing over the page): a tab by its title
-        if (!Overlays().Any() && Window.Page is Shell shell && Shell.GetTabBarIsVisible(CurrentPage)
-            && shell.CurrentItem?.Items.FirstOrDefault(i => i.IsVisible && string.Equals(i.Title, what.Trim(), StringComparison.OrdinalIgnoreCase)) is { } tab)
-        { shell.CurrentItem.CurrentItem = tab; return; }
+        if (!Overlays().Any() && Shell.GetTabBarIsVisible(CurrentPage) && Section(what) is { } tab) { Propose(tab); return; }
         var target = Actionable(Find(what, x => Actionable(x) != null) ?? throw new HostException($"no hay nada tocable con \"{what}\""));
         if (target is Button { IsEnabled: false } off) throw new HostException($"\"{off.Text}\" está inactivo");
-        if (target is Button b) { b.SendPressed(); b.SendReleased(); b.SendClicked(); }
-        else if (target is ImageButton ib) { ib.SendPressed(); ib.SendReleased(); ib.SendClicked(); }
+        if (target is IButtonController b) { b.SendPressed(); b.SendReleased(); b.SendClicked(); }
         else if (target is CheckBox cb) cb.IsChecked = !cb.IsChecked;
         else if (target is RadioButton rb) rb.IsChecked = true;
         else if (target is Switch sw) sw.IsToggled = !sw.IsToggled;
@@ -272,9 +272,8 @@ public partial class Phone
     public string Swipe(string what, bool right) => Touch(() =>
     {
         static PanGestureRecognizer Pan(Element x) => (x as View)?.GestureRecognizers.OfType<PanGestureRecognizer>().FirstOrDefault();
-        // the element, or the nearest one around it that takes a pan
-        static Element Panned(Element x) { for (var p = x; p != null && p is not Page; p = p.Parent) if (Pan(p) != null) return p; return null; }
-        var view = (string.IsNullOrWhiteSpace(what) ? Walk(Top).LastOrDefault(x => Pan(x) != null) : Panned(Find(what, x => Panned(x) != null)))
+        static bool Pans(Element x) => Pan(x) != null;
+        var view = (string.IsNullOrWhiteSpace(what) ? Walk(Top).LastOrDefault(Pans) : Around(Find(what, x => Around(x, Pans) != null), Pans))
             ?? throw new HostException($"no hay nada que deslizar{(what == "" ? "" : $" con \"{what}\"")}");
         var pan = (IPanGestureController)Pan(view);
         pan.SendPanStarted(view, 1);
@@ -283,13 +282,14 @@ public partial class Phone
     });
 
     /// <summary>Touches a tab of the Shell's tab bar, by its title.</summary>
-    public string Tab(string title) => Touch(() =>
-    {
-        var item = (Window.Page as Shell)?.CurrentItem ?? throw new HostException("no hay pestañas");
-        var section = item.Items.FirstOrDefault(i => i.IsVisible && string.Equals(i.Title, title.Trim(), StringComparison.OrdinalIgnoreCase))
-            ?? throw new HostException($"no hay una pestaña \"{title}\"");
-        ((IShellItemController)item).ProposeSection(section, true);
-    });
+    public string Tab(string title) => Touch(() => Propose(Section(title) ?? throw new HostException($"no hay una pestaña \"{title}\"")));
+
+    /// <summary>The shown tab of the Shell's tab bar with this title.</summary>
+    ShellSection Section(string title) => (Window.Page as Shell)?.CurrentItem?.Items
+        .FirstOrDefault(i => i.IsVisible && string.Equals(i.Title, title.Trim(), StringComparison.OrdinalIgnoreCase));
+
+    // as the tab bar does: the Shell is asked, then goes to the tab
+    static void Propose(ShellSection tab) => ((IShellItemController)tab.Parent).ProposeSection(tab, true);
 
     /// <summary>Types into an entry, found by x:Name, placeholder or the label before it (in a control of the app, its entry).</summary>
     public string Type(string what, string text) => Touch(() =>

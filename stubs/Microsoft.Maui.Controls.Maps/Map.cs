@@ -9,16 +9,9 @@ namespace Microsoft.Maui.Maps
 {
     public sealed class MapSpan
     {
-        public MapSpan(Location center, double latitudeDegrees, double longitudeDegrees)
-        {
-            Center = center;
-            LatitudeDegrees = latitudeDegrees;
-            LongitudeDegrees = longitudeDegrees;
-        }
+        public MapSpan(Location center, double latitudeDegrees, double longitudeDegrees) => Center = center;
 
         public Location Center { get; }
-        public double LatitudeDegrees { get; }
-        public double LongitudeDegrees { get; }
     }
 }
 
@@ -26,10 +19,7 @@ namespace Microsoft.Maui.Controls.Maps
 {
     public enum PinType
     {
-        Generic,
-        Place,
-        SavedPin,
-        SearchResult
+        Place
     }
 
     public class Pin : Element

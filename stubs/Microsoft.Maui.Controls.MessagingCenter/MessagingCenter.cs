@@ -1,7 +1,6 @@
 // Stand-in for MAUI's MessagingCenter (Microsoft.Maui.Controls.MessagingCenter), which MAUI 10 no longer
 // makes public: the Subscribe/Send overloads the app calls. A message goes to every subscription made
-// with the same message name and the same sender and argument types. Reset is for the host: it forgets
-// the subscriptions of an app run before starting the next.
+// with the same message name and the same sender and argument types.
 namespace Microsoft.Maui.Controls;
 
 public static class MessagingCenter
@@ -19,6 +18,4 @@ public static class MessagingCenter
         foreach (var s in _subscriptions.Where(s => s.Message == message && s.Sender == typeof(TSender) && s.Args == typeof(TArgs)).ToList())
             ((Action<TSender, TArgs>)s.Callback)(sender, args);
     }
-
-    public static void Reset() => _subscriptions.Clear();
 }

@@ -20,7 +20,7 @@ namespace Android.Content
     {
         private readonly Dictionary<string, string> extras = new Dictionary<string, string>();
 
-        public string Action { get; set; }
+        public string Action { get; }
 
         // No data URI is set: the notifications carry their payload in the extras.
         public string DataString { get; }

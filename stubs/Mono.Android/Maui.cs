@@ -16,11 +16,8 @@ namespace Microsoft.Maui
 
         protected MauiApplication(IntPtr handle, JniHandleOwnership ownership) : base(handle, ownership)
         {
-            Current = this;
             IPlatformApplication.Current = this;
         }
-
-        public static MauiApplication Current { get; private set; }
 
         public IServiceProvider Services { get; protected set; }
 

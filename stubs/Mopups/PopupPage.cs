@@ -3,12 +3,5 @@ namespace Mopups.Pages;
 
 public class PopupPage : ContentPage
 {
-    public static readonly BindableProperty CloseWhenBackgroundIsClickedProperty =
-        BindableProperty.Create(nameof(CloseWhenBackgroundIsClicked), typeof(bool), typeof(PopupPage), true);
-
-    public bool CloseWhenBackgroundIsClicked
-    {
-        get => (bool)GetValue(CloseWhenBackgroundIsClickedProperty);
-        set => SetValue(CloseWhenBackgroundIsClickedProperty, value);
-    }
+    public bool CloseWhenBackgroundIsClicked { get; set; } = true;
 }

@@ -8,7 +8,7 @@ namespace Plugin.Fingerprint.Abstractions
 {
     public interface IFingerprint
     {
-        Task<FingerprintAuthenticationResult> AuthenticateAsync(AuthenticationRequestConfiguration authRequestConfig, CancellationToken cancellationToken = default);
+        Task<FingerprintAuthenticationResult> AuthenticateAsync(AuthenticationRequestConfiguration authRequestConfig);
     }
 
     public class AuthenticationRequestConfiguration
@@ -28,8 +28,7 @@ namespace Plugin.Fingerprint.Abstractions
         Unknown,
         Succeeded,
         Failed,
-        Canceled,
-        NotAvailable
+        Canceled
     }
 
     public class FingerprintAuthenticationResult
@@ -47,7 +46,7 @@ namespace Plugin.Fingerprint
 
         public AuthenticationRequestConfiguration PendingRequest { get; private set; }
 
-        public Task<FingerprintAuthenticationResult> AuthenticateAsync(AuthenticationRequestConfiguration authRequestConfig, CancellationToken cancellationToken = default)
+        public Task<FingerprintAuthenticationResult> AuthenticateAsync(AuthenticationRequestConfiguration authRequestConfig)
         {
             _answer = new TaskCompletionSource<FingerprintAuthenticationResult>();
             PendingRequest = authRequestConfig;
@@ -66,7 +65,7 @@ namespace Plugin.Fingerprint
 
     public static class CrossFingerprint
     {
-        public static IFingerprint Current { get; set; } = new FingerprintImplementation();
+        public static IFingerprint Current { get; } = new FingerprintImplementation();
 
         // The Android prompt needs the activity; there is no prompt here.
         public static void SetCurrentActivityResolver(Func<object> resolver)

@@ -196,11 +196,6 @@ public sealed partial class Rutas
             if (sim >= Estado.Umbral && e.Cliente(id) is { } p) p["CoincidenciaFacial"] = sim.ToString();
             return new { Error = sim < Estado.Umbral, Message = sim < Estado.Umbral ? "El rostro no coincide con la identificación." : "", Porcentaje = $"{sim}%" };
         });
-        M("GET", "api/v1/onboarding/infocliente", Libre, x =>
-        {
-            var c = Visible(x, x.QL("idCliente"));
-            return new[] { new { id_cliente = c.L("IdCliente"), nombre = c.S("Nombre"), apellido_paterno = c.S("ApellidoPaterno"), apellido_materno = c.S("ApellidoMaterno"), curp = c.S("Curp"), email = c.S("Email"), movil = c.S("Telefono"), onboarding_completo = c.L("OnboardingCompleto"), onboarding_pantalla_pendiente = c.L("PantallaOb"), numero_tarjeta = c.S("Monedero") } };
-        });
         M("GET", "api/v1/perfil/datospersonales", Libre, x =>
         {
             var c = Visible(x, x.QL("id_cliente"));
@@ -263,10 +258,8 @@ public sealed partial class Rutas
             return cp.Tomar("Colonias", "Municipio", "Estado");
         });
         M("GET", "api/v1/Catalogo/bancos", Libre, x => e.D["Bancos"]);
-        M("GET", "api/v1/Catalogo/paises", Libre, x => e.D["Paises"]);
         M("GET", "api/v1/Catalogo/pais_nacionalidad", Libre, x => e.D["Nacionalidades"]);
         M("GET", "api/v1/Catalogo/entidad_federativa", Libre, x => e.D.O("Estados").Select(s => s.Tomar("d_estado", "clave_estado")));
-        M("GET", "api/v1/Catalogo/medio_pago", Libre, x => e.D.O("MediosPagoAgrupado").SelectMany(g => g.O("MediosPago")));
         M("GET", "api/v1/Catalogo/actividad_economica", Libre, x =>
         {
             var (pag, reg, q) = (Math.Max(1, x.QL("pagina")), x.QL("registros") > 0 ? x.QL("registros") : 15, Plano(x.Q("busqueda")));

@@ -110,9 +110,8 @@ public sealed partial class Rutas
                     CuentaEje = cargo ? otra : propia, CuentaDestino = cargo ? otra : propia, MedioPago = d.S("MedioPago") ?? "", Institucion = cargo ? d.S("Banco") ?? "" : emisor.S("Nombre")
                 },
                 Operador = new { Nombre = emisor.S("Nombre") }, Autorizador = new { Nombre = emisor.S("Nombre") },
-                // Both spellings: the entity's property names and its [JsonPropertyName] names.
-                TituloComprobante = new JsonObject { ["TituloComprobante1"] = "Comprobante de operación", ["tituloUno"] = "Comprobante de operación", ["TituloComprobante2"] = m.S("Concepto"), ["tituloDos"] = m.S("Concepto") },
-                Adicionales = new JsonObject { ["IdMedioPago"] = d.L("IdMedioPago"), ["idPago"] = d.L("IdMedioPago"), ["TipoMovimiento"] = cargo ? 1 : 2 }
+                TituloComprobante = new { TituloComprobante1 = "Comprobante de operación", TituloComprobante2 = m.S("Concepto") },
+                Adicionales = new { IdMedioPago = d.L("IdMedioPago"), TipoMovimiento = cargo ? 1 : 2 }
             };
         });
         M("GET", "api/v1/cuenta/estadocuentameses", Token, x =>
@@ -148,7 +147,6 @@ public sealed partial class Rutas
 
         IEnumerable<JsonObject> Grupos(Peticion x) => e.D.O("MediosPagoAgrupado").Where(g => g["Productos"].AsArray().Any(p => (long)p == x.QL("idProductoAhorroEmpresa")));
         M("GET", "api/v1/spei/MediosPagoAgrupado", Token, x => Grupos(x).Select(g => g.Sin("Productos")));
-        M("GET", "api/v1/spei/MediosPago", Token, x => Grupos(x).SelectMany(g => g.O("MediosPago")));
         M("GET", "api/v1/spei/recibir", Token, x =>
         {
             var cta = x.Cuenta(x.QL("idCuentaAhorro"));
@@ -212,15 +210,6 @@ public sealed partial class Rutas
         });
 
         M("GET", "api/v1/destinatario/lista", Token, x => x.C.O("Destinatarios"));
-        foreach (var ruta in new[] { "guardar", "guardarDestinatario" })
-            M("POST", "api/v1/destinatario/" + ruta, Token, x =>
-            {
-                var cuenta = J.Digitos(x.B.S("Clabe"));
-                var banco = e.BancoDe(cuenta, x.B.S("Banco")) ?? throw new Falla("La CLABE o tarjeta no es válida.");
-                if (x.C.O("Destinatarios").Any(r => r.S("Clabe") == cuenta)) throw new Falla("El destinatario ya está registrado.");
-                var r = Destinatario(x.C, banco, cuenta, x.B.S("Alias"));
-                return ruta == "guardar" ? r : Ok(r, "Destinatario guardado.");
-            });
         M("DELETE", "api/v1/destinatario/eliminar", Token, x =>
         {
             var r = x.C.Por("Destinatarios", "IdDestinatario", x.QL("id")) ?? throw new Falla("El destinatario no existe.");

@@ -12,32 +12,11 @@ public class BottomSheet : ContentView
 
     public static IReadOnlyList<BottomSheet> OpenSheets => _openSheets;
 
-    public static readonly BindableProperty HasBackdropProperty =
-        BindableProperty.Create(nameof(HasBackdrop), typeof(bool), typeof(BottomSheet), false);
+    public bool HasBackdrop { get; set; }
 
-    public static readonly BindableProperty IsCancelableProperty =
-        BindableProperty.Create(nameof(IsCancelable), typeof(bool), typeof(BottomSheet), true);
+    public bool IsCancelable { get; set; } = true;
 
-    public static readonly BindableProperty DetentsProperty = BindableProperty.Create(nameof(Detents),
-        typeof(IList<Detent>), typeof(BottomSheet), defaultValueCreator: _ => new List<Detent>());
-
-    public bool HasBackdrop
-    {
-        get => (bool)GetValue(HasBackdropProperty);
-        set => SetValue(HasBackdropProperty, value);
-    }
-
-    public bool IsCancelable
-    {
-        get => (bool)GetValue(IsCancelableProperty);
-        set => SetValue(IsCancelableProperty, value);
-    }
-
-    public IList<Detent> Detents
-    {
-        get => (IList<Detent>)GetValue(DetentsProperty);
-        set => SetValue(DetentsProperty, value);
-    }
+    public IList<Detent> Detents { get; set; } = new List<Detent>();
 
     public Task ShowAsync(bool animated = true)
     {
@@ -55,7 +34,7 @@ public class BottomSheet : ContentView
     }
 }
 
-public abstract class Detent : BindableObject
+public abstract class Detent
 {
 }
 
@@ -65,14 +44,7 @@ public class ContentDetent : Detent
 
 public class HeightDetent : Detent
 {
-    public static readonly BindableProperty HeightProperty =
-        BindableProperty.Create(nameof(Height), typeof(double), typeof(HeightDetent), 0d);
-
-    public double Height
-    {
-        get => (double)GetValue(HeightProperty);
-        set => SetValue(HeightProperty, value);
-    }
+    public double Height { get; set; }
 }
 
 public static class MauiProgramExtensions

@@ -22,25 +22,11 @@ namespace ZXing.Net.Maui.Controls
 {
     public class CameraBarcodeReaderView : View
     {
-        public static readonly BindableProperty IsDetectingProperty =
-            BindableProperty.Create(nameof(IsDetecting), typeof(bool), typeof(CameraBarcodeReaderView), true);
-
-        public static readonly BindableProperty IsTorchOnProperty =
-            BindableProperty.Create(nameof(IsTorchOn), typeof(bool), typeof(CameraBarcodeReaderView), false);
-
         public event EventHandler<BarcodeDetectionEventArgs> BarcodesDetected;
 
-        public bool IsDetecting
-        {
-            get => (bool)GetValue(IsDetectingProperty);
-            set => SetValue(IsDetectingProperty, value);
-        }
+        public bool IsDetecting { get; set; } = true;
 
-        public bool IsTorchOn
-        {
-            get => (bool)GetValue(IsTorchOnProperty);
-            set => SetValue(IsTorchOnProperty, value);
-        }
+        public bool IsTorchOn { get; set; }
 
         // Host: the camera decoded this text. Returns false when the reader is not detecting.
         public bool Detect(string text)

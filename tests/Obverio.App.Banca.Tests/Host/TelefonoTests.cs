@@ -10,21 +10,19 @@ public class Telefono
 {
     public const string Nombre = "Teléfono";
 
-    /// <summary>Starts the server stand-in on a free loopback port and the app against it, in a new data folder.</summary>
-    public static (BancaPhone phone, IDisposable server) Iniciar()
+    /// <summary>Starts the server stand-in on a free loopback port (its data arranged first by <paramref name="datos"/>) and
+    /// the app against it, in a new data folder; returns also the server's state: what it recorded and the messages it sent.</summary>
+    public static (BancaPhone phone, IDisposable server, global::Server.Estado estado) Iniciar(Action<global::Server.Estado> datos = null)
     {
         var server = global::Server.ServidorApi.Iniciar("--urls", "http://127.0.0.1:0");
+        var estado = (global::Server.Estado)server.Services.GetService(typeof(global::Server.Estado));
+        datos?.Invoke(estado);
         var phone = BancaPhone.Start(server.Urls.First() + "/", Directory.CreateTempSubdirectory("obverio-").FullName);
-        return (phone, new Apagar(phone, server));
+        return (phone, new Apagar(phone, server), estado);
     }
-
-    /// <summary>The state of a server started by Iniciar: what it recorded and the messages it sent.</summary>
-    public static global::Server.Estado Estado(IDisposable server) =>
-        (global::Server.Estado)((Apagar)server).Server.Services.GetService(typeof(global::Server.Estado));
 
     sealed class Apagar(BancaPhone phone, Microsoft.AspNetCore.Builder.WebApplication server) : IDisposable
     {
-        public Microsoft.AspNetCore.Builder.WebApplication Server => server;
         public void Dispose()
         {
             phone.Dispose();
@@ -39,9 +37,9 @@ public class TelefonoTests
     [Fact]
     public void Intro_IniciaSesion_llega_a_Login_con_ubicacion_y_avisa_sin_ella()
     {
-        var (phone, server) = Telefono.Iniciar();
-        using var _ = server;
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is IntroPage), phone.Show());
+        var (phone, server, _) = Telefono.Iniciar();
+        using var __ = server;
+        phone.En<IntroPage>();
 
         phone.Denied.Add("LocationWhenInUse");
         var pantalla = phone.Tap("Inicia sesión");
@@ -51,6 +49,6 @@ public class TelefonoTests
         phone.Tap("Ok");
         phone.Denied.Clear();
         phone.Tap("Inicia sesión");
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is LoginPage), phone.Show());
+        phone.En<LoginPage>();
     }
 }

@@ -1,12 +1,9 @@
 using System.Text.Json.Nodes;
-using Microsoft.Extensions.DependencyInjection;
 using Obverio.App.Banca.Host;
 using Obverio.App.Banca.Tests.Host;
 using Obverio.App.Banca.Views;
 using Obverio.App.Banca.Views.ViewModels;
 using Obverio.App.Banca.Views.Views;
-using ServidorApi = Server.ServidorApi;
-using Estado = Server.Estado;
 using static Server.J;
 
 namespace Obverio.App.Banca.Tests.Jobs;
@@ -21,42 +18,28 @@ public class Issue10Tests
     sealed class Bruno : IDisposable
     {
         public readonly BancaPhone Phone;
-        public readonly JsonObject Cliente, Cuenta;
-        readonly Microsoft.AspNetCore.Builder.WebApplication server;
+        public JsonObject Cliente, Cuenta;
+        readonly IDisposable server;
 
         public Bruno(Action<JsonObject, JsonObject> datos = null)
         {
-            server = ServidorApi.Iniciar("--urls", "http://127.0.0.1:0");
-            Cliente = server.Services.GetRequiredService<Estado>().Cliente(1002);
-            Cuenta = Cliente.Por("Cuentas", "IdCuentaAhorro", 2003);
-            datos?.Invoke(Cliente, Cuenta);
-            Phone = BancaPhone.Start(server.Urls.First() + "/", Directory.CreateTempSubdirectory("obverio-").FullName);
+            (Phone, server, _) = Telefono.Iniciar(e =>
+            {
+                Cliente = e.Cliente(1002);
+                Cuenta = Cliente.Por("Cuentas", "IdCuentaAhorro", 2003);
+                datos?.Invoke(Cliente, Cuenta);
+            });
             Sesion.IniciarSesion(Phone, "bruno.diaz@correo.mx", "Bruno2024");
         }
 
-        public void Dispose()
-        {
-            Phone.Dispose();
-            server.StopAsync().GetAwaiter().GetResult();
-        }
-
-        public bool Espera(string texto, int ms = 20000) => Phone.WaitFor(() => Phone.Show().Contains(texto), ms);
-
-        /// <summary>Taps the card on Inicio and answers the fingerprint sensor.</summary>
-        public void AbrirCuenta(string huella = "ok")
-        {
-            Phone.Tap("5775");
-            Assert.True(Espera("lector de huella"), Phone.Show());
-            Phone.Finger(huella);
-            if (huella == "ok") Assert.True(Phone.WaitFor(() => Phone.CurrentPage is CuentaPage), Phone.Show());
-        }
+        public void Dispose() => server.Dispose();
     }
 
     [Fact]
     public void J13_Inicio_muestra_cliente_tarjeta_con_imagenes_atajos_descuentos_y_Prestamo()
     {
         using var b = new Bruno();
-        Assert.True(b.Espera("Hola, Bruno"), b.Phone.Show());
+        b.Phone.Ve("Hola, Bruno");
         var pantalla = b.Phone.Show();
         Assert.Contains("**** **** **** 5775", pantalla);
         Assert.Contains("$7,250.00", pantalla);
@@ -74,7 +57,7 @@ public class Issue10Tests
             c["Nip"] = "";
             foreach (var m in c.Root["Membresias"]!.AsArray()) m!["Prestamos"] = false;
         });
-        Assert.True(b.Espera("Recupera tu código de seguridad"), b.Phone.Show());
+        b.Phone.Ve("Recupera tu código de seguridad");
         var pantalla = b.Phone.Show();
         Assert.DoesNotContain("Préstamos", pantalla);
         Assert.DoesNotContain("Préstamo  Perfil", pantalla);
@@ -90,16 +73,16 @@ public class Issue10Tests
                 movs.Add(new JsonObject { ["IdTransaccion"] = 900000 + i, ["FechaAlta"] = DateTime.Now.AddDays(-60 - i).ToString("s"), ["Concepto"] = $"Compra {i}",
                     ["Monto"] = -10, ["IdEstatus"] = 2, ["Estatus"] = "Liquidado", ["ClaveRastreo"] = "T" + i });
         });
-        b.AbrirCuenta("cancel");
-        Assert.True(b.Espera("Necesitamos validar tu identidad"), b.Phone.Show());
+        b.Phone.AbrirCuenta("5775", "cancel");
+        b.Phone.Ve("Necesitamos validar tu identidad");
         b.Phone.Type("SecurityEntry", "5678");
         b.Phone.Tap("Continuar");
-        Assert.True(b.Phone.WaitFor(() => b.Phone.CurrentPage is CuentaPage), b.Phone.Show());
-        Assert.True(b.Espera("Pago Telmex - Recibo telefónico"), b.Phone.Show());
+        b.Phone.En<CuentaPage>();
+        b.Phone.Ve("Pago Telmex - Recibo telefónico");
         Assert.Contains("$7,250.00", b.Phone.Show());
 
         b.Phone.Tap("Ver todos");
-        Assert.True(b.Phone.WaitFor(() => b.Phone.CurrentPage is MovimientosPage), b.Phone.Show());
+        b.Phone.En<MovimientosPage>();
         int Filas() => b.Phone.Show().Split('\n').Count(l => l.StartsWith("- (tocar)"));
         Assert.True(b.Phone.WaitFor(() => Filas() == 20), b.Phone.Show());
         b.Phone.Scroll("MovimientosListView");
@@ -114,19 +97,19 @@ public class Issue10Tests
     public void J15_Comprobante_de_cada_movimiento_tocado_desde_la_cuenta()
     {
         using var b = new Bruno();
-        b.AbrirCuenta();
-        Assert.True(b.Espera("SPEI enviado - Comida"), b.Phone.Show());
+        b.Phone.AbrirCuenta("5775");
+        b.Phone.Ve("SPEI enviado - Comida");
         b.Phone.Tap("SPEI enviado - Comida");
-        Assert.True(b.Espera("OBV100010"), b.Phone.Show());
+        b.Phone.Ve("OBV100010");
         var pantalla = b.Phone.Show();
         Assert.Contains("Ana Sofía López Hernández", pantalla);
         Assert.Contains("**** 1171", pantalla);
         Assert.Contains("$ 450.00", pantalla);
 
         b.Phone.Back();
-        Assert.True(b.Phone.WaitFor(() => b.Phone.CurrentPage is CuentaPage), b.Phone.Show());
+        b.Phone.En<CuentaPage>();
         b.Phone.Tap("Pago Telmex - Recibo telefónico");
-        Assert.True(b.Espera("$ 389.00"), b.Phone.Show());
+        b.Phone.Ve("$ 389.00");
         Assert.IsType<ComprobantePage>(b.Phone.CurrentPage);
     }
 
@@ -134,15 +117,14 @@ public class Issue10Tests
     public void J16_Estado_de_cuenta_del_mes_con_NIP_y_OTP_se_guarda_y_se_abre()
     {
         using var b = new Bruno();
-        b.AbrirCuenta();
+        b.Phone.AbrirCuenta("5775");
         b.Phone.Tap("Más");
         b.Phone.Tap("Estado de cuenta");
-        Assert.True(b.Espera("Seleccione una opción"), b.Phone.Show());
+        b.Phone.Ve("Seleccione una opción");
         var mes = b.Phone.Ui(() => ((CuentaViewModel)b.Phone.CurrentPage.BindingContext).EstadoCuentaMeses[0].Etiqueta);
         b.Phone.Pick("Seleccione", mes);
         b.Phone.Tap("Continuar");
-        b.Phone.Type("Ingresa tu código de seguridad", "5678");
-        b.Phone.Tap("Confirmar");
+        b.Phone.Nip("5678", "Confirmar");
 
         var pdf = Path.Combine(b.Phone.DataDir, "files", $"EstadoCuenta_{mes.Replace(" ", "")}.pdf");
         Assert.True(b.Phone.WaitFor(() => b.Phone.Log.Any(l => l.Contains("abre el archivo") && l.Contains(pdf))), string.Join("\n", b.Phone.Log));
@@ -153,17 +135,17 @@ public class Issue10Tests
     public void J17_Candado_con_NIP_bloquea_la_tarjeta_en_el_servidor_y_en_la_tarjeta()
     {
         using var b = new Bruno();
-        Assert.True(b.Espera("Bloquear"), b.Phone.Show());
+        b.Phone.Ve("Bloquear");
         b.Phone.Tap("Bloquear");
-        Assert.True(b.Espera("Bloquear tarjeta"), b.Phone.Show());
+        b.Phone.Ve("Bloquear tarjeta");
         b.Phone.Type("SecurityEntry2", "5678");
         b.Phone.Tap("Bloquear tarjeta");
-        Assert.True(b.Espera("Tarjeta bloqueada."), b.Phone.Show());
+        b.Phone.Ve("Tarjeta bloqueada.");
         Assert.Equal(2, b.Cuenta.L("EstatusTarjeta"));
 
         b.Phone.Tap("Ok");
         // the switch follows the new state without asking for the NIP again
-        Assert.False(b.Espera("Desbloquear tarjeta", 2500), b.Phone.Show());
+        Assert.False(b.Phone.WaitFor(() => b.Phone.Show().Contains("Desbloquear tarjeta"), 2500), b.Phone.Show());
         var pantalla = b.Phone.Show();
         Assert.Contains("Desbloquear  (tocar)", pantalla);
         Assert.Contains("(sí)", pantalla);
@@ -173,10 +155,10 @@ public class Issue10Tests
     public void J18_Recibir_lista_CLABE_y_tarjeta_y_copiar_avisa()
     {
         using var b = new Bruno();
-        b.AbrirCuenta();
+        b.Phone.AbrirCuenta("5775");
         b.Phone.Tap("Recibir");
-        Assert.True(b.Phone.WaitFor(() => b.Phone.CurrentPage is RecibirPage), b.Phone.Show());
-        Assert.True(b.Espera("646180000205577120"), b.Phone.Show());
+        b.Phone.En<RecibirPage>();
+        b.Phone.Ve("646180000205577120");
         Assert.Contains("5315120002055775", b.Phone.Show());
 
         b.Phone.Tap("Copiar");
@@ -189,9 +171,9 @@ public class Issue10Tests
     {
         using var b = new Bruno();
         b.Phone.Tap(Campana);
-        Assert.True(b.Espera("Autoriza tu cargo"), b.Phone.Show());
+        b.Phone.Ve("Autoriza tu cargo");
         b.Phone.Tap("Autoriza tu cargo");
-        Assert.True(b.Phone.WaitFor(() => b.Phone.CurrentPage is NotificacionDetallePage), b.Phone.Show());
+        b.Phone.En<NotificacionDetallePage>();
         Assert.Contains("Tienes un cargo por $399.00 de Streaming Plus pendiente de autorizar.", b.Phone.Show());
     }
 
@@ -205,33 +187,30 @@ public class Issue10Tests
             c.Root["App"]!["recibir"] = new JsonObject { ["habilitado"] = false, ["mensaje"] = "Recibir no está disponible por ahora." };
         });
         b.Phone.Tap(Campana);
-        Assert.True(b.Espera("No se encontraron notificaciones."), b.Phone.Show());
+        b.Phone.Ve("No se encontraron notificaciones.");
         b.Phone.Back();
-        Assert.True(b.Phone.WaitFor(() => b.Phone.CurrentPage is InicioPage), b.Phone.Show());
+        b.Phone.En<InicioPage>();
 
-        b.AbrirCuenta("cancel");
-        Assert.True(b.Espera("Necesitamos validar tu identidad"), b.Phone.Show());
+        b.Phone.AbrirCuenta("5775", "cancel");
+        b.Phone.Ve("Necesitamos validar tu identidad");
         b.Phone.Type("SecurityEntry", "1111");
         b.Phone.Tap("Continuar");
-        Assert.True(b.Espera("-El código de seguridad es incorrecto.-"), b.Phone.Show());
-        b.Phone.Tap("Ok");
+        b.Phone.Aviso("-El código de seguridad es incorrecto.-");
         b.Phone.Type("SecurityEntry", "5678");
         b.Phone.Tap("Continuar");
-        Assert.True(b.Phone.WaitFor(() => b.Phone.CurrentPage is CuentaPage), b.Phone.Show());
+        b.Phone.En<CuentaPage>();
 
         b.Phone.Tap("Ver todos");
-        Assert.True(b.Espera("No se encontraron movimientos en esta cuenta"), b.Phone.Show());
-        b.Phone.Tap("Ok");
+        b.Phone.Aviso("No se encontraron movimientos en esta cuenta");
         b.Phone.Tap("Más");
         b.Phone.Tap("Estado de cuenta");
-        Assert.True(b.Espera("Seleccione una opción"), b.Phone.Show());
+        b.Phone.Ve("Seleccione una opción");
         b.Phone.Tap("Continuar");
-        Assert.True(b.Espera("Es necesario seleccionar un rango de mes y año"), b.Phone.Show());
-        b.Phone.Tap("Ok");
+        b.Phone.Aviso("Es necesario seleccionar un rango de mes y año");
         b.Phone.Tap("Cancelar");
 
         b.Phone.Tap("Recibir");
-        Assert.True(b.Espera("-Recibir no está disponible por ahora."), b.Phone.Show());
+        b.Phone.Ve("-Recibir no está disponible por ahora.");
         Assert.IsType<CuentaPage>(b.Phone.CurrentPage);
     }
 }

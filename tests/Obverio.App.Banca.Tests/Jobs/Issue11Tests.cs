@@ -17,17 +17,15 @@ public class Issue11Tests
 
     static (BancaPhone phone, IDisposable server, global::Server.Estado estado) Entrar()
     {
-        var (phone, server) = Telefono.Iniciar();
+        var (phone, server, estado) = Telefono.Iniciar();
         Sesion.IniciarSesion(phone);
-        return (phone, server, Telefono.Estado(server));
+        return (phone, server, estado);
     }
 
     /// <summary>Inicio → the Nómina card (fingerprint) → CuentaPage → "Enviar" → the chosen group.</summary>
     static string Enviar(BancaPhone phone, string medio)
     {
-        phone.Tap("8219");
-        phone.Finger("ok");
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is CuentaPage), phone.Show());
+        phone.AbrirCuenta("8219");
         phone.Tap("Enviar");
         return phone.Tap(medio);
     }
@@ -42,7 +40,7 @@ public class Issue11Tests
         var (phone, server, estado) = Entrar();
         using var _ = server;
         Enviar(phone, "Transferencia SPEI");
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is TransferenciaPage), phone.Show());
+        phone.En<TransferenciaPage>();
         phone.Pick("Seleccione una opción...", "SPEI con comisión");
         phone.Tap("Nueva");
         phone.Tap("Nueva");
@@ -57,10 +55,9 @@ public class Issue11Tests
         Assert.Contains("Carla Méndez", hoja);
         Assert.Contains("Santander", hoja);
         phone.Tap("Enviar");
-        phone.Type("Ingresa tu código de seguridad", "1234");
-        phone.Tap("Continuar");
+        phone.Nip("1234");
 
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is ComprobantePage), phone.Show());
+        phone.En<ComprobantePage>();
         Assert.Contains("Carla Méndez", phone.Show());
         var cuenta = Cuenta(estado);
         Assert.Equal(18500.75m - 1000m - 5m, cuenta.D("SaldoAhorro")); // 0.5 % fee
@@ -70,7 +67,7 @@ public class Issue11Tests
         Assert.Contains(estado.Cliente(1001).O("Ubicaciones"), u => u.S("Operacion") == "1" && u.S("Id_operacion") == mov.S("IdTransaccion"));
 
         phone.Back();
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is CuentaPage), phone.Show());
+        phone.En<CuentaPage>();
         Assert.Contains("SPEI enviado - Regalo", phone.Show());
         Assert.Contains("$17,495.75", phone.Show());
     }
@@ -81,29 +78,27 @@ public class Issue11Tests
         var (phone, server, estado) = Entrar();
         using var _ = server;
         Enviar(phone, "Transferencia SPEI");
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is TransferenciaPage), phone.Show());
-        string Falla(string mensaje) { var p = phone.Tap("Continuar"); phone.Tap("Ok"); Assert.Contains(mensaje, p); return p; }
+        phone.En<TransferenciaPage>();
 
-        Falla("Es necesario seleccionar una cuenta destino");
+        phone.Aviso("Continuar", "Es necesario seleccionar una cuenta destino");
         phone.Tap("Mamá");
-        Falla("Es necesario ingresar un monto mayor a 0");
+        phone.Aviso("Continuar", "Es necesario ingresar un monto mayor a 0");
         phone.Type("EntryCantidad", "20000");
-        Falla("El monto no puede ser  mayor al saldo total de la cuenta");
+        phone.Aviso("Continuar", "El monto no puede ser  mayor al saldo total de la cuenta");
         phone.Type("EntryCantidad", "300");
-        Falla("Es necesario ingresar un concepto");
+        phone.Aviso("Continuar", "Es necesario ingresar un concepto");
         phone.Type("Ingresa el concepto", "Renta-mayo");
-        Falla("No se pueden incluir caracteres especiales en el concepto.");
+        phone.Aviso("Continuar", "No se pueden incluir caracteres especiales en el concepto.");
         phone.Type("Ingresa el concepto", "Renta mayo");
-        Falla("Es necesario seleccionar un medio de pago");
+        phone.Aviso("Continuar", "Es necesario seleccionar un medio de pago");
         phone.Pick("Seleccione una opción...", "SPEI");
         phone.Type("Ingresa la referencia", "0123");
-        Falla("La referencia no puede iniciar con 0");
+        phone.Aviso("Continuar", "La referencia no puede iniciar con 0");
         phone.Type("Ingresa la referencia", "");
 
         phone.Tap("Continuar");
         phone.Tap("Enviar");
-        phone.Type("Ingresa tu código de seguridad", "9999");
-        Assert.Contains("-El código de seguridad es incorrecto.-", phone.Tap("Continuar"));
+        Assert.Contains("-El código de seguridad es incorrecto.-", phone.Nip("9999"));
         Assert.Equal(18500.75m, Cuenta(estado).D("SaldoAhorro"));
 
         phone.Tap("Ok");
@@ -120,7 +115,7 @@ public class Issue11Tests
         var (phone, server, estado) = Entrar();
         using var _ = server;
         Enviar(phone, "Transferencia SPEI");
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is TransferenciaPage), phone.Show());
+        phone.En<TransferenciaPage>();
         phone.Tap("Buscar");
         var lista = phone.Type("Buscar", "bru");
         Assert.Contains("646180000205577120", lista);
@@ -136,25 +131,23 @@ public class Issue11Tests
         var (phone, server, estado) = Entrar();
         using var _ = server;
         Enviar(phone, "Retiro sin tarjeta");
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is RetiroAutoServicio), phone.Show());
-        string Falla(string mensaje) { var p = phone.Tap("Continuar"); phone.Tap("Ok"); Assert.Contains(mensaje, p); return p; }
+        phone.En<RetiroAutoServicio>();
 
         phone.Type("EntryImporte", "7000");
-        Falla("El monto máximo por día es de: $6,000.00");
+        phone.Aviso("Continuar", "El monto máximo por día es de: $6,000.00");
         phone.Type("EntryImporte", "500");
         phone.Type("EntryTelefono", "55443322");
-        Falla("debes ingresar un número de teléfono de 10 dígitos.");
+        phone.Aviso("Continuar", "debes ingresar un número de teléfono de 10 dígitos.");
         phone.Type("EntryTelefono", "5544332211");
         phone.Type("EntryCorreoElectronico", "ana@correo");
-        Falla("debes de ingresar un correo electrónico válido");
+        phone.Aviso("Continuar", "debes de ingresar un correo electrónico válido");
         phone.Type("EntryCorreoElectronico", "ana.lopez@correo.mx");
-        Falla("debes aceptar los términos y condiciones.");
+        phone.Aviso("Continuar", "debes aceptar los términos y condiciones.");
         phone.Toggle("CheckTerminos");
         phone.Tap("Continuar");
-        phone.Type("Ingresa tu código de seguridad", "1234");
-        phone.Tap("Continuar");
+        phone.Nip("1234");
 
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is ComprobanteRetiroAutoPage), phone.Show());
+        phone.En<ComprobanteRetiroAutoPage>();
         Assert.Contains("Comisión: $15.00", phone.Show());
         var vm = (ComprobanteRetiroAutoViewModel)phone.CurrentPage.BindingContext;
         Assert.NotNull(vm.CodeImage);
@@ -185,12 +178,12 @@ public class Issue11Tests
         phone.Tap("QR");
         Assert.Contains("El código QR no es correcto", phone.Qr("https://pago.example/123"));
         phone.Tap("Ok");
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is InicioPage), phone.Show());
+        phone.En<InicioPage>();
 
         phone.Tap("QR");
         phone.Qr(Qr);
         Assert.Contains("Transferencia realizada con éxito.", phone.Finger("ok"));
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is InicioPage), phone.Show());
+        phone.En<InicioPage>();
         var a = estado.D.Por("Autorizaciones", "Codigo", Qr);
         Assert.Equal("Autorizada", a.S("Estatus"));
         Assert.Equal(18500.75m - 249.9m, Cuenta(estado).D("SaldoAhorro"));
@@ -199,19 +192,18 @@ public class Issue11Tests
     [Fact]
     public void J25_Notificacion_de_autorizacion_solo_con_sesion_y_se_acepta_con_la_huella()
     {
-        var (phone, server) = Telefono.Iniciar();
+        var (phone, server, estado) = Telefono.Iniciar();
         using var _ = server;
-        var estado = Telefono.Estado(server);
         Obverio.App.Banca.Models.Services.Settings.GlobalSetting.Logeado = false; // a new app process: no session yet
         var parametros = "{'Codigo':'" + Push + "','FechaExpiracion':'2030-01-01T00:00:00'}";
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is IntroPage), phone.Show());
+        phone.En<IntroPage>();
         phone.Notify("AutorizacionTransferencia", parametros, "Autoriza tu compra", "Compra en ModaMX");
         Assert.IsType<IntroPage>(phone.CurrentPage);
         Sesion.IniciarSesion(phone);
         Assert.DoesNotContain("Autorizar transferencia", phone.Show());
 
         phone.Notify("AutorizacionTransferencia", parametros, "Autoriza tu compra", "Compra en ModaMX");
-        Assert.True(phone.WaitFor(() => phone.Show().Contains("Autorizar transferencia")), phone.Show());
+        phone.Ve("Autorizar transferencia");
         phone.Tap("Aceptar");
         Assert.Contains("-Se autorizó el pago de $850.00 a Tienda en línea ModaMX.-", phone.Finger("ok"));
         Assert.Equal("Autorizada", estado.D.Por("Autorizaciones", "Codigo", Push).S("Estatus"));
@@ -226,13 +218,11 @@ public class Issue11Tests
         phone.Qr(Qr);
         phone.Finger("cancel");
         phone.Tap("¿Olvidaste tu código de seguridad?");
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is RecuperaCodigoPage), phone.Show());
+        phone.En<RecuperaCodigoPage>();
 
-        Assert.Contains("Escriba el nuevo código de seguridad", phone.Tap("Crear"));
-        phone.Tap("Ok");
+        phone.Aviso("Crear", "Escriba el nuevo código de seguridad");
         phone.Type("Nuevo código de seguridad", "482916");
-        Assert.Contains("Seleccione un método de confirmación", phone.Tap("Crear"));
-        phone.Tap("Ok");
+        phone.Aviso("Crear", "Seleccione un método de confirmación");
         phone.Type("Nuevo código de seguridad", "482916");
         phone.Toggle("emailSwitch");
         phone.Tap("Crear");
@@ -242,7 +232,7 @@ public class Issue11Tests
         Assert.Equal("482916", estado.Cliente(1001).S("Nip"));
 
         phone.Tap("Continuar");
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is QRScanPage), phone.Show());
+        phone.En<QRScanPage>();
         phone.Qr(Qr);
         phone.Finger("cancel");
         phone.Type("SecurityEntry", "482916");
@@ -255,22 +245,17 @@ public class Issue11Tests
         var (phone, server, estado) = Entrar();
         using var _ = server;
         estado.Cliente(1001).Remove("Nip");
-        phone.Tap("8219");
-        phone.Finger("ok");
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is CuentaPage), phone.Show());
+        phone.AbrirCuenta("8219");
         phone.Tap("BtnBloquearTajeta");
-        Assert.True(phone.WaitFor(() => phone.Show().Contains("Recupera tu código de seguridad")), phone.Show());
+        phone.Ve("Recupera tu código de seguridad");
 
         phone.Type("Ingresa tu código de seguridad", "12");
         phone.Toggle("SMS");
-        Assert.Contains("-El código de seguridad debe tener de 4 a 6 dígitos.-", phone.Tap("Crear"));
-        phone.Tap("Ok");
+        phone.Aviso("Crear", "-El código de seguridad debe tener de 4 a 6 dígitos.-");
         phone.Type("Ingresa tu código de seguridad", "2468");
         phone.Toggle("SMS");
-        Assert.Contains("Confirmación enviada con éxito", phone.Tap("Crear"));
-        phone.Tap("Ok");
-        Assert.Contains("Escriba el código de validación", phone.Tap("Validar"));
-        phone.Tap("Ok");
+        phone.Aviso("Crear", "Confirmación enviada con éxito");
+        phone.Aviso("Validar", "Escriba el código de validación");
         phone.Type("Ingresa el código de validación", Codigo(estado));
         Assert.Contains("Confirmación con éxito", phone.Tap("Validar"));
         Assert.Equal("2468", estado.Cliente(1001).S("Nip"));
@@ -284,9 +269,7 @@ public class Issue11Tests
         phone.Tap("U+E946");
         phone.Tap("Whatsapp");
         Assert.Contains(phone.Log, l => l.Contains("abre https://api.whatsapp.com/send?phone=5215512340000&text="));
-        phone.Tap("8219");
-        phone.Finger("ok");
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is CuentaPage), phone.Show());
+        phone.AbrirCuenta("8219");
         phone.Tap("U+E946");
         phone.Tap("Teléfono");
         Assert.Contains(phone.Log, l => l.Contains("llama a 5555123400"));

@@ -14,10 +14,7 @@ public class Issue12Tests
     /// <summary>Inicio: her card, the fingerprint, then the account's "Servicios" tile.</summary>
     static string Servicios(BancaPhone phone)
     {
-        phone.Tap("8219");
-        Assert.True(phone.WaitFor(() => phone.Show().Contains("lector de huella")), phone.Show());
-        phone.Finger("ok");
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is CuentaPage), phone.Show());
+        phone.AbrirCuenta("8219");
         return phone.Tap("Servicios");
     }
 
@@ -32,32 +29,30 @@ public class Issue12Tests
     [Fact]
     public void J23_Paga_un_servicio_nuevo_lo_guarda_como_frecuente_y_Finalizar_vuelve_a_Inicio()
     {
-        var (phone, server) = Telefono.Iniciar();
+        var (phone, server, estado) = Telefono.Iniciar();
         using var _ = server;
-        var estado = Telefono.Estado(server);
         var ana = estado.Cliente(1001);
         var cuenta = ana.Por("Cuentas", "IdCuentaAhorro", 2001);
         var saldo = cuenta.D("SaldoAhorro");
         Sesion.IniciarSesion(phone);
         Servicios(phone);
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is ServiciosRecurrentesPage), phone.Show());
+        phone.En<ServiciosRecurrentesPage>();
         phone.Tap("Nuevo");
-        Assert.True(phone.WaitFor(() => phone.Show().Contains("Telmex")), phone.Show());
+        phone.Ve("Telmex");
         phone.Tap("Telmex");
         Assert.True(phone.WaitFor(() => phone.CurrentPage is PagoServicioPage && phone.Show().Contains("#AyudaIcon")), phone.Show());
 
         phone.Tap("AyudaIcon");
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is ImageTokenPage), phone.Show());
+        phone.En<ImageTokenPage>();
         Assert.EndsWith("/img/ayuda-telmex-1D4ED8.png", phone.Ui(() => ((ImageTokenViewModel)phone.CurrentPage.BindingContext).ImagePath));
         phone.Back();
 
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is PagoServicioPage), phone.Show());
+        phone.En<PagoServicioPage>();
         Llenar(phone, "5591234567", "Teléfono casa", "412.50");
         phone.Toggle("Guardar como servicio recurrente");
         phone.Tap("Continuar");
-        phone.Type("Ingresa tu código de seguridad", "1234");
-        phone.Tap("Continuar");
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is ComprobanteServicioPage), phone.Show());
+        phone.Nip("1234");
+        phone.En<ComprobanteServicioPage>();
         var recibo = phone.Show();
         foreach (var dato in new[] { "Telmex", "Recibo telefónico", "Teléfono casa", "5591234567", "$418.50" }) Assert.Contains(dato, recibo);
         Assert.Equal(saldo - 418.50m, cuenta.D("SaldoAhorro"));
@@ -65,7 +60,7 @@ public class Issue12Tests
         Assert.Contains(ana.O("Recurrentes"), r => r.S("Servicio") == "Telmex" && r.O("Paquetes").Any(p => p.S("Referencia") == "5591234567"));
 
         phone.Tap("Finalizar");
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is InicioPage), phone.Show());
+        phone.En<InicioPage>();
         Servicios(phone);
         Assert.True(phone.WaitFor(() => phone.CurrentPage is ServiciosRecurrentesPage && phone.Show().Contains("Telmex")), phone.Show());
     }
@@ -73,9 +68,8 @@ public class Issue12Tests
     [Fact]
     public void J23_Servicio_apagado_datos_incompletos_NIP_y_pago_rechazado_muestran_su_mensaje()
     {
-        var (phone, server) = Telefono.Iniciar();
+        var (phone, server, estado) = Telefono.Iniciar();
         using var _ = server;
-        var estado = Telefono.Estado(server);
         var cuenta = estado.Cliente(1001).Por("Cuentas", "IdCuentaAhorro", 2001);
         var saldo = cuenta.D("SaldoAhorro");
         var bandera = estado.D["App"]!["pagoServicio"]!;
@@ -88,18 +82,14 @@ public class Issue12Tests
         phone.Tap("Servicios");
         Assert.True(phone.WaitFor(() => phone.CurrentPage is ServiciosRecurrentesPage && phone.Show().Contains("CFE")), phone.Show());
         phone.Tap("CFE"); // her frequent service has one package: straight to the payment
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is PagoServicioPage), phone.Show());
-        Assert.Contains("Debes de llenar todos los datos para continuar", phone.Tap("Continuar"));
-        phone.Tap("Ok");
+        phone.En<PagoServicioPage>();
+        phone.Aviso("Continuar", "Debes de llenar todos los datos para continuar");
         Llenar(phone, "012345678901", "Luz", "99999");
         phone.Tap("Continuar");
-        Assert.Contains("Introduce el código de seguridad", phone.Tap("Continuar"));
+        phone.Aviso("Continuar", "Introduce el código de seguridad");
+        Assert.Contains("-El código de seguridad es incorrecto.-", phone.Nip("9999"));
         phone.Tap("Ok");
-        phone.Type("Ingresa tu código de seguridad", "9999");
-        Assert.Contains("-El código de seguridad es incorrecto.-", phone.Tap("Continuar"));
-        phone.Tap("Ok");
-        phone.Type("Ingresa tu código de seguridad", "1234");
-        Assert.Contains("Saldo insuficiente para realizar la operación.", phone.Tap("Continuar"));
+        Assert.Contains("Saldo insuficiente para realizar la operación.", phone.Nip("1234"));
         Assert.IsType<PagoServicioPage>(phone.CurrentPage);
         Assert.Equal(saldo, cuenta.D("SaldoAhorro"));
     }

@@ -1,5 +1,4 @@
 using System.Text.Json.Nodes;
-using Microsoft.Extensions.DependencyInjection;
 using Obverio.App.Banca.Host;
 using Obverio.App.Banca.Tests.Host;
 using Obverio.App.Banca.Views;
@@ -20,30 +19,21 @@ public class Issue13Tests
     sealed class Ana : IDisposable
     {
         public readonly BancaPhone Phone;
-        public readonly Estado Estado;
-        public readonly JsonObject Cliente, Membresia;
-        readonly Microsoft.AspNetCore.Builder.WebApplication server;
+        public Estado Estado;
+        public JsonObject Cliente, Membresia;
+        readonly IDisposable server;
 
         public Ana(Action<Ana> datos = null)
         {
-            server = global::Server.ServidorApi.Iniciar("--urls", "http://127.0.0.1:0");
-            Estado = server.Services.GetRequiredService<Estado>();
-            Cliente = Estado.Cliente(1001);
-            Membresia = Estado.D.Por("Membresias", "Id", 1);
-            datos?.Invoke(this);
-            Phone = BancaPhone.Start(server.Urls.First() + "/", Directory.CreateTempSubdirectory("obverio-").FullName);
+            (Phone, server, _) = Telefono.Iniciar(e =>
+            {
+                (Estado, Cliente, Membresia) = (e, e.Cliente(1001), e.D.Por("Membresias", "Id", 1));
+                datos?.Invoke(this);
+            });
             Sesion.IniciarSesion(Phone);
         }
 
-        public void Dispose()
-        {
-            Phone.Dispose();
-            server.StopAsync().GetAwaiter().GetResult();
-        }
-
-        public bool Espera(string texto, int ms = 20000) => Phone.WaitFor(() => Phone.Show().Contains(texto), ms);
-
-        public void Ve(string texto) => Assert.True(Espera(texto), Phone.Show());
+        public void Dispose() => server.Dispose();
 
         public JsonObject Cupon(long id) => Membresia.Por("Cupones", "Id", id);
 
@@ -51,7 +41,7 @@ public class Issue13Tests
         public void Membresia_()
         {
             Phone.Tab("Membresía");
-            Ve("Mis Beneficios");
+            Phone.Ve("Mis Beneficios");
         }
     }
 
@@ -66,8 +56,8 @@ public class Issue13Tests
         Assert.DoesNotContain("Seguros", pantalla);
 
         a.Phone.Tap("Términos y condiciones");
-        Assert.True(a.Phone.WaitFor(() => a.Phone.CurrentPage is WebViewPage), a.Phone.Show());
-        a.Ve("(web: https://www.obverio.example/membresia/terminos.html)");
+        a.Phone.En<WebViewPage>();
+        a.Phone.Ve("(web: https://www.obverio.example/membresia/terminos.html)");
         Assert.DoesNotContain("cargando", a.Phone.Show());
     }
 
@@ -76,10 +66,10 @@ public class Issue13Tests
     {
         using var a = new Ana(x => x.Cliente["IdMembresia"] = 0);
         a.Phone.Tab("Membresía");
-        a.Ve("Beneficios Especiales");
+        a.Phone.Ve("Beneficios Especiales");
         Assert.DoesNotContain("Red de descuentos", a.Phone.Show());
         a.Phone.Tap("Términos y condiciones");
-        a.Ve("-Aun no cuentas con una membresía, contacta a tu administrador-");
+        a.Phone.Ve("-Aun no cuentas con una membresía, contacta a tu administrador-");
         Assert.IsType<MembresiaPage>(a.Phone.CurrentPage);
     }
 
@@ -88,28 +78,28 @@ public class Issue13Tests
     {
         using var a = new Ana();
         a.Phone.Tap("Beneficios");
-        a.Ve("Obtener cupón");
+        a.Phone.Ve("Obtener cupón");
         a.Phone.Tap("Obtener cupón");
-        a.Ve("Cupón obtenido");
+        a.Phone.Ve("Cupón obtenido");
         var redencion = Assert.Single(a.Cupon(601).O("Redenciones"));
         Assert.Equal("CINE-24A1", redencion.S("Folio"));
         Assert.Equal(4, a.Cupon(601).A("Folios").Count);
 
         a.Phone.Tap("Ok");
         a.Phone.Tap("Ver cupón disponible");
-        a.Ve("CINE-24A1");
+        a.Phone.Ve("CINE-24A1");
         a.Phone.Tap("Descargar imagen");
-        a.Ve("ÌCINE-24A1!Î"); // Code 128: start B, the folio, its check character, stop
+        a.Phone.Ve("ÌCINE-24A1!Î"); // Code 128: start B, the folio, its check character, stop
         Assert.Contains("Vigencia: " + a.Estado.Arranque.AddDays(120).ToString("dd, MMMM, yyyy", Estado.Mx), a.Phone.Show());
         a.Phone.Tap("Cancelar");
 
         a.Phone.Tap("Descuentos en farmacias");
-        Assert.True(a.Phone.WaitFor(() => a.Phone.CurrentPage is BeneficioEspecialPage), a.Phone.Show());
-        a.Ve("No. de Membresía: MEM-000101");
+        a.Phone.En<BeneficioEspecialPage>();
+        a.Phone.Ve("No. de Membresía: MEM-000101");
         a.Phone.Tap("Llamar");
         Assert.Contains("(dispositivo) llama a 5555123405", a.Phone.Log);
         a.Phone.Tap("Términos y Condiciones");
-        a.Ve("(web: https://www.obverio.example/beneficios/farmacias)");
+        a.Phone.Ve("(web: https://www.obverio.example/beneficios/farmacias)");
     }
 
     [Fact]
@@ -117,12 +107,12 @@ public class Issue13Tests
     {
         using var a = new Ana(x => x.Cupon(602)["VigenciaDias"] = 0);
         a.Phone.Tap("Beneficios");
-        a.Ve("Obtener cupón");
+        a.Phone.Ve("Obtener cupón");
         Assert.DoesNotContain("Café gratis", a.Phone.Show());
 
         lock (a.Estado.Candado) a.Cupon(601).A("Folios").Clear(); // the last folios went to others meanwhile
         a.Phone.Tap("Obtener cupón");
-        a.Ve("Ocurrio un problema al obtener el cupón");
+        a.Phone.Ve("Ocurrio un problema al obtener el cupón");
         Assert.Empty(a.Cupon(601).O("Redenciones"));
     }
 
@@ -132,14 +122,14 @@ public class Issue13Tests
         using var a = new Ana();
         a.Phone.Tap("Seguros");
         a.Phone.Tap("Gastos médicos por accidente");
-        Assert.True(a.Phone.WaitFor(() => a.Phone.CurrentPage is SeguroPage), a.Phone.Show());
-        a.Ve("Hasta $20,000.00 por evento.");
+        a.Phone.En<SeguroPage>();
+        a.Phone.Ve("Hasta $20,000.00 por evento.");
         a.Phone.Tap("Llamar");
         a.Phone.Tap("Abrir enlace");
         Assert.Contains("(dispositivo) llama a 5555123402", a.Phone.Log);
         Assert.Contains("(dispositivo) abre https://www.obverio.example/seguros/reembolso", a.Phone.Log);
         a.Phone.Tap("Términos y Condiciones");
-        a.Ve("(web: https://www.obverio.example/seguros/gma-terminos.pdf)");
+        a.Phone.Ve("(web: https://www.obverio.example/seguros/gma-terminos.pdf)");
     }
 
     [Fact]
@@ -148,12 +138,12 @@ public class Issue13Tests
         using var a = new Ana();
         a.Phone.Tap("Asistencias");
         a.Phone.Tap("Asistencia vial");
-        Assert.True(a.Phone.WaitFor(() => a.Phone.CurrentPage is AsistenciaPage), a.Phone.Show());
-        a.Ve("Dos servicios de grúa al año, hasta 50 km.");
+        a.Phone.En<AsistenciaPage>();
+        a.Phone.Ve("Dos servicios de grúa al año, hasta 50 km.");
         a.Phone.Tap("Llamar");
         Assert.Contains("(dispositivo) llama a 5555123404", a.Phone.Log);
         a.Phone.Tap("Términos y Condiciones");
-        a.Ve("(web: https://www.obverio.example/membresia/vial.html)");
+        a.Phone.Ve("(web: https://www.obverio.example/membresia/vial.html)");
     }
 
     [Fact]
@@ -162,24 +152,24 @@ public class Issue13Tests
         using var a = new Ana();
         a.Membresia_();
         a.Phone.Tap("Red de descuentos");
-        a.Ve("Cine Plaza Reforma"); // nearest to the phone first
+        a.Phone.Ve("Cine Plaza Reforma"); // nearest to the phone first
         a.Phone.Swipe("", right: true);
         Assert.True(a.Phone.WaitFor(() => a.Cliente.A("Likes").Count == 1), a.Phone.Show());
         Assert.Equal(5, (long)a.Cliente.A("Likes")[0]);
         a.Phone.Swipe("", right: false); // Cafetería La Esquina: no like
-        a.Ve("Tacos El Güero");
+        a.Phone.Ve("Tacos El Güero");
         Assert.Single(a.Cliente.A("Likes"));
 
         a.Phone.Tap("BtnCategorias");
-        Assert.True(a.Phone.WaitFor(() => a.Phone.CurrentPage is CategoriasPage), a.Phone.Show());
+        a.Phone.En<CategoriasPage>();
         a.Phone.Type("Buscar", "sal");
         a.Phone.Tap("Salud");
-        Assert.True(a.Phone.WaitFor(() => a.Phone.CurrentPage is DetalleCategoriaPage), a.Phone.Show());
-        a.Ve("2 marcas; Laboratorio Clínico Vida; Farmacia Salud");
+        a.Phone.En<DetalleCategoriaPage>();
+        a.Phone.Ve("2 marcas; Laboratorio Clínico Vida; Farmacia Salud");
         Assert.Contains("a 4.25 km", a.Phone.Show());
         a.Phone.Tap("Farmacia Salud");
-        Assert.True(a.Phone.WaitFor(() => a.Phone.CurrentPage is RedDescuentoPage), a.Phone.Show());
-        a.Ve("Av. Coyoacán 1435, Del Valle");
+        a.Phone.En<RedDescuentoPage>();
+        a.Phone.Ve("Av. Coyoacán 1435, Del Valle");
     }
 
     [Fact]
@@ -187,26 +177,25 @@ public class Issue13Tests
     {
         using var a = new Ana();
         a.Phone.Tap("Ver categorías");
-        a.Ve("Cine Plaza Reforma");
+        a.Phone.Ve("Cine Plaza Reforma");
         a.Phone.Tap("U+E93D");
         a.Phone.Pick("Proveedor", "Red Salud+");
         a.Phone.Pick("Categorias", "Salud");
         a.Phone.Pick("Subcategoría", "Laboratorios");
         a.Phone.Tap("Buscar");
-        a.Ve("Laboratorio Clínico Vida");
+        a.Phone.Ve("Laboratorio Clínico Vida");
         Assert.DoesNotContain("Farmacia Salud", a.Phone.Show());
 
         a.Phone.Tap("U+E93D");
         a.Phone.Type("Introduce un comercio", "Zapatería");
         a.Phone.Tap("Buscar");
-        a.Ve("No se encontrarón coincidencias");
-        a.Phone.Tap("Ok");
+        a.Phone.Aviso("No se encontrarón coincidencias");
 
         a.Phone.Tap("U+E954");
-        Assert.True(a.Phone.WaitFor(() => a.Phone.CurrentPage is MapPage), a.Phone.Show());
+        a.Phone.En<MapPage>();
         a.Phone.Run("mapa 20.6767 -103.3475"); // Guadalajara
         a.Phone.Tap("Elegir Ubicación");
-        a.Ve("Tortas La Central");
+        a.Phone.Ve("Tortas La Central");
         Assert.DoesNotContain("Cine Plaza Reforma", a.Phone.Show());
     }
 
@@ -215,19 +204,19 @@ public class Issue13Tests
     {
         using var a = new Ana();
         a.Phone.Tap("Tacos El Güero");
-        Assert.True(a.Phone.WaitFor(() => a.Phone.CurrentPage is RedDescuentoPage), a.Phone.Show());
+        a.Phone.En<RedDescuentoPage>();
         a.Phone.Tap("U+E947");
-        a.Ve("Descuento guardado como favorito");
+        a.Phone.Ve("Descuento guardado como favorito");
         Assert.Equal(2, (long)Assert.Single(a.Cliente.A("Likes")));
         a.Phone.Tap("Ok");
         a.Phone.Tap("Cómo llegar");
         Assert.Contains("(dispositivo) mapa en 19.427, -99.1677", a.Phone.Log);
 
         a.Phone.Tap("Ver cupón");
-        a.Ve("¿Canjeaste el cupón?");
+        a.Phone.Ve("¿Canjeaste el cupón?");
         Assert.DoesNotContain("Ocurrió un error", a.Phone.Show());
         a.Phone.Tap("(imagen)");
-        Assert.True(a.Phone.WaitFor(() => a.Phone.CurrentPage is ImagePage), a.Phone.Show());
+        a.Phone.En<ImagePage>();
         a.Phone.Back();
         a.Phone.Tap("Sí");
         a.Phone.Tap("U+E96C"); // the fifth star
@@ -244,7 +233,7 @@ public class Issue13Tests
         a.Phone.Tap("Cafetería La Esquina");
         a.Phone.Tap("Ver cupón");
         a.Phone.Tap("Sí");
-        a.Ve("Califica tu experiencia");
+        a.Phone.Ve("Califica tu experiencia");
         var estrellas = a.Phone.Show().Split('\n').SkipWhile(l => l != "Califica tu experiencia").Skip(1).Take(5);
         Assert.Equal(new[] { "U+E981", "U+E981", "U+E981", "U+E96C", "U+E96C" }, estrellas.Select(l => l[..6]));
         a.Phone.Tap("U+E96C");
@@ -257,16 +246,14 @@ public class Issue13Tests
         a.Phone.Tap("Ver cupón");
         a.Phone.Tap("No");
         a.Phone.Tap("Enviar");
-        a.Ve("Suba la foto para continuar");
-        a.Phone.Tap("Ok");
+        a.Phone.Aviso("Suba la foto para continuar");
         var foto = Path.Combine(a.Phone.DataDir, "ticket.png");
         File.WriteAllBytes(foto, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4z8AAAAMBAQDJ/pLvAAAAAElFTkSuQmCC"));
         a.Phone.Tap("Tomar una foto");
         a.Phone.Photo(foto);
-        a.Ve("[Actualizar foto]");
+        a.Phone.Ve("[Actualizar foto]");
         a.Phone.Tap("Enviar");
-        a.Ve("Escriba su comentario para continuar");
-        a.Phone.Tap("Ok");
+        a.Phone.Aviso("Escriba su comentario para continuar");
         a.Phone.Type("Escribe tu comentario", "No respetaron el descuento");
         a.Phone.Tap("Enviar");
         Assert.True(a.Phone.WaitFor(() => a.Estado.D.O("Reportes").Any()), a.Phone.Show());

@@ -15,21 +15,12 @@ public class Issue8Tests
 {
     static string Pref(BancaPhone phone, string key) => phone.Ui(() => Microsoft.Maui.Storage.Preferences.Get(key, ""));
 
-    static void AbrirPassword(BancaPhone phone, string email)
-    {
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is IntroPage), phone.Show());
-        phone.Tap("Inicia sesión");
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is LoginPage), phone.Show());
-        phone.Type("EntryEmail", email);
-        phone.Tap("Acceder");
-    }
-
     [Fact]
     public void J1_Intro_con_version_nueva_pide_actualizar_y_no_abre_Login()
     {
-        var (phone, server) = Telefono.Iniciar();
-        using var _ = server;
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is IntroPage), phone.Show());
+        var (phone, server, _) = Telefono.Iniciar();
+        using var __ = server;
+        phone.En<IntroPage>();
         Assert.Contains("Obtén préstamos y caja de ahorro", phone.Show());
 
         phone.AppVersion = "0.9.0"; // the server publishes 1.0.0
@@ -42,12 +33,11 @@ public class Issue8Tests
     [Fact]
     public void J2_Dispositivo_nuevo_pasa_por_el_codigo_SMS_y_recuerda_al_usuario()
     {
-        var (phone, server) = Telefono.Iniciar();
+        var (phone, server, estado) = Telefono.Iniciar();
         using var _ = server;
-        var estado = Telefono.Estado(server);
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is IntroPage), phone.Show());
+        phone.En<IntroPage>();
         phone.Tap("Inicia sesión");
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is LoginPage), phone.Show());
+        phone.En<LoginPage>();
         phone.Toggle("Recordar mi usuario");
         phone.Type("EntryEmail", "ana.lopez@correo.mx");
         phone.Tap("Acceder");
@@ -58,14 +48,14 @@ public class Issue8Tests
         var codigo = Regex.Match(estado.Enviados.Last(m => m.StartsWith("[E-mail ana.lopez@correo.mx]")), @"es (\d{4})\.").Groups[1].Value;
         phone.Type("SMSEntry", codigo);
         phone.Tap("Continuar");
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is InicioPage), phone.Show());
+        phone.En<InicioPage>();
         Assert.Equal(Pref(phone, "DeviceId"), estado.Cliente(1001).S("Dispositivo"));
         Assert.True(GlobalSetting.Logeado); // MainActivity restarts the inactivity timer on touches only then
 
         phone.Tap("Perfil");
         phone.Tap("Cerrar Sesión");
         phone.Tap("Inicia sesión");
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is LoginPage), phone.Show());
+        phone.En<LoginPage>();
         var login = phone.Show();
         Assert.Contains("Ingresa tu Email: \"ana.lopez@correo.mx\"", login);
         Assert.Contains("[x]", login);
@@ -74,38 +64,34 @@ public class Issue8Tests
     [Fact]
     public void J2_Errores_de_acceso_y_bloqueo_por_intentos()
     {
-        var (phone, server) = Telefono.Iniciar();
+        var (phone, server, estado) = Telefono.Iniciar();
         using var _ = server;
-        AbrirPassword(phone, "");
+        Sesion.Entrar(phone, "");
         Assert.Contains("Debe ingresar un correo electrónico.", phone.Show());
         phone.Tap("Ok");
         phone.Type("EntryEmail", "bruno.diaz@correo");
-        Assert.Contains("Debe ingresar un correo electrónico válido.", phone.Tap("Acceder"));
-        phone.Tap("Ok");
+        phone.Aviso("Acceder", "Debe ingresar un correo electrónico válido.");
         phone.Type("EntryEmail", "bruno.diaz@correo.mx");
         phone.Tap("Acceder");
-        Assert.Contains("Debe ingresar una contraseña.", phone.Tap("Acceder"));
-        phone.Tap("Ok");
+        phone.Aviso("Acceder", "Debe ingresar una contraseña.");
 
         for (var i = 0; i < 3; i++)
         {
             phone.Type("PasswordEntry", "Bruno2025");
-            Assert.Contains("Usuario o contraseña incorrectos.", phone.Tap("Acceder"));
-            phone.Tap("Ok");
+            phone.Aviso("Acceder", "Usuario o contraseña incorrectos.");
         }
         phone.Type("PasswordEntry", "Bruno2024");
         Assert.Contains("-Tu usuario se bloqueó por exceder los intentos de acceso.", phone.Tap("Acceder"));
-        Assert.True(Telefono.Estado(server).Cliente(1002).B("Bloqueado"));
+        Assert.True(estado.Cliente(1002).B("Bloqueado"));
         Assert.IsType<LoginPage>(phone.CurrentPage);
     }
 
     [Fact]
     public void J3_Recupera_la_contrasena_por_correo_y_avisa_el_telefono_desconocido()
     {
-        var (phone, server) = Telefono.Iniciar();
+        var (phone, server, estado) = Telefono.Iniciar();
         using var _ = server;
-        var estado = Telefono.Estado(server);
-        AbrirPassword(phone, "bruno.diaz@correo.mx");
+        Sesion.Entrar(phone, "bruno.diaz@correo.mx");
         Assert.Contains("Se ha enviado un correo para recuperar su contraseña", phone.Tap("¿Olvidaste tu contraseña?"));
         var temporal = Regex.Match(estado.Enviados.Last(), @"temporal es (\w+)\.").Groups[1].Value;
         Assert.StartsWith("[E-mail bruno.diaz@correo.mx]", estado.Enviados.Last());
@@ -122,8 +108,8 @@ public class Issue8Tests
     [Fact]
     public void J4_Cada_toque_renueva_la_sesion_que_al_expirar_vuelve_con_la_huella()
     {
-        var (phone, server) = Telefono.Iniciar();
-        using var _ = server;
+        var (phone, server, _) = Telefono.Iniciar();
+        using var __ = server;
         try
         {
             SessionExpiredManager.TiempoInactividad = TimeSpan.FromSeconds(4);
@@ -135,7 +121,7 @@ public class Issue8Tests
             Assert.IsType<IntroPage>(phone.CurrentPage);
             Assert.Contains("lector de huella", phone.Tap("Ok"));
             phone.Finger("ok");
-            Assert.True(phone.WaitFor(() => phone.CurrentPage is InicioPage), phone.Show());
+            phone.En<InicioPage>();
         }
         finally { SessionExpiredManager.TiempoInactividad = TimeSpan.FromMinutes(5); }
     }
@@ -143,30 +129,29 @@ public class Issue8Tests
     [Fact]
     public void J4_Otro_dispositivo_en_la_cuenta_regresa_a_iniciar_sesion()
     {
-        var (phone, server) = Telefono.Iniciar();
+        var (phone, server, estado) = Telefono.Iniciar();
         using var _ = server;
         Sesion.IniciarSesion(phone);
-        Telefono.Estado(server).Cliente(1001)["Dispositivo"] = "disp-ana-0002"; // she bound another phone
+        estado.Cliente(1001)["Dispositivo"] = "disp-ana-0002"; // she bound another phone
 
         phone.Tap("Perfil");
-        Assert.Contains("Por favor, vuelve a iniciar sesión", phone.Tap("Inicio"));
-        phone.Tap("Ok");
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is IntroPage), phone.Show());
+        phone.Aviso("Inicio", "Por favor, vuelve a iniciar sesión");
+        phone.En<IntroPage>();
         Assert.Equal("", Pref(phone, "Token"));
     }
 
     [Fact]
     public void J5_Cerrar_sesion_borra_el_token_y_vuelve_al_inicio()
     {
-        var (phone, server) = Telefono.Iniciar();
-        using var _ = server;
+        var (phone, server, _) = Telefono.Iniciar();
+        using var __ = server;
         Sesion.IniciarSesion(phone);
         var perfil = phone.Tap("Perfil");
         Assert.Contains("Ana Sofía López Hernández", perfil);
         Assert.Contains("+52 5512345678", perfil);
 
         phone.Tap("Cerrar Sesión");
-        Assert.True(phone.WaitFor(() => phone.CurrentPage is IntroPage), phone.Show());
+        phone.En<IntroPage>();
         Assert.Equal("", Pref(phone, "Token"));
         Assert.False(GlobalSetting.Logeado);
     }
@@ -174,7 +159,7 @@ public class Issue8Tests
     [Fact]
     public void J39_Token_OTP_muestra_el_codigo_de_la_sesion_y_cuenta_atras()
     {
-        var (phone, server) = Telefono.Iniciar();
+        var (phone, server, estado) = Telefono.Iniciar();
         using var _ = server;
         Sesion.IniciarSesion(phone);
         phone.Tap("Perfil");
@@ -182,7 +167,7 @@ public class Issue8Tests
         string Codigo() => string.Concat(Regex.Matches(phone.Show(), @"entrada: ""(\d)""  #Root\.Char\d").Select(m => m.Groups[1].Value));
         Assert.True(phone.WaitFor(() => Codigo().Length == 6), phone.Show());
 
-        var sesion = Telefono.Estado(server).Sesiones[Pref(phone, "Token")];
+        var sesion = estado.Sesiones[Pref(phone, "Token")];
         Assert.Contains(Codigo(), new[] { global::Server.Estado.Otp(sesion, global::Server.Estado.Paso()), global::Server.Estado.Otp(sesion, global::Server.Estado.Paso() - 1) });
         Assert.True(phone.WaitFor(() => Regex.IsMatch(phone.Show(), @"\b2\d Segundos")), phone.Show());
         Assert.DoesNotContain("Token OTP\nEl token", phone.Tap("Salir").Replace("\r", ""));
@@ -191,8 +176,8 @@ public class Issue8Tests
     [Fact]
     public void J40_Biometria_desactivada_no_ofrece_la_huella_al_expirar()
     {
-        var (phone, server) = Telefono.Iniciar();
-        using var _ = server;
+        var (phone, server, _) = Telefono.Iniciar();
+        using var __ = server;
         try
         {
             Sesion.IniciarSesion(phone);

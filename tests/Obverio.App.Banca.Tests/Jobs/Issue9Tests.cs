@@ -1,12 +1,10 @@
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
-using Microsoft.Extensions.DependencyInjection;
 using Obverio.App.Banca.Host;
 using Obverio.App.Banca.Tests.Host;
 using Obverio.App.Banca.Views;
 using Obverio.App.Banca.Views.Enrolamiento;
 using Obverio.App.Banca.Views.Views.Enrolamiento;
-using SkiaSharp;
 using Estado = Server.Estado;
 using static Server.J;
 
@@ -21,27 +19,15 @@ public class Issue9Tests
     {
         public readonly BancaPhone Phone;
         public readonly Estado Estado;
-        readonly Microsoft.AspNetCore.Builder.WebApplication server;
+        readonly IDisposable server;
 
         public Nuevo()
         {
-            server = global::Server.ServidorApi.Iniciar("--urls", "http://127.0.0.1:0");
-            Estado = server.Services.GetRequiredService<Estado>();
-            Phone = BancaPhone.Start(server.Urls.First() + "/", Directory.CreateTempSubdirectory("obverio-").FullName);
-            Assert.True(Phone.WaitFor(() => Phone.CurrentPage is IntroPage), Phone.Show());
+            (Phone, server, Estado) = Telefono.Iniciar();
+            Phone.En<IntroPage>();
         }
 
-        public void Dispose()
-        {
-            Phone.Dispose();
-            server.StopAsync().GetAwaiter().GetResult();
-        }
-
-        public void Ve(string texto) => Assert.True(Phone.WaitFor(() => Phone.Show().Contains(texto)), Phone.Show());
-        public void En<T>() => Assert.True(Phone.WaitFor(() => Phone.CurrentPage is T), Phone.Show());
-
-        /// <summary>A message the app shows in a popup, closed with its Ok.</summary>
-        public void Aviso(string texto) { Ve(texto); Phone.Tap("Ok"); }
+        public void Dispose() => server.Dispose();
 
         public JsonObject Cliente(string campo, string valor)
         {
@@ -70,42 +56,19 @@ public class Issue9Tests
             Assert.True(Phone.WaitFor(luego), Phone.Show());
         }
 
-        /// <summary>The user does each face challenge in front of the camera.</summary>
-        public void Retos(string foto)
-        {
-            Phone.Tap("Continuar");
-            En<RetosFacialesCameraPage>();
-            // each challenge waits for the photo of the user doing it
-            while (Phone.WaitFor(() => Phone.CurrentPage is not RetosFacialesCameraPage || Phone.Show().Contains("la cámara espera una foto"))
-                   && Phone.CurrentPage is RetosFacialesCameraPage)
-                Phone.Photo(foto);
-        }
-
         public byte[] Documento(long id, int tipo) { lock (Estado.Candado) return Estado.Documentos.GetValueOrDefault($"{id}:{tipo}"); }
-    }
-
-    /// <summary>A small PNG: light on one side (top, or left) and dark on the other; or all dark (a photo of nothing).</summary>
-    static string Foto(string lado)
-    {
-        using var bmp = new SKBitmap(64, 64);
-        for (var x = 0; x < 64; x++)
-            for (var y = 0; y < 64; y++)
-                bmp.SetPixel(x, y, lado != "oscura" && (lado == "arriba" ? y : x) < 32 ? SKColors.White : new SKColor(20, 20, 20));
-        var file = Path.Combine(Directory.CreateTempSubdirectory("foto-").FullName, lado + ".png");
-        File.WriteAllBytes(file, bmp.Encode(SKEncodedImageFormat.Png, 100).ToArray());
-        return file;
     }
 
     [Fact]
     public void J6_J8_J9_J10_J11_Monedero_de_la_tarjeta_a_la_firma_continua_lo_pendiente_y_entra()
     {
         using var t = new Nuevo();
-        var (p, cara) = (t.Phone, Foto("arriba"));
+        var (p, cara) = (t.Phone, Sesion.Foto("arriba"));
         p.Tap("Regístrate");
         p.Tap("Ya cuento con un monedero");
-        t.En<RegistroMonederoPage>();
+        p.En<RegistroMonederoPage>();
         p.Tap("Continuar");
-        t.Aviso("El Número de monedero es requerido");
+        p.Aviso("El Número de monedero es requerido");
 
         // J6: card, activation code, phone, e-mail → SMS code (a wrong one first) → TipoIDPage
         p.Type("EntryWallet", "5315129999000017");
@@ -113,131 +76,126 @@ public class Issue9Tests
         p.Type("Ingresa tu teléfono", "5522221111");
         p.Type("EntryEmail", "luis.pardo@correo.mx");
         p.Tap("Continuar");
-        t.Ve("Validación con SMS");
+        p.Ve("Validación con SMS");
         t.Codigo("000" + (t.Sms("5522221111") == "0000" ? "1" : "0"));
         p.Tap("Continuar");
-        t.Aviso("-El código es incorrecto o ha expirado.-");
+        p.Aviso("-El código es incorrecto o ha expirado.-");
         t.Codigo(t.Sms("5522221111"));
         p.Tap("Continuar");
-        t.En<TipoIDPage>();
+        p.En<TipoIDPage>();
         var c = t.Cliente("Monedero", "5315129999000017");
         var id = c.L("IdCliente");
         Assert.Equal(1, c.L("PantallaOb"));
 
         // an enrolment left at screen 1 continues where it stopped ("La tarjeta ya ha sido asignada a otro usuario.")
         p.Back();
-        t.En<RegistroMonederoPage>();
+        p.En<RegistroMonederoPage>();
         p.Tap("Continuar");
-        t.Ve("Enviar de nuevo el código");
+        p.Ve("Enviar de nuevo el código");
         p.Type("ValidationCodeEntry", t.Sms("5522221111", 2));
         p.Tap("Aceptar");
-        t.En<TipoIDPage>();
+        p.En<TipoIDPage>();
 
         // J8: INE front and back → OCR fills the personal data → SelfiePage
         p.Tap("Continuar");
-        t.En<IneCameraPage>();
+        p.En<IneCameraPage>();
         t.Captura(cara, () => p.Show().Contains("Reverso de la ID"));
-        t.Captura(Foto("izquierda"), () => p.CurrentPage is SelfiePage);
+        t.Captura(Sesion.Foto("izquierda"), () => p.CurrentPage is SelfiePage);
         Assert.Equal(File.ReadAllBytes(cara), t.Documento(id, 1));
         Assert.NotNull(t.Documento(id, 2));
 
         // J9: the face challenges match the ID photo; the three selfies are uploaded → DatosPersonalesPage
-        t.Retos(cara);
-        t.En<DatosPersonalesPage>();
-        t.Ve("Similitud facial: \"100%\"");
+        p.Tap("Continuar");
+        p.Retos(cara);
+        p.En<DatosPersonalesPage>();
+        p.Ve("Similitud facial: \"100%\"");
         Assert.All(new[] { 3, 4, 5 }, tipo => Assert.NotNull(t.Documento(id, tipo)));
         Assert.Equal(3, c.L("PantallaOb"));
 
         // J10: the postal code fills the town and neighbourhoods; activity search; address → ContrasenaPage
-        t.Ve("(opciones: México |");
+        p.Ve("(opciones: México |");
         p.Type("EntryCodigoPostal", "03100");
-        t.Ve("Benito Juárez");
+        p.Ve("Benito Juárez");
         p.Type("EntryNoExterior", "12");
         p.Tap("MainBorder");
-        t.Ve("Agricultura");
+        p.Ve("Agricultura");
         p.Type("Buscar", "comercio");
-        t.Ve("ropa y calzado");
+        p.Ve("ropa y calzado");
         p.Tap("ropa y calzado");
         p.Pick("_picker", "Del Valle Norte");
         p.Tap("Continuar");
-        t.En<ContrasenaPage>();
+        p.En<ContrasenaPage>();
         Assert.Equal("Del Valle Norte", c["Direccion"].S("Colonia"));
         Assert.Equal("Comercio al por menor de ropa y calzado", c.S("OcupacionActividad"));
 
         // J11: password, terms and contract, signature → BienvenidoPage; then the new customer signs in (J2)
         p.Tap("Continuar");
-        t.Aviso("Es necesario ingresar la contraseña");
+        p.Aviso("Es necesario ingresar la contraseña");
         p.Type("Ingresa tu contraseña", "Luis2025");
         p.Type("Confirma tu contraseña", "Luis2026");
         p.Tap("Continuar");
-        t.Aviso("La contraseña y su confirmación no coinciden");
+        p.Aviso("La contraseña y su confirmación no coinciden");
         p.Type("Confirma tu contraseña", "Luis2025");
         p.Tap("Continuar");
-        t.Aviso("Para continuar, es necesario que aceptes los términos y condiciones.");
+        p.Aviso("Para continuar, es necesario que aceptes los términos y condiciones.");
         p.Tap("Acepto los términos y condiciones");
-        t.Ve("cuida tu contraseña");
+        p.Ve("cuida tu contraseña");
         p.Tap("Cerrar");
         p.Toggle("Acepto los términos y condiciones");
         p.Toggle("Acepto el contrato de los servicios financieros");
         p.Tap("Continuar");
         p.Tap("Firmar");
-        t.Aviso("Para continuar, es necesario que firmes en el recuadro.");
+        p.Aviso("Para continuar, es necesario que firmes en el recuadro.");
         p.Run("firma");
         p.Tap("Firmar");
-        t.En<BienvenidoPage>();
+        p.En<BienvenidoPage>();
         Assert.Equal(1, c.L("OnboardingCompleto"));
         Assert.NotNull(t.Documento(id, 6));
         Assert.Equal("5315129999000017", c["Cuentas"]![0].S("NoCuenta"));
 
         p.Tap("Inicia sesión");
-        t.En<IntroPage>();
-        p.Tap("Inicia sesión");
-        t.En<LoginPage>();
-        p.Type("EntryEmail", "luis.pardo@correo.mx");
-        p.Tap("Acceder");
-        p.Type("PasswordEntry", "Luis2025");
-        p.Tap("Acceder");
-        t.En<InicioPage>();
-        t.Ve("**** 0017");
+        Sesion.Entrar(p, "luis.pardo@correo.mx", "Luis2025");
+        p.Ve("**** 0017");
     }
 
     [Fact]
     public void J7_J8_J9_Correo_y_telefono_documento_ilegible_pasaporte_rostro_distinto_y_forma_migratoria()
     {
         using var t = new Nuevo();
-        var (p, cara, otra) = (t.Phone, Foto("arriba"), Foto("izquierda"));
+        var (p, cara, otra) = (t.Phone, Sesion.Foto("arriba"), Sesion.Foto("izquierda"));
         // J7 has no entry in the app: its page is reachable by its route only
         p.Run("ruta RegistroEmailTelefonoPage");
-        t.En<RegistroEmailTelefonoPage>();
+        p.En<RegistroEmailTelefonoPage>();
         p.Type("Ingresa tu teléfono", "5533332222");
         p.Type("EntryEmail", "eva.soto@correo.mx");
         p.Tap("Continuar");
-        t.Ve("Validación con SMS");
+        p.Ve("Validación con SMS");
         t.Codigo(t.Sms("5533332222"));
         p.Tap("Continuar");
-        t.En<TipoIDPage>();
+        p.En<TipoIDPage>();
         var id = t.Cliente("Email", "eva.soto@correo.mx").L("IdCliente");
 
         // J8: an unreadable document, then the passport (its photo is uploaded)
         p.Tap("Continuar");
-        t.Captura(Foto("oscura"), () => p.Show().Contains("se tomaron de manera errónea los datos"));
+        t.Captura(Sesion.Foto("oscura"), () => p.Show().Contains("se tomaron de manera errónea los datos"));
         p.Tap("Ok");
         p.Tap("Pasaporte");
         p.Tap("Continuar");
-        t.En<PasaporteCameraPage>();
+        p.En<PasaporteCameraPage>();
         t.Captura(cara, () => p.CurrentPage is SelfiePage);
         Assert.Equal(File.ReadAllBytes(cara), t.Documento(id, 1));
 
         // J9: a face that does not match the document goes back, nothing is uploaded
-        t.Retos(otra);
-        t.Aviso("Tu rostro no coincide con la foto de tu identificación");
-        t.En<TipoIDPage>();
+        p.Tap("Continuar");
+        p.Retos(otra);
+        p.Aviso("Tu rostro no coincide con la foto de tu identificación");
+        p.En<TipoIDPage>();
         Assert.Null(t.Documento(id, 3));
 
         // the migration form uploads its photo too
         p.Tap("Forma Migratoria");
         p.Tap("Continuar");
-        t.En<FormaMigratoriaCameraPage>();
+        p.En<FormaMigratoriaCameraPage>();
         t.Captura(otra, () => p.CurrentPage is SelfiePage);
         Assert.Equal(File.ReadAllBytes(otra), t.Documento(id, 1));
     }
@@ -249,36 +207,36 @@ public class Issue9Tests
         var p = t.Phone;
         p.Tap("Regístrate");
         p.Tap("Ya cuento con una membresía");
-        t.En<RegistroMembresiaPage>();
+        p.En<RegistroMembresiaPage>();
         p.Tap("Validar");
-        t.Aviso("Debes de ingresar tu número de membresia");
+        p.Aviso("Debes de ingresar tu número de membresia");
         p.Type("EntryNumber", "MEM-0001");
         p.Type("EntryFolio", "FOL-7781");
         p.Tap("Validar");
-        t.En<FormularioMembresiaPage>();
-        t.Ve("Ingresa tu nombre: \"Carmen\"");
-        t.Ve("Ingresa tu teléfono: \"5523456789\"");
+        p.En<FormularioMembresiaPage>();
+        p.Ve("Ingresa tu nombre: \"Carmen\"");
+        p.Ve("Ingresa tu teléfono: \"5523456789\"");
 
         p.Type("Ingresa tu contraseña", "Carmen2025");
         p.Type("Confirma tu contraseña", "Carmen2026");
         p.Tap("Siguiente");
-        t.Aviso("Las contraseñas no coinciden");
+        p.Aviso("Las contraseñas no coinciden");
         p.Type("Confirma tu contraseña", "Carmen2025");
         p.Tap("Siguiente");
-        t.Aviso("La Fecha de vencimiento es requerida");
+        p.Aviso("La Fecha de vencimiento es requerida");
         p.Type("Entrydate", "12/2028");
         p.Tap("Siguiente");
-        t.Ve("cuida tu contraseña");
+        p.Ve("cuida tu contraseña");
         p.Tap("Aceptar");
-        t.Aviso("Debes de aceptar los términos y conciones para continuar.");
+        p.Aviso("Debes de aceptar los términos y conciones para continuar.");
         p.Toggle("Aceptar los términos y condiciones");
         p.Tap("Aceptar");
-        t.Ve("Validación con SMS");
+        p.Ve("Validación con SMS");
         var c = t.Cliente("Invitacion", "FOL-7781");
         Assert.Equal(0, c.L("OnboardingCompleto"));
         t.Codigo(t.Sms("5523456789"));
         p.Tap("Continuar");
-        t.En<BienvenidoPage>();
+        p.En<BienvenidoPage>();
         Assert.Equal(1, c.L("OnboardingCompleto"));
         Assert.Equal("Carmen2025", c.S("Password"));
         Assert.Equal("Vega", c.S("ApellidoPaterno"));

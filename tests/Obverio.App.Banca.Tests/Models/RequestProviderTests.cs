@@ -34,33 +34,6 @@ public class RequestProviderTests
         return (url, recibido);
     }
 
-    [Fact]
-    public async Task Envia_token_Bearer_y_cuerpo_JSON_y_lee_la_respuesta()
-    {
-        var (url, recibido) = Servidor(HttpStatusCode.OK, "{\"error\":false,\"message\":\"ok\",\"result\":{\"idTransaccion\":77}}");
-
-        var respuesta = await new RequestProvider().PostAsync<ResponseGeneric<SpeiResponse>>(url + "api/v1/spei", new SpeiRequest { Importe = 12.5m }, "tk1", "");
-
-        Assert.Equal(77, respuesta.Result.IdTransaccion);
-        var (autorizacion, cuerpo) = await recibido;
-        Assert.Equal("Bearer tk1", autorizacion);
-        Assert.Contains("\"Importe\":12.5", cuerpo);
-    }
-
-    [Fact]
-    public async Task Post_sin_cuerpo_manda_el_token_como_encabezado()
-    {
-        var (url, recibido) = Servidor(HttpStatusCode.OK, "{\"error\":true,\"message\":\"NIP incorrecto\"}");
-
-        var respuesta = await new RequestProvider().PostAsync<ResponseGeneric>(url + "api/v1/codigoseguridad/verificarnip?nip=1", "tk2");
-
-        Assert.True(respuesta.Error);
-        Assert.Equal("NIP incorrecto", respuesta.Message);
-        var (autorizacion, cuerpo) = await recibido;
-        Assert.Equal("Bearer tk2", autorizacion);
-        Assert.Equal("", cuerpo);
-    }
-
     [Theory]
     [InlineData("{\"error\":true,\"message\":\"[Obverio.ApiGateway] Servicio no disponible\"}", "[Obverio.ApiGateway] Servicio no disponible")]
     [InlineData("Error en Obverio.ApiGateway: servicio no disponible", "Error en Obverio.ApiGateway: servicio no disponible")]

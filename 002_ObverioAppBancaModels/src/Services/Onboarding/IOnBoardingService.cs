@@ -19,5 +19,4 @@ public interface IOnBoardingService
     Task<ResponseGeneric> ValidaCodigoCelular(string telefono, string codigo);
     Task<OcrPasaporteResponse> OcrPasaporte(OcrPasaporteRequest request);
     Task<DatosPersonalesResponse> InfoCliente(long idCliente);
-    Task<List<ResponseInfoClient>> InfoClienteList(long idCliente);
 }

@@ -12,11 +12,8 @@ public interface ISettingsService
     string RefreshToken { get; set; }
     DateTime FechaExpiracionToken { get; set; }
     string Ambiente { get; set; }
-    string User { get; set; }
-    string Password { get; set; }
     bool Logeado { get; set; }
     bool LoginComplete { get; set; }
-    string ProfilePicture { get; set; }
     string Correo { get; set; }
     string Telefono { get; set; }
     long IdUser { get; set; }
@@ -29,13 +26,9 @@ public interface ISettingsService
     string TipoUsuarioRecordado { get; set; }
     string UsuarioRecordado { get; set; }
     string RegistrationId { get; set; }
-    string DeviceId { get; set; }
-    int Platform { get; set; }
-    bool Biometrico { get; set; }
     bool isBlock { get; set; }
     string blockMessage { get; set; }
     string Culture { get; set; }
-    string Region { get; set; }
     string Latitud { get; set; }
     string Longitud { get; set; }
     bool AllowGpsLocation { get; set; }

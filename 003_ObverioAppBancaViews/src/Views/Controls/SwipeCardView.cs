@@ -36,16 +36,14 @@ public class SwipedCardEventArgs : EventArgs
 
 public class DraggingCardEventArgs : EventArgs
 {
-    public DraggingCardEventArgs(SwipeCardDirection direction, DraggingCardPosition position, double dragAmount)
+    public DraggingCardEventArgs(SwipeCardDirection direction, DraggingCardPosition position)
     {
         Direction = direction;
         Position = position;
-        DragAmount = dragAmount;
     }
 
     public SwipeCardDirection Direction { get; }
     public DraggingCardPosition Position { get; }
-    public double DragAmount { get; }
 }
 
 /// <summary>
@@ -83,7 +81,6 @@ public class SwipeCardView : ContentView
     public event EventHandler<DraggingCardEventArgs> Dragging;
 
     private readonly Grid _stack = new();
-    private View _topCard;
     private double _dragX;
     private double _dragY;
 
@@ -99,10 +96,6 @@ public class SwipeCardView : ContentView
             Swipe(direction);
         }
     }
-
-    public void SwipeRight() => InvokeSwipe(SwipeCardDirection.Right);
-
-    public void SwipeLeft() => InvokeSwipe(SwipeCardDirection.Left);
 
     private void OnItemsSourceChanged(INotifyCollectionChanged oldItems, INotifyCollectionChanged newItems)
     {
@@ -153,7 +146,6 @@ public class SwipeCardView : ContentView
     private void ShowCards()
     {
         _stack.Clear();
-        _topCard = null;
         var items = ItemsSource;
         if (TopItem == null || items == null || ItemTemplate == null)
         {
@@ -168,11 +160,11 @@ public class SwipeCardView : ContentView
             _stack.Add(backCard);
         }
 
-        _topCard = CreateCard(TopItem);
+        var topCard = CreateCard(TopItem);
         var pan = new PanGestureRecognizer();
         pan.PanUpdated += OnPanUpdated;
-        _topCard.GestureRecognizers.Add(pan);
-        _stack.Add(_topCard);
+        topCard.GestureRecognizers.Add(pan);
+        _stack.Add(topCard);
     }
 
     private View CreateCard(object item)
@@ -190,7 +182,7 @@ public class SwipeCardView : ContentView
             case GestureStatus.Started:
                 _dragX = 0;
                 _dragY = 0;
-                Dragging?.Invoke(card, new DraggingCardEventArgs(SwipeCardDirection.None, DraggingCardPosition.Start, 0));
+                Dragging?.Invoke(card, new DraggingCardEventArgs(SwipeCardDirection.None, DraggingCardPosition.Start));
                 break;
             case GestureStatus.Running:
                 var direction = DirectionOf(e.TotalX, e.TotalY);
@@ -202,17 +194,15 @@ public class SwipeCardView : ContentView
                 _dragY = e.TotalY;
                 card.TranslationX = _dragX;
                 card.TranslationY = _dragY;
-                var amount = DragAmount();
-                Dragging?.Invoke(card, new DraggingCardEventArgs(direction, amount > Threshold ? DraggingCardPosition.OverThreshold : DraggingCardPosition.UnderThreshold, amount));
+                Dragging?.Invoke(card, new DraggingCardEventArgs(direction, DragAmount() > Threshold ? DraggingCardPosition.OverThreshold : DraggingCardPosition.UnderThreshold));
                 break;
             case GestureStatus.Completed:
             case GestureStatus.Canceled:
                 var finalDirection = DirectionOf(_dragX, _dragY);
-                var finalAmount = DragAmount();
-                var over = e.StatusType == GestureStatus.Completed && finalAmount > Threshold && SupportedSwipeDirections.HasFlag(finalDirection);
+                var over = e.StatusType == GestureStatus.Completed && DragAmount() > Threshold && SupportedSwipeDirections.HasFlag(finalDirection);
                 card.TranslationX = 0;
                 card.TranslationY = 0;
-                Dragging?.Invoke(card, new DraggingCardEventArgs(finalDirection, over ? DraggingCardPosition.FinishedOverThreshold : DraggingCardPosition.FinishedUnderThreshold, finalAmount));
+                Dragging?.Invoke(card, new DraggingCardEventArgs(finalDirection, over ? DraggingCardPosition.FinishedOverThreshold : DraggingCardPosition.FinishedUnderThreshold));
                 if (over)
                 {
                     Swipe(finalDirection);
