@@ -23,6 +23,7 @@ public class BancaPhone : Phone
     public MainActivity Activity { get; private set; }
     string _cameraSees;
     readonly HashSet<View> _cameras = new(), _waiting = new();
+    readonly HashSet<Page> _drawn = new();
     int _toasts = CommunityToolkit.Maui.Alerts.Toast.Shown.Count;
     readonly System.Runtime.CompilerServices.ConditionalWeakTable<WebView, HashSet<string>> _webs = new();
 
@@ -168,8 +169,8 @@ public class BancaPhone : Phone
         return $"(mapa{centro}, {pins.Count} marcas{string.Concat(pins.Where(p => !string.IsNullOrEmpty(p.Label)).Select(p => "; " + p.Label))}: mapa <lat> <lon>)";
     }
 
-    /// <summary>The platform side of the camera views on screen: a capture takes what the camera sees; each face challenge
-    /// waits for the photo of the user doing it.</summary>
+    /// <summary>The platform side of the views on screen: a page draws itself; a camera capture takes what the camera sees;
+    /// each face challenge waits for the photo of the user doing it.</summary>
     protected override void OnScreen()
     {
         // a toast the app shows: the device says it
@@ -181,6 +182,8 @@ public class BancaPhone : Phone
             ((IWebViewController)w).SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, w.Source, url));
             ((IWebViewController)w).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, w.Source, url, WebNavigationResult.Success));
         }
+        // the platform's page mapping (App.SetHandlers on Android): a ContentPageBase draws itself into a PNG
+        if (CurrentPage is Obverio.App.Banca.Views.ContentPageBase b && _drawn.Add(b)) b.OnDrawBitmap += (_, args) => args.ImageTransfer = Png(b);
         foreach (var c in Walk(CurrentPage).Concat(Overlays().SelectMany(Walk)).OfType<View>().Where(v => v is CustomCameraPage or FaceCameraPage))
         {
             if (!_cameras.Add(c)) continue;

@@ -1,9 +1,11 @@
 // Stands in for the phone's device services, MAUI Essentials: Preferences (a file in the phone's data folder, so a
 // second start remembers), AppInfo, DeviceInfo, DeviceDisplay, Geolocation and Geocoding (the position the phone is
 // given), Launcher, Share, PhoneDialer, Clipboard, Screenshot, FileSystem, MediaPicker (the camera: a file the user
-// gives), Map, MainThread, and the answers to permission requests (Lib.Harmony: granted unless the user denies).
+// gives), Map, MainThread, the answers to permission requests (Lib.Harmony: granted unless the user denies), and a
+// view drawn into an image (VisualElement.CaptureAsync, Lib.Harmony: what the screen shows of it).
 using System.Globalization;
 using System.Reflection;
+using System.Text;
 using System.Text.Json;
 using HarmonyLib;
 using SkiaSharp;
@@ -45,6 +47,8 @@ public partial class Phone
             // a file the camera or gallery gave is read from the phone's storage
             harmony.Patch(typeof(FileBase).GetMethod("PlatformOpenReadAsync", BindingFlags.Instance | BindingFlags.NonPublic),
                 new HarmonyMethod(typeof(Phone).GetMethod(nameof(ReadFile), BindingFlags.Static | BindingFlags.NonPublic)));
+            harmony.Patch(typeof(Microsoft.Maui.ViewExtensions).GetMethod(nameof(Microsoft.Maui.ViewExtensions.CaptureAsync), new[] { typeof(IView) }),
+                new HarmonyMethod(typeof(Phone).GetMethod(nameof(CaptureView), BindingFlags.Static | BindingFlags.NonPublic)));
         }
     }
 
@@ -54,6 +58,27 @@ public partial class Phone
     {
         __result = Task.FromResult<Stream>(File.OpenRead(__instance.FullPath));
         return false;
+    }
+
+    static bool CaptureView(IView view, ref Task<IScreenshotResult> __result)
+    {
+        __result = Task.FromResult<IScreenshotResult>(Current.Capture((Element)view));
+        return false;
+    }
+
+    /// <summary>What the screen shows of <paramref name="e"/>, drawn into an image.</summary>
+    Shot Capture(Element e)
+    {
+        var sb = new StringBuilder();
+        Write(e, sb);
+        return new Shot(sb.ToString().TrimEnd().Split('\n'));
+    }
+
+    /// <summary>The PNG of what the screen shows of <paramref name="e"/>.</summary>
+    protected byte[] Png(Element e)
+    {
+        using var s = (MemoryStream)Capture(e).OpenReadAsync().Result;
+        return s.ToArray();
     }
 
     static bool PermissionAnswer(object __instance, ref Task<PermissionStatus> __result)

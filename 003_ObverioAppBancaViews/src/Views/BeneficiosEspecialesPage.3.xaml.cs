@@ -6,6 +6,11 @@ namespace Obverio.App.Banca.Views.Views;
 
 public partial class BeneficiosEspecialesPage : ContentPageBase
 {
+	public BeneficiosEspecialesPage()
+	{
+		InitializeComponent();
+	}
+
 	private DataTemplate CreateBeneficioTemplate()
 	{
 		// Each item gets a freshly built view tree from CreateBeneficioView, so no elements are

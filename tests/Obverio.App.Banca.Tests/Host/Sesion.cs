@@ -7,7 +7,7 @@ using SkiaSharp;
 namespace Obverio.App.Banca.Tests.Host;
 
 /// <summary>What the user does again and again in the job tests: sign in, wait for a page or a text, open an account, type the NIP,
-/// do the face challenges.</summary>
+/// share a receipt, do the face challenges.</summary>
 public static class Sesion
 {
     /// <summary>Signs a customer in through the UI, from the Intro page to Inicio, on the customer's own (known) device.</summary>
@@ -60,6 +60,15 @@ public static class Sesion
     {
         phone.Type("Ingresa tu código de seguridad", nip);
         return phone.Tap(boton);
+    }
+
+    /// <summary>Taps "Compartir": the phone shares a file; returns it as the image it holds (null if it is none).</summary>
+    public static SKBitmap Compartir(this BancaPhone phone)
+    {
+        phone.Tap("Compartir");
+        var compartido = phone.Log.LastOrDefault(l => l.StartsWith("(dispositivo) comparte el archivo "));
+        Assert.True(compartido != null, phone.Show());
+        return SKBitmap.Decode(compartido["(dispositivo) comparte el archivo ".Length..]);
     }
 
     /// <summary>A small PNG: light on one side ("arriba": top, "izquierda": left) and dark on the other; "oscura": a photo of nothing.</summary>

@@ -59,6 +59,9 @@ public class Issue11Tests
 
         phone.En<ComprobantePage>();
         Assert.Contains("Carla Méndez", phone.Show());
+        // J15: the receipt is shared as the image of the page, and its button comes back
+        Assert.NotNull(phone.Compartir());
+        Assert.Contains("Compartir", phone.Show());
         var cuenta = Cuenta(estado);
         Assert.Equal(18500.75m - 1000m - 5m, cuenta.D("SaldoAhorro")); // 0.5 % fee
         var mov = cuenta.O("Movimientos").Single(m => m.S("Concepto") == "SPEI enviado - Regalo");
@@ -154,6 +157,7 @@ public class Issue11Tests
         Assert.Equal(Codigo(estado), vm.SpeiDappResponse.Result.Codigo);
         Assert.StartsWith("[SMS 5544332211]", estado.Enviados.First(m => m.Contains("código de retiro")));
         Assert.Equal(18500.75m - 515m, Cuenta(estado).D("SaldoAhorro"));
+        Assert.NotNull(phone.Compartir());
     }
 
     [Fact]

@@ -63,6 +63,14 @@ public class Issue12Tests
         phone.En<InicioPage>();
         Servicios(phone);
         Assert.True(phone.WaitFor(() => phone.CurrentPage is ServiciosRecurrentesPage && phone.Show().Contains("Telmex")), phone.Show());
+
+        // a top-up: its amount is picked, and its payment page opens with its help too
+        phone.Tap("Nuevo");
+        phone.Ve("Telcel");
+        phone.Tap("Telcel");
+        phone.Ve("Recarga $100");
+        phone.Tap("Recarga $100");
+        Assert.True(phone.WaitFor(() => phone.CurrentPage is PagoServicioPage && phone.Show().Contains("#AyudaIcon")), phone.Show());
     }
 
     [Fact]

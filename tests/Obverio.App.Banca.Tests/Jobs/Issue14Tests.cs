@@ -61,11 +61,13 @@ public class Issue14Tests
         MisPrestamos(phone);
         var activos = phone.Show();
         Assert.Contains("$6,000.00", activos);
+        Assert.Contains("No. CR-5001", activos); // each card shows its loan's number
         Assert.DoesNotContain("$3,000.00", activos);
         Assert.Contains("No existen préstamos para mostrar.", phone.Tap("Pendiente"));
         var historial = phone.Tap("Historial");
         Assert.Contains("Cancelado", historial);
         Assert.Contains("$3,000.00", historial);
+        Assert.Contains("No. CR-5000", historial);
 
         phone.Tap("Ver Detalle");
         phone.En<DetallePrestamoPage>();

@@ -192,12 +192,21 @@ public class Issue9Tests
         p.En<TipoIDPage>();
         Assert.Null(t.Documento(id, 3));
 
-        // the migration form uploads its photo too
+        // the migration form uploads its photo too; its OCR gives the personal data and the country of residence
         p.Tap("Forma Migratoria");
         p.Tap("Continuar");
         p.En<FormaMigratoriaCameraPage>();
         t.Captura(otra, () => p.CurrentPage is SelfiePage);
         Assert.Equal(File.ReadAllBytes(otra), t.Documento(id, 1));
+        p.Tap("Continuar");
+        p.Retos(otra);
+        p.En<DatosPersonalesPage>();
+        JsonObject ocr;
+        List<JsonObject> paises;
+        lock (t.Estado.Candado) (ocr, paises) = (t.Estado.Identidad(File.ReadAllBytes(otra)), t.Estado.D.O("Paises").Skip(1).ToList());
+        foreach (var (etiqueta, campo) in new[] { ("nombre", "Nombre"), ("apellido paterno", "ApellidoPaterno"), ("apellido materno", "ApellidoMaterno"), ("CURP", "Curp") })
+            p.Ve($"Ingresa tu {etiqueta}: \"{ocr.S(campo)}\"");
+        p.Ve($"Ingresa tu País de residencia: \"{paises[ocr.S("Numero")[0] % paises.Count].S("nombre_es")}\"");
     }
 
     [Fact]

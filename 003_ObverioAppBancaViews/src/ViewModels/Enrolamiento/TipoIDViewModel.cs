@@ -243,6 +243,8 @@ namespace Obverio.App.Banca.Views.ViewModels.Enrolamiento
 				OnBoardingModel.DatosPersonales.FechaNacimiento = DateTime.ParseExact(OCRFormaMigratoria.DateBirth, "dd/MM/yyyy", CultureInfo.InvariantCulture);
 				OnBoardingModel.DatosPersonales.Genero = OCRFormaMigratoria.Sex == "H" ? "M" : OCRFormaMigratoria.Sex == "M" ? "F" : String.Empty;
 				OnBoardingModel.DatosPersonales.NumIdentidicacion = OCRFormaMigratoria.Nue;
+				OnBoardingModel.DatosDomicilio ??= new DatosDomicilioOnBoarding();
+				OnBoardingModel.DatosDomicilio.Pais = OCRFormaMigratoria.Country;
 				OnBoardingModel.Documentos ??= new DocumentosOnBoarding();
 				OnBoardingModel.Documentos.FormaMiggratoriaBytes = result.Image;
 				ocrMigratory = true;

@@ -5,6 +5,11 @@ namespace Obverio.App.Banca.Views.Views.Prestamo
     public partial class PrestamosPage : ContentPage
     {
         /// <summary>
+        /// Código del éxito en una petición a la API.
+        /// </summary>
+        private const string IDOK = "000000";
+
+        /// <summary>
         /// Plantilla de elemento con el alias y la CLABE de la cuenta.
         /// </summary>
         /// <returns>Plantilla de la celda.</returns>

@@ -4,6 +4,14 @@ namespace Obverio.App.Banca.Views.Views.Prestamo;
 
 public partial class PrestamosPage : ContentPage
 {
+	private static PrestamosPage _singleton;
+
+	public static PrestamosPage singleton
+    {
+		get { return _singleton; }
+		set { _singleton = value; }
+	}
+
 	private DataTemplate CreatePlazoTemplate()
 	{
 		// The factory runs once per list row, so each card gets its own tap recognizer, label and
