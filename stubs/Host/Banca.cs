@@ -206,7 +206,7 @@ public class BancaPhone : Phone
         tap <texto|nombre|#n>         toca un botón, algo tocable, una pestaña o el elemento n de una lista
                                       (#n <texto>: lo que dice <texto> dentro del elemento n)
         type <entrada> = <texto>      escribe en una entrada (por nombre o marcador)
-        toggle <nombre|etiqueta>      cambia un interruptor o casilla
+        toggle <nombre|etiqueta|#n>   cambia un interruptor o casilla, o marca un botón de opción
         pick <selector> = <opción>    elige una opción (o una fecha dd/MM/yyyy)
         back                          botón atrás
         push <pageToOpen> | <parameters> | <title> | <message>   toca una notificación

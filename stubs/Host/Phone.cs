@@ -52,6 +52,7 @@ public partial class Phone : IDisposable
             _context = new MauiContext(new Dialogs(services, this));
             App = (Application)services.GetRequiredService<IApplication>();
             App.Handler = new NoHandler(_context);
+            App.DescendantAdded += (_, a) => Lays(a.Element);
             Window = (Window)((IApplication)App).CreateWindow(new ActivationState(_context));
             Window.Handler = new NoHandler(_context);
             Window.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(Window.Page)) Shows(Window.Page); };

@@ -30,7 +30,8 @@ while ((line = Console.ReadLine()) != null)
     {
         Console.WriteLine(line.Trim() == "help" ? BancaPhone.Help : phone.Run(line));
     }
-    catch (HostException e)
+    // a command the host can't carry out is said, and the host goes on
+    catch (Exception e)
     {
         Console.WriteLine("? " + e.Message);
     }

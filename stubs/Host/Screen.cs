@@ -120,15 +120,10 @@ public partial class Phone
     {
         if (e is ItemsView iv)
         {
+            Lays(iv);
             if (iv is StructuredItemsView { Header: View h }) yield return (h, depth);
             else if (iv is StructuredItemsView { Header: { } hd, HeaderTemplate: { } ht }) yield return (_headers.GetValue(iv, _ => Realize(ht, hd, iv)), depth);
-            var i = 0;
-            foreach (var item in iv.ItemsSource ?? Array.Empty<object>())
-            {
-                var current = iv is CarouselView cv && (cv.CurrentItem != null ? Equals(cv.CurrentItem, item) : cv.Position == i);
-                i++;
-                yield return (Realize(iv, iv.ItemTemplate, item, current), depth + 1);
-            }
+            foreach (var v in Items(iv)) yield return (v, depth + 1);
             if (iv is StructuredItemsView { Footer: View f }) yield return (f, depth);
         }
         else if (e is ListView lv)
@@ -147,6 +142,36 @@ public partial class Phone
     readonly ConditionalWeakTable<Element, Dictionary<object, View>> _realized = new();
     readonly ConditionalWeakTable<Element, Item> _items = new();
     readonly ConditionalWeakTable<ItemsView, View> _headers = new();
+    readonly ConditionalWeakTable<ItemsView, object> _laid = new();
+
+    /// <summary>The item views of a CollectionView or CarouselView, made from its template (► the carousel's current one).</summary>
+    IEnumerable<View> Items(ItemsView iv)
+    {
+        var i = 0;
+        foreach (var item in iv.ItemsSource ?? Array.Empty<object>())
+        {
+            var current = iv is CarouselView cv && (cv.CurrentItem != null ? Equals(cv.CurrentItem, item) : cv.Position == i);
+            i++;
+            yield return Realize(iv, iv.ItemTemplate, item, current);
+        }
+    }
+
+    /// <summary>A list the window holds (or the screen shows): as the platform does, its item views are laid out and bound on
+    /// the UI thread right after its items source is set or changes, not when the screen is printed.</summary>
+    void Lays(Element e)
+    {
+        if (e is not ItemsView iv || !_laid.TryAdd(iv, null)) return;
+        System.Collections.Specialized.INotifyCollectionChanged source = null;
+        void Changed(object _, EventArgs __) => _ui.Dispatch(() => Items(iv).Count());
+        void Source()
+        {
+            if (source != null) source.CollectionChanged -= Changed;
+            if ((source = iv.ItemsSource as System.Collections.Specialized.INotifyCollectionChanged) != null) source.CollectionChanged += Changed;
+            Changed(null, null);
+        }
+        iv.PropertyChanged += (_, a) => { if (a.PropertyName == nameof(ItemsView.ItemsSource)) Source(); };
+        Source();
+    }
 
     /// <summary>A header made from the header template, bound to the header's data.</summary>
     static View Realize(DataTemplate template, object data, Element owner)
@@ -221,8 +246,9 @@ public partial class Phone
             ?? all.Where(e => NameOf(e)?.Split('.').Contains(what, StringComparer.OrdinalIgnoreCase) == true).LastOrDefault(kind)
             ?? all.Where(e => string.Equals(Words(e), what, StringComparison.OrdinalIgnoreCase)).LastOrDefault(kind)
             ?? all.Where(e => Words(e)?.Contains(what, StringComparison.OrdinalIgnoreCase) == true).LastOrDefault(kind);
+        // "#n": the n-th list item, or what of that kind is inside it
         if (found == null && what.StartsWith('#') && int.TryParse(what[1..], out var n))
-            found = all.Where(e => _items.TryGetValue(e, out _)).ElementAtOrDefault(n - 1);
+            found = all.Where(e => _items.TryGetValue(e, out _)).ElementAtOrDefault(n - 1) is { } item ? Walk(item).FirstOrDefault(kind) : null;
         return found;
     }
 
@@ -234,8 +260,8 @@ public partial class Phone
         return null;
     }
 
-    /// <summary>The element, or the nearest one around it that takes a tap.</summary>
-    Element Actionable(Element e) => Around(e, Tappable);
+    /// <summary>The element, or the nearest one around it that takes a tap, or the radio button beside its label.</summary>
+    Element Actionable(Element e) => Around(e, Tappable) ?? Radio(e);
 
     static readonly MethodInfo SendTapped = typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
 
@@ -303,33 +329,44 @@ public partial class Phone
         else Input<CheckBox>(e).IsChecked ^= true;
     });
 
-    /// <summary>A radio button, or the one beside a label in its row ("( ) SMS").</summary>
-    static RadioButton Radio(Element e) => e as RadioButton ?? (e is Label { Parent: Layout row } ? row.OfType<RadioButton>().SingleOrDefault() : null);
+    /// <summary>A radio button, or the one before a label in its row ("( ) SMS", "( ) Masculino ( ) Femenino").</summary>
+    static RadioButton Radio(Element e) => e as RadioButton ?? (e is Label { Parent: Layout row } ? row.TakeWhile(x => x != e).OfType<RadioButton>().LastOrDefault() : null);
 
     /// <summary>Picks an option of a picker (by its text, whole or part), or a date (dd/MM/yyyy) of a date picker.</summary>
     public string Pick(string what, string option) => Touch(() =>
     {
-        var e = Find(what, x => Input<Picker>(x) != null || Input<DatePicker>(x) != null) ?? throw new HostException($"no hay selector \"{what}\"");
-        if (Input<DatePicker>(e) is { } dp) { dp.Date = DateTime.ParseExact(option, "dd/MM/yyyy", null); return; }
-        var p = Input<Picker>(e);
+        var kinds = new[] { typeof(Picker), typeof(DatePicker) };
+        var e = Input(Find(what, x => Input(x, kinds) != null) ?? throw new HostException($"no hay selector \"{what}\""), kinds);
+        if (e is DatePicker dp)
+        {
+            dp.Date = DateTime.TryParseExact(option, "dd/MM/yyyy", null, System.Globalization.DateTimeStyles.None, out var d) ? d : throw new HostException($"\"{option}\" no es una fecha dd/MM/yyyy");
+            return;
+        }
+        var p = (Picker)e;
         var items = p.GetItemsAsArray();
         var i = Array.FindIndex(items, x => string.Equals(x, option, StringComparison.OrdinalIgnoreCase));
         if (i < 0) i = Array.FindIndex(items, x => x?.Contains(option, StringComparison.OrdinalIgnoreCase) == true);
         p.SelectedIndex = i >= 0 ? i : throw new HostException($"\"{option}\" no está entre las opciones: {string.Join(" | ", items)}");
     });
 
-    /// <summary>The element if it is a T, else the first T inside it (a control's entry, picker…); for a label, the
-    /// first T after it in its row or group, else the last before it (a check box and its label).</summary>
-    T Input<T>(Element e) where T : Element => e as T ?? e switch
+    T Input<T>(Element e) where T : Element => (T)Input(e, typeof(T));
+
+    /// <summary>The element if it is of one of the <paramref name="kinds"/>, else the first such inside it (a control's entry,
+    /// picker…); for a label, the first after it in its row or group, else the last before it (a check box and its label).</summary>
+    Element Input(Element e, params Type[] kinds)
     {
-        null or Button => null,
-        // a switch or check box: the one nearest its label, before or after it
-        Label or Span when e.Parent is Layout box && (typeof(T) == typeof(Switch) || typeof(T) == typeof(CheckBox)) =>
-            Walk(box).ToList() is var l ? l.OfType<T>().MinBy(x => Math.Abs(l.IndexOf(x) - l.IndexOf(e))) : null,
-        Label or Span => e.Parent is Layout row ? Walk(row).SkipWhile(x => x != e).OfType<T>().FirstOrDefault()
-            ?? Walk(row).TakeWhile(x => x != e).OfType<T>().LastOrDefault() : null,
-        _ => Walk(e).OfType<T>().FirstOrDefault(),
-    };
+        bool Is(Element x) => kinds.Any(k => k.IsInstanceOfType(x));
+        return e != null && Is(e) ? e : e switch
+        {
+            null or Button => null,
+            // a switch or check box: the one nearest its label, before or after it
+            Label or Span when e.Parent is Layout box && kinds.All(k => k == typeof(Switch) || k == typeof(CheckBox)) =>
+                Walk(box).ToList() is var l ? l.Where(Is).MinBy(x => Math.Abs(l.IndexOf(x) - l.IndexOf(e))) : null,
+            Label or Span => e.Parent is Layout row ? Walk(row).SkipWhile(x => x != e).FirstOrDefault(Is)
+                ?? Walk(row).TakeWhile(x => x != e).LastOrDefault(Is) : null,
+            _ => Walk(e).FirstOrDefault(Is),
+        };
+    }
 
     /// <summary>The back button: cancels the camera, else closes what is on top, else the modal page, else goes back in the Shell.</summary>
     public string Back() => Touch(() =>

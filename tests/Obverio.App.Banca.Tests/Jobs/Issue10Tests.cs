@@ -149,6 +149,13 @@ public class Issue10Tests
         var pantalla = b.Phone.Show();
         Assert.Contains("Desbloquear  (tocar)", pantalla);
         Assert.Contains("(sí)", pantalla);
+
+        // back on Inicio, the locked card asks for nothing by itself; tapped, only for the fingerprint
+        b.Phone.Tap("Perfil");
+        b.Phone.Tap("Inicio");
+        b.Phone.Tap("5775");
+        b.Phone.Ve("lector de huella");
+        Assert.DoesNotContain("Desbloquear tarjeta", b.Phone.Show());
     }
 
     [Fact]
