@@ -65,10 +65,11 @@ public static class Sesion
     /// <summary>Taps "Compartir": the phone shares a file; returns it as the image it holds (null if it is none).</summary>
     public static SKBitmap Compartir(this BancaPhone phone)
     {
+        const string comparte = "(dispositivo) comparte el archivo ";
         phone.Tap("Compartir");
-        var compartido = phone.Log.LastOrDefault(l => l.StartsWith("(dispositivo) comparte el archivo "));
+        var compartido = phone.Log.LastOrDefault(l => l.StartsWith(comparte));
         Assert.True(compartido != null, phone.Show());
-        return SKBitmap.Decode(compartido["(dispositivo) comparte el archivo ".Length..]);
+        return SKBitmap.Decode(compartido[comparte.Length..]);
     }
 
     /// <summary>A small PNG: light on one side ("arriba": top, "izquierda": left) and dark on the other; "oscura": a photo of nothing.</summary>
