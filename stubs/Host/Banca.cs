@@ -102,8 +102,15 @@ public class BancaPhone : Phone
     {
         _cameraSees = File.Exists(file) ? Path.GetFullPath(file) : throw new HostException($"no existe el archivo {file}");
         if (TakePhoto(_cameraSees)) return;
-        foreach (var c in _waiting.ToList()) Shoot(c);
+        foreach (var c in Waiting()) Shoot(c);
     });
+
+    /// <summary>The cameras waiting for a photo that are on the screen: one whose page was left takes none.</summary>
+    List<View> Waiting()
+    {
+        var shown = Showing().ToHashSet();
+        return _waiting.Where(shown.Contains).ToList();
+    }
 
     void Shoot(View camera)
     {
@@ -148,7 +155,7 @@ public class BancaPhone : Phone
     {
         if (((FingerprintImplementation)CrossFingerprint.Current).PendingRequest is { } f)
             yield return $"(dispositivo) lector de huella: {f.Title} — {f.Reason}: finger ok|fail|cancel";
-        foreach (var c in _waiting) yield return $"(dispositivo) la cámara espera una foto{(c is FaceCameraPage face ? " del reto " + face.Mode : "")}: photo <archivo>";
+        foreach (var c in Waiting()) yield return $"(dispositivo) la cámara espera una foto{(c is FaceCameraPage face ? " del reto " + face.Mode : "")}: photo <archivo>";
         foreach (var note in base.DeviceNotes()) yield return note;
     }
 
@@ -184,7 +191,7 @@ public class BancaPhone : Phone
         }
         // the platform's page mapping (App.SetHandlers on Android): a ContentPageBase draws itself into a PNG
         if (CurrentPage is Obverio.App.Banca.Views.ContentPageBase b && _drawn.Add(b)) b.OnDrawBitmap += (_, args) => args.ImageTransfer = Png(b);
-        foreach (var c in Walk(CurrentPage).Concat(Overlays().SelectMany(Walk)).OfType<View>().Where(v => v is CustomCameraPage or FaceCameraPage))
+        foreach (var c in Showing().OfType<View>().Where(v => v is CustomCameraPage or FaceCameraPage))
         {
             if (!_cameras.Add(c)) continue;
             // the camera page's shutter (a tappable shape with no name) is the "Disparador"
@@ -204,7 +211,8 @@ public class BancaPhone : Phone
     public const string Help = """
         show                          la pantalla
         tap <texto|nombre|#n>         toca un botón, algo tocable, una pestaña o el elemento n de una lista
-                                      (#n <texto>: lo que dice <texto> dentro del elemento n)
+                                      (#n <texto>: lo que dice <texto> dentro del elemento n;
+                                       <texto|nombre> @n: el n-ésimo de varios iguales, o de los que hay dentro)
         type <entrada> = <texto>      escribe en una entrada (por nombre o marcador)
         toggle <nombre|etiqueta|#n>   cambia un interruptor o casilla, o marca un botón de opción
         pick <selector> = <opción>    elige una opción (o una fecha dd/MM/yyyy)
@@ -219,7 +227,8 @@ public class BancaPhone : Phone
         gps <lat> <lon>               posición del dispositivo
         touch                         el usuario toca la pantalla
         scroll [nombre] [y]           desliza una lista o vista (hasta y; sin y, hasta el final)
-        swipe [texto|nombre] left|right   arrastra con el dedo una tarjeta a un lado
+        swipe [texto|nombre] left|right   arrastra con el dedo una tarjeta a un lado, o pasa un carrusel
+                                      al elemento siguiente (left) o anterior (right)
         mapa <lat> <lon>              toca el mapa de la pantalla en ese punto
         wait <segundos>               deja pasar el tiempo
         quit

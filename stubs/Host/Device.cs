@@ -1,8 +1,9 @@
 // Stands in for the phone's device services, MAUI Essentials: Preferences (a file in the phone's data folder, so a
 // second start remembers), AppInfo, DeviceInfo, DeviceDisplay, Geolocation and Geocoding (the position the phone is
-// given), Launcher, Share, PhoneDialer, Clipboard, Screenshot, FileSystem, MediaPicker (the camera: a file the user
-// gives), Map, MainThread, the answers to permission requests (Lib.Harmony: granted unless the user denies), and a
-// view drawn into an image (VisualElement.CaptureAsync, Lib.Harmony: what the screen shows of it).
+// given), Launcher, Share, PhoneDialer, Clipboard, Screenshot, FileSystem and the documents folder (the app's storage in
+// the phone's data folder), MediaPicker (the camera: a file the user gives), Map, MainThread, the answers to permission
+// requests (Lib.Harmony: granted unless the user denies), and a view drawn into an image (VisualElement.CaptureAsync,
+// Lib.Harmony: what the screen shows of it).
 using System.Globalization;
 using System.Reflection;
 using System.Text;
@@ -25,13 +26,16 @@ public partial class Phone
 
     void SetUpDevice()
     {
+        // the app's documents folder (SpecialFolder.MyDocuments) is its own storage, as on Android
+        var files = Directory.CreateDirectory(Path.Combine(DataDir, "files")).FullName;
+        Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", files);
         foreach (var (type, impl) in new (Type, object)[]
         {
             (typeof(Preferences), new FilePreferences(Path.Combine(DataDir, "preferences.json"))),
             (typeof(AppInfo), new DeviceAppInfo(this)), (typeof(DeviceInfo), new AndroidDevice()), (typeof(DeviceDisplay), new Display()),
             (typeof(Geolocation), new Gps(this)), (typeof(Geocoding), new Geocoder(this)), (typeof(Launcher), new DeviceLauncher(this)),
             (typeof(Share), new DeviceShare(this)), (typeof(PhoneDialer), new Dialer(this)), (typeof(Clipboard), new DeviceClipboard()),
-            (typeof(Screenshot), new DeviceScreenshot(this)), (typeof(FileSystem), new DeviceFileSystem(DataDir)),
+            (typeof(Screenshot), new DeviceScreenshot(this)), (typeof(FileSystem), new DeviceFileSystem(DataDir, files)),
             (typeof(MediaPicker), new Camera(this)), (typeof(Map), new Maps(this)),
         })
             type.GetMethods(BindingFlags.Static | BindingFlags.NonPublic).Single(m => m.Name is "SetDefault" or "SetCurrent").Invoke(null, new[] { impl });
@@ -243,10 +247,10 @@ public partial class Phone
             await (await OpenReadAsync(format, quality)).CopyToAsync(destination);
     }
 
-    sealed class DeviceFileSystem(string dir) : IFileSystem
+    sealed class DeviceFileSystem(string dir, string files) : IFileSystem
     {
         public string CacheDirectory => Directory.CreateDirectory(Path.Combine(dir, "cache")).FullName;
-        public string AppDataDirectory => Directory.CreateDirectory(Path.Combine(dir, "files")).FullName;
+        public string AppDataDirectory => files;
         public Task<Stream> OpenAppPackageFileAsync(string filename) => Task.FromResult<Stream>(File.OpenRead(Path.Combine(AppContext.BaseDirectory, filename)));
         public Task<bool> AppPackageFileExistsAsync(string filename) => Task.FromResult(File.Exists(Path.Combine(AppContext.BaseDirectory, filename)));
     }

@@ -87,11 +87,27 @@ public partial class Phone : IDisposable
     {
         if (Window == null) return;
         Shows(Window.Page);
+        Transitions();
         foreach (var m in Window.Navigation.ModalStack) Shows(m);
         Shows(CurrentPage);
         foreach (var o in Overlays()) Shows(o);
         LoadImages();
         OnScreen();
+    }
+
+    readonly HashSet<ShellSection> _sections = new();
+
+    /// <summary>As the platform's after its transition, a push or pop in a tab of the Shell ends on a later turn of the UI thread.</summary>
+    void Transitions()
+    {
+        if (Window.Page is not Shell shell) return;
+        foreach (var section in shell.Items.SelectMany(i => i.Items).Where(_sections.Add))
+            ((IShellSectionController)section).NavigationRequested += (_, e) =>
+            {
+                var done = new TaskCompletionSource<bool>();
+                _ui.Dispatch(() => done.SetResult(true));
+                e.Task = done.Task;
+            };
     }
 
     /// <summary>The platform views on the screen do their part (set by the app part).</summary>

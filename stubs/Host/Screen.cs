@@ -102,6 +102,9 @@ public partial class Phone
 
     static string Text(Label l) => l.FormattedText != null ? string.Concat(l.FormattedText.Spans.Select(s => s.Text)) : l.Text;
 
+    /// <summary>What is on the screen: the page, then what is over it.</summary>
+    protected IEnumerable<Element> Showing() => Walk(CurrentPage).Concat(Overlays().SelectMany(Walk));
+
     /// <summary>What is on the screen under <paramref name="root"/>, in reading order.</summary>
     protected IEnumerable<Element> Walk(Element root) => root == null ? Enumerable.Empty<Element>() : Visible(root).Select(x => x.Item1);
 
@@ -233,19 +236,30 @@ public partial class Phone
         || (_items.TryGetValue(e, out var i) && i.owner is ListView or SelectableItemsView { SelectionMode: not SelectionMode.None });
 
     /// <summary>Finds what the user means on the top layer: an x:Name, else a text (whole, then part: label, button,
-    /// placeholder, picker title), else "#n", the n-th list item. Of several, the last, which is drawn over the others.</summary>
+    /// placeholder, picker title), else "#n", the n-th list item. Of several, the last, which is drawn over the others,
+    /// unless "@n" after it asks for the n-th.</summary>
     Element Find(string what, Func<Element, bool> kind, Element root = null)
     {
         what = System.Text.RegularExpressions.Regex.Replace(what.Trim(), @"U\+([0-9A-Fa-f]{4})", m => ((char)Convert.ToInt32(m.Groups[1].Value, 16)).ToString());
         // "#n text": the text inside the n-th list item
         if (root == null && System.Text.RegularExpressions.Regex.Match(what, @"^#(\d+)\s+(.+)$") is { Success: true } m)
             return Walk(Top).Where(e => _items.TryGetValue(e, out _)).ElementAtOrDefault(int.Parse(m.Groups[1].Value) - 1) is { } row ? Find(m.Groups[2].Value, kind, row) : null;
+        // "what @n": the n-th of several alike, in reading order: of those that match, or of what lies inside them
+        var alike = System.Text.RegularExpressions.Regex.Match(what, @"^(.*\S)\s+@(\d+)$");
+        if (alike.Success) what = alike.Groups[1].Value;
         var all = Walk(root ?? Top).Where(e => e is not VisualElement { IsVisible: false }).ToList();
         string Words(Element e) => (e switch { Label l => Text(l), Span s => s.Text, Button b => b.Text, RadioButton r => r.Content?.ToString(), InputView i => i.Placeholder, Picker p => p.Title, Image => "(imagen)", _ => null })?.Trim();
-        var found = all.Where(e => string.Equals(NameOf(e), what, StringComparison.OrdinalIgnoreCase)).LastOrDefault(kind)
-            ?? all.Where(e => NameOf(e)?.Split('.').Contains(what, StringComparer.OrdinalIgnoreCase) == true).LastOrDefault(kind)
-            ?? all.Where(e => string.Equals(Words(e), what, StringComparison.OrdinalIgnoreCase)).LastOrDefault(kind)
-            ?? all.Where(e => Words(e)?.Contains(what, StringComparison.OrdinalIgnoreCase) == true).LastOrDefault(kind);
+        var ways = new Func<Element, bool>[]
+        {
+            e => string.Equals(NameOf(e), what, StringComparison.OrdinalIgnoreCase),
+            e => NameOf(e)?.Split('.').Contains(what, StringComparer.OrdinalIgnoreCase) == true,
+            e => string.Equals(Words(e), what, StringComparison.OrdinalIgnoreCase),
+            e => Words(e)?.Contains(what, StringComparison.OrdinalIgnoreCase) == true,
+        };
+        if (alike.Success)
+            return ways.Select(way => all.Where(way).SelectMany(Walk).Distinct().Where(kind).ToList()).FirstOrDefault(l => l.Count > 0)
+                ?.ElementAtOrDefault(int.Parse(alike.Groups[2].Value) - 1);
+        var found = ways.Select(way => all.Where(way).LastOrDefault(kind)).FirstOrDefault(e => e != null);
         // "#n": the n-th list item, or what of that kind is inside it
         if (found == null && what.StartsWith('#') && int.TryParse(what[1..], out var n))
             found = all.Where(e => _items.TryGetValue(e, out _)).ElementAtOrDefault(n - 1) is { } item ? Walk(item).FirstOrDefault(kind) : null;
@@ -283,29 +297,39 @@ public partial class Phone
         }
         else if (_items.TryGetValue(target, out var info))
         {
-            if (info.owner is ListView lv)
-            {
-                lv.SelectedItem = info.item;
-                lv.NotifyRowTapped(0, lv.ItemsSource.Cast<object>().ToList().IndexOf(info.item), info.cell ?? new ViewCell { View = (View)target });
-            }
+            // a row tap selects the row once (NotifyRowTapped), as the platform's does
+            if (info.owner is ListView lv) lv.NotifyRowTapped(0, lv.ItemsSource.Cast<object>().ToList().IndexOf(info.item), info.cell ?? new ViewCell { View = (View)target });
             else if (info.owner is SelectableItemsView { SelectionMode: SelectionMode.Multiple } many) many.SelectedItems.Add(info.item);
             else if (info.owner is SelectableItemsView one) one.SelectedItem = info.item;
         }
     });
 
-    /// <summary>The finger drags what takes a pan (found as for a tap; by default the last one, on top) to the left or
-    /// right, farther than a swipe needs.</summary>
+    /// <summary>The finger drags what takes a pan, or a carousel (found as for a tap; by default the last one that pans, on
+    /// top, else the last carousel) to the left or right, farther than a swipe needs.</summary>
     public string Swipe(string what, bool right) => Touch(() =>
     {
         static PanGestureRecognizer Pan(Element x) => (x as View)?.GestureRecognizers.OfType<PanGestureRecognizer>().FirstOrDefault();
-        static bool Pans(Element x) => Pan(x) != null;
-        var view = (string.IsNullOrWhiteSpace(what) ? Walk(Top).LastOrDefault(Pans) : Around(Find(what, x => Around(x, Pans) != null), Pans))
+        static bool Pans(Element x) => Pan(x) != null || x is CarouselView;
+        var view = (string.IsNullOrWhiteSpace(what) ? Walk(Top).LastOrDefault(x => Pan(x) != null) ?? Walk(Top).LastOrDefault(Pans) : Around(Find(what, x => Around(x, Pans) != null), Pans))
             ?? throw new HostException($"no hay nada que deslizar{(what == "" ? "" : $" con \"{what}\"")}");
+        if (view is CarouselView carousel) { Slide(carousel, right ? -1 : 1); return; }
         var pan = (IPanGestureController)Pan(view);
         pan.SendPanStarted(view, 1);
         foreach (var x in new[] { 100, 250, 400 }) pan.SendPan(view, right ? x : -x, 0, 1);
         pan.SendPanCompleted(view, 1);
     });
+
+    /// <summary>As the platform does when a carousel settles on another item: Position, then CurrentItem, of the item
+    /// <paramref name="by"/> places from the one in view (at the ends, with no loop, it stays).</summary>
+    static void Slide(CarouselView carousel, int by)
+    {
+        var items = (carousel.ItemsSource ?? Array.Empty<object>()).Cast<object>().ToList();
+        var at = carousel.CurrentItem != null ? items.IndexOf(carousel.CurrentItem) : carousel.Position;
+        var to = carousel.Loop && items.Count > 0 ? (at + by + items.Count) % items.Count : at + by;
+        if (to < 0 || to >= items.Count) throw new HostException("el carrusel no tiene más elementos hacia ese lado");
+        carousel.Position = to;
+        carousel.CurrentItem = items[to];
+    }
 
     /// <summary>Touches a tab of the Shell's tab bar, by its title.</summary>
     public string Tab(string title) => Touch(() => Propose(Section(title) ?? throw new HostException($"no hay una pestaña \"{title}\"")));

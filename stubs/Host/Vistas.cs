@@ -17,7 +17,7 @@ public partial class Phone
     /// <summary>Loads each stream image on the screen once, off the UI thread; a failure is said.</summary>
     void LoadImages()
     {
-        foreach (var src in Walk(CurrentPage).Concat(Overlays().SelectMany(Walk)).OfType<Image>().Select(i => i.Source).OfType<StreamImageSource>())
+        foreach (var src in Showing().OfType<Image>().Select(i => i.Source).OfType<StreamImageSource>())
             if (!_imagenes.TryGetValue(src, out _))
             {
                 _imagenes.Add(src, null);

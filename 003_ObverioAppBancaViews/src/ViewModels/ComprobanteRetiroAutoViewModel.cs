@@ -51,11 +51,46 @@ public class ComprobanteRetiroAutoViewModel : ViewModelBase, IQueryAttributable
     }
 
     public ICommand SoporteCommand { get; }
+    public ICommand WhatsappCommand { get; }
+    public ICommand TelefonoCommand { get; }
 
     public ComprobanteRetiroAutoViewModel(IDialogService dialogService, INavigationService navigationService, ISettingsService settingsService)
         : base(dialogService, navigationService, settingsService)
     {
         SoporteCommand = new RelayCommand(() => IsSoportePopupOpen = true);
+        WhatsappCommand = new AsyncRelayCommand(OpenWhatsappAsync);
+        TelefonoCommand = new AsyncRelayCommand(OpenTelefonoAsync);
+    }
+
+    private async Task OpenWhatsappAsync()
+    {
+        if (IsBusy) { return; }
+
+        await IsBusyFor(async () =>
+        {
+            IsSoportePopupOpen = false;
+
+            if (!string.IsNullOrEmpty(SettingsService.TelefonoWhatsapp))
+            {
+                string mensaje = "Hola, necesito ayuda";
+                await Launcher.OpenAsync(new Uri($"https://api.whatsapp.com/send?phone={SettingsService.TelefonoWhatsapp}&text={Uri.EscapeDataString(mensaje)}"));
+            }
+        });
+    }
+
+    private async Task OpenTelefonoAsync()
+    {
+        if (IsBusy) { return; }
+
+        await IsBusyFor(async () =>
+        {
+            IsSoportePopupOpen = false;
+
+            if (!string.IsNullOrEmpty(SettingsService.TelefonoSoporte))
+            {
+                PhoneDialer.Open(SettingsService.TelefonoSoporte);
+            }
+        });
     }
 
     public void ApplyQueryAttributes(IDictionary<string, object> query)

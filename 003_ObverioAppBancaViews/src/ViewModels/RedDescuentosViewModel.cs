@@ -437,10 +437,7 @@ namespace Obverio.App.Banca.Views.ViewModels
             if (IsBusy)
             { return; }
 
-            await IsBusyFor(async () =>
-            {
-
-            });
+            await IsBusyFor(() => PostAccionAsync(descuento, false));
         }
 
 
@@ -454,37 +451,42 @@ namespace Obverio.App.Banca.Views.ViewModels
             if (IsBusy)
             { return; }
 
-            await IsBusyFor(async () =>
+            await IsBusyFor(() => PostAccionAsync(descuento, true));
+        }
+
+        /// <summary>
+        /// Lleva al servidor el "like" ({gusta}) o el rechazo del cliente al {descuento}
+        /// </summary>
+        private async Task PostAccionAsync(Descuento descuento, bool gusta)
+        {
+            try
             {
-                try
+
+                var accionDescuento = new AccionDescuentoRequest
                 {
+                    IdCliente = SettingsService.IdUser,
+                    ComercioDescuento = descuento.NombreComercio,
+                    IdCategoria = descuento.IdCategoria.GetValueOrDefault(),
+                    IdDescuento = descuento.Id,
+                    IdProveedor = descuento.IdProveedor,
+                    Like = gusta,
+                };
 
-                    var accionDescuento = new AccionDescuentoRequest
-                    {
-                        IdCliente = SettingsService.IdUser,
-                        ComercioDescuento = descuento.NombreComercio,
-                        IdCategoria = descuento.IdCategoria.GetValueOrDefault(),
-                        IdDescuento = descuento.Id,
-                        IdProveedor = descuento.IdProveedor,
-                        Like = true,
-                    };
-
-                    // Se lleva la like
-                    var like = await _descuentoService.PostAccion(accionDescuento);                    
-                }
-                catch (Exception ex)
+                // Se lleva la like
+                var like = await _descuentoService.PostAccion(accionDescuento);                    
+            }
+            catch (Exception ex)
+            {
+                if (ex.Message.IndexOf("Obverio.ApiGateway") > 0)
                 {
-                    if (ex.Message.IndexOf("Obverio.ApiGateway") > 0)
-                    {
-                        await popupNavigation.PushAsync(new PopUpPage("Información", "-Ocurrió un error al obtener la información-"));
+                    await popupNavigation.PushAsync(new PopUpPage("Información", "-Ocurrió un error al obtener la información-"));
 
-                    }
-                    else
-                    {
-                        await popupNavigation.PushAsync(new PopUpPage("Información", "Ocurrió un error al obtener la información"));
-                    }
                 }
-            });
+                else
+                {
+                    await popupNavigation.PushAsync(new PopUpPage("Información", "Ocurrió un error al obtener la información"));
+                }
+            }
         }
 
 

@@ -51,9 +51,11 @@ public partial class ComprobanteRetiroAutoPage : ContentPage
 
     private void TapWhatsapp_Tapped(object sender, TappedEventArgs e)
     {
+        _viewModel.WhatsappCommand.Execute(null);
     }
 
     private void TapTelefono_Tapped(object sender, TappedEventArgs e)
     {
+        _viewModel.TelefonoCommand.Execute(null);
     }
 }

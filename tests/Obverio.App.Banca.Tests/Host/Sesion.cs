@@ -69,6 +69,8 @@ public static class Sesion
         phone.Tap("Compartir");
         var compartido = phone.Log.LastOrDefault(l => l.StartsWith(comparte));
         Assert.True(compartido != null, phone.Show());
+        // the app writes it in its own storage, in the phone's data folder
+        Assert.StartsWith(phone.DataDir, compartido[comparte.Length..]);
         return SKBitmap.Decode(compartido[comparte.Length..]);
     }
 

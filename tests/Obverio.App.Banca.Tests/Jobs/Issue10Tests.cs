@@ -64,10 +64,14 @@ public class Issue10Tests
     }
 
     [Fact]
-    public void J14_Abrir_cuenta_con_NIP_Ver_todos_pagina_de_20_y_busca()
+    public void J14_Abrir_cuenta_con_NIP_Ver_todos_pagina_de_20_y_busca_y_cambia_de_cuenta()
     {
-        using var b = new Bruno((_, cta) =>
+        using var b = new Bruno((c, cta) =>
         {
+            var otra = (JsonObject)cta.DeepClone();
+            (otra["IdCuentaAhorro"], otra["NoCuenta"], otra["SaldoAhorro"]) = (2009, "5315120002050042", 640);
+            otra["Movimientos"] = new JsonArray(new JsonObject { ["IdTransaccion"] = 900100, ["Hace"] = 2, ["Concepto"] = "Traspaso a ahorro", ["Monto"] = 640, ["ClaveRastreo"] = "T900100" });
+            c.A("Cuentas").Add(otra);
             var movs = cta["Movimientos"]!.AsArray();
             for (var i = 0; i < 25; i++)
                 movs.Add(new JsonObject { ["IdTransaccion"] = 900000 + i, ["FechaAlta"] = DateTime.Now.AddDays(-60 - i).ToString("s"), ["Concepto"] = $"Compra {i}",
@@ -91,6 +95,14 @@ public class Issue10Tests
         b.Phone.Type("Buscar", "telmex");
         Assert.True(b.Phone.WaitFor(() => Filas() == 1), b.Phone.Show());
         Assert.Contains("Pago Telmex - Recibo telefónico", b.Phone.Show());
+
+        // the other account: a swipe of the cards brings its movements
+        b.Phone.Back();
+        b.Phone.En<CuentaPage>();
+        b.Phone.Swipe("carouselCards", right: false);
+        b.Phone.Ve("► 5315 1200 0205 0042");
+        b.Phone.Ve("Traspaso a ahorro");
+        Assert.DoesNotContain("Pago Telmex", b.Phone.Show());
     }
 
     [Fact]

@@ -158,6 +158,13 @@ public class Issue11Tests
         Assert.StartsWith("[SMS 5544332211]", estado.Enviados.First(m => m.Contains("código de retiro")));
         Assert.Equal(18500.75m - 515m, Cuenta(estado).D("SaldoAhorro"));
         Assert.NotNull(phone.Compartir());
+
+        phone.Tap("U+E946");
+        phone.Tap("Whatsapp");
+        Assert.Contains(phone.Log, l => l.Contains("abre https://api.whatsapp.com/send?phone=5215512340000&text="));
+        phone.Tap("U+E946");
+        phone.Tap("Teléfono");
+        Assert.Contains(phone.Log, l => l.Contains("llama a 5555123400"));
     }
 
     [Fact]

@@ -49,6 +49,7 @@ public class Issue12Tests
 
         phone.En<PagoServicioPage>();
         Llenar(phone, "5591234567", "Teléfono casa", "412.50");
+        Assert.Contains("Importe\n$412.50", phone.Show());
         phone.Toggle("Guardar como servicio recurrente");
         phone.Tap("Continuar");
         phone.Nip("1234");
@@ -63,6 +64,10 @@ public class Issue12Tests
         phone.En<InicioPage>();
         Servicios(phone);
         Assert.True(phone.WaitFor(() => phone.CurrentPage is ServiciosRecurrentesPage && phone.Show().Contains("Telmex")), phone.Show());
+        phone.Tap("Telmex");
+        phone.En<PagoServicioPage>();
+        phone.Back();
+        phone.En<ServiciosRecurrentesPage>();
 
         // a top-up: its amount is picked, and its payment page opens with its help too
         phone.Tap("Nuevo");

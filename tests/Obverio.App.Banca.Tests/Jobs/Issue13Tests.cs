@@ -149,16 +149,16 @@ public class Issue13Tests
     [Fact]
     public void J33_Tarjetas_cercanas_like_al_deslizar_y_categorias_con_sus_marcas()
     {
-        using var a = new Ana();
+        using var a = new Ana(x => x.Cliente.A("Likes").Add(1L)); // Cafetería La Esquina, a favourite
         a.Membresia_();
         a.Phone.Tap("Red de descuentos");
         a.Phone.Ve("Cine Plaza Reforma"); // nearest to the phone first
         a.Phone.Swipe("", right: true);
+        Assert.True(a.Phone.WaitFor(() => a.Cliente.A("Likes").Count == 2), a.Phone.Show());
+        a.Phone.Swipe("", right: false); // Cafetería La Esquina: no longer liked
+        a.Phone.Ve("Tacos El Güero");
         Assert.True(a.Phone.WaitFor(() => a.Cliente.A("Likes").Count == 1), a.Phone.Show());
         Assert.Equal(5, (long)a.Cliente.A("Likes")[0]);
-        a.Phone.Swipe("", right: false); // Cafetería La Esquina: no like
-        a.Phone.Ve("Tacos El Güero");
-        Assert.Single(a.Cliente.A("Likes"));
 
         a.Phone.Tap("BtnCategorias");
         a.Phone.En<CategoriasPage>();
@@ -219,11 +219,11 @@ public class Issue13Tests
         a.Phone.En<ImagePage>();
         a.Phone.Back();
         a.Phone.Tap("Sí");
-        a.Phone.Tap("U+E96C"); // the fifth star
+        a.Phone.Tap("Calificacion @3"); // the third star
         a.Phone.Tap("Calificar");
         Assert.True(a.Phone.WaitFor(() => a.Cliente.O("Calificaciones").Any()), a.Phone.Show());
         var cal = Assert.Single(a.Cliente.O("Calificaciones"));
-        Assert.Equal((2L, "5"), (cal.L("IdDescuento"), cal.S("Calificacion")));
+        Assert.Equal((2L, "3"), (cal.L("IdDescuento"), cal.S("Calificacion")));
     }
 
     [Fact]

@@ -1,10 +1,14 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+
 namespace Obverio.App.Banca.Models.Entities.PagoServicios;
 
 /// <summary>
-/// A bill payment from the account CuentaAhorro (its number).
+/// A bill payment from the account CuentaAhorro (its number). The amount notifies the label that shows it as it is typed.
 /// </summary>
-public class PagoServicio
+public class PagoServicio : ObservableObject
 {
+    private decimal _montoCobro;
+
     public long IdCliente { get; set; }
     public string CuentaAhorro { get; set; }
     public int IdServicio { get; set; }
@@ -19,7 +23,7 @@ public class PagoServicio
     public string CodigoSeguridad { get; set; }
     public decimal ComisionProveedor { get; set; }
     public decimal MontoComision { get; set; }
-    public decimal MontoCobro { get; set; }
+    public decimal MontoCobro { get => _montoCobro; set => SetProperty(ref _montoCobro, value); }
 }
 
 /// <summary>
