@@ -309,8 +309,9 @@ public partial class Phone
     public string Swipe(string what, bool right) => Touch(() =>
     {
         static PanGestureRecognizer Pan(Element x) => (x as View)?.GestureRecognizers.OfType<PanGestureRecognizer>().FirstOrDefault();
-        static bool Pans(Element x) => Pan(x) != null || x is CarouselView;
-        var view = (string.IsNullOrWhiteSpace(what) ? Walk(Top).LastOrDefault(x => Pan(x) != null) ?? Walk(Top).LastOrDefault(Pans) : Around(Find(what, x => Around(x, Pans) != null), Pans))
+        static bool Pans(Element x) => Pan(x) != null;
+        static bool Moves(Element x) => Pans(x) || x is CarouselView;
+        var view = (string.IsNullOrWhiteSpace(what) ? Walk(Top).LastOrDefault(Pans) ?? Walk(Top).LastOrDefault(Moves) : Around(Find(what, x => Around(x, Moves) != null), Moves))
             ?? throw new HostException($"no hay nada que deslizar{(what == "" ? "" : $" con \"{what}\"")}");
         if (view is CarouselView carousel) { Slide(carousel, right ? -1 : 1); return; }
         var pan = (IPanGestureController)Pan(view);
