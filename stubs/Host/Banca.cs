@@ -108,6 +108,8 @@ public class BancaPhone : Phone
     /// <summary>The cameras waiting for a photo that are on the screen: one whose page was left takes none.</summary>
     List<View> Waiting()
     {
+        // asked on every check of a settling app: the screen is walked only when some camera waits
+        if (_waiting.Count == 0) return new();
         var shown = Showing().ToHashSet();
         return _waiting.Where(shown.Contains).ToList();
     }
