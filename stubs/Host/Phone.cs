@@ -116,8 +116,10 @@ public partial class Phone : IDisposable
     // ---- the platform's alerts (DisplayAlert, DisplayActionSheet), shown over the page as small pages ----
 
     readonly List<Page> _dialogs = new();
+    // what the back button answers for each: false for an alert, null for a sheet
+    readonly Dictionary<Page, Action> _dismiss = new();
 
-    void Dialog(string title, string message, params (string text, Action answer)[] buttons)
+    void Dialog(string title, string message, Action back, params (string text, Action answer)[] buttons)
     {
         var stack = new VerticalStackLayout();
         var page = new ContentPage { Title = title, Content = stack, Parent = App };
@@ -125,10 +127,11 @@ public partial class Phone : IDisposable
         foreach (var (text, answer) in buttons.Where(b => b.text != null))
         {
             var b = new Button { Text = text };
-            b.Clicked += (_, _) => { _dialogs.Remove(page); answer(); };
+            b.Clicked += (_, _) => { _dialogs.Remove(page); _dismiss.Remove(page); answer(); };
             stack.Add(b);
         }
         _dialogs.Add(page);
+        _dismiss[page] = () => { _dialogs.Remove(page); _dismiss.Remove(page); back(); };
     }
 
     // MAUI asks the services of the window's context for these keyed handlers before it asks the platform
@@ -141,13 +144,13 @@ public partial class Phone : IDisposable
             "Microsoft.Maui.Controls.DisplayAlert" => (Func<Page, AlertArguments, Task<bool>>)((_, a) =>
             {
                 var r = new TaskCompletionSource<bool>();
-                p.Dialog(a.Title, a.Message, (a.Accept, () => r.SetResult(true)), (a.Cancel, () => r.SetResult(false)));
+                p.Dialog(a.Title, a.Message, () => r.SetResult(false), (a.Accept, () => r.SetResult(true)), (a.Cancel, () => r.SetResult(false)));
                 return r.Task;
             }),
             "Microsoft.Maui.Controls.DisplayActionSheet" => (Func<Page, ActionSheetArguments, Task<string>>)((_, a) =>
             {
                 var r = new TaskCompletionSource<string>();
-                p.Dialog(a.Title, null, a.Buttons.Append(a.Destruction).Append(a.Cancel).Select(b => (b, (Action)(() => r.SetResult(b)))).ToArray());
+                p.Dialog(a.Title, null, () => r.SetResult(null), a.Buttons.Append(a.Destruction).Append(a.Cancel).Select(b => (b, (Action)(() => r.SetResult(b)))).ToArray());
                 return r.Task;
             }),
             _ => (inner as IKeyedServiceProvider)?.GetKeyedService(t, key),

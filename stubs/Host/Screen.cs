@@ -405,8 +405,7 @@ public partial class Phone
     protected virtual bool BackOverlay()
     {
         if (_dialogs.Count == 0) return false;
-        // an alert's last button is its cancel
-        Walk(_dialogs[^1]).OfType<Button>().Last().SendClicked();
+        _dismiss[_dialogs[^1]]();
         return true;
     }
 

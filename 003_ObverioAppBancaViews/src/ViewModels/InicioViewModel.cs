@@ -858,7 +858,7 @@ namespace Obverio.App.Banca.Views.ViewModels
                     if (!this.CodeSecurity.error)
                     {
                         // Pass the dictionary instead of the object
-                        var navigationParams = new Dictionary<string, object>
+                        var navigationParams = new ShellNavigationQueryParameters
     {
         { "account", CuentaAhorroSelect },
         { "accounts", Inicio.CuentasAhorro }
@@ -986,7 +986,7 @@ namespace Obverio.App.Banca.Views.ViewModels
                             if (fingerprintResult.Authenticated)
                             {
                                 // Pass the dictionary instead of the object
-                                var navigationParams = new Dictionary<string, object>
+                                var navigationParams = new ShellNavigationQueryParameters
                                 {
                                     { "account", CuentaAhorroSelect },
                                     { "accounts", Inicio.CuentasAhorro }

@@ -103,6 +103,12 @@ public class Issue10Tests
         b.Phone.Ve("► 5315 1200 0205 0042");
         b.Phone.Ve("Traspaso a ahorro");
         Assert.DoesNotContain("Pago Telmex", b.Phone.Show());
+        // back from one of its pages, the page still works on the card it shows
+        b.Phone.Tap("Recibir");
+        b.Phone.Back();
+        b.Phone.En<CuentaPage>();
+        Assert.True(b.Phone.WaitFor(() => b.Phone.Show().Contains("Traspaso a ahorro")), b.Phone.Show());
+        Assert.DoesNotContain("Pago Telmex", b.Phone.Show());
     }
 
     [Fact]

@@ -179,6 +179,11 @@ public class Issue11Tests
         phone.Tap("Enviar");
         Assert.Contains("-Envíos en mantenimiento-", phone.Tap("Transferencia SPEI"));
         Assert.IsType<CuentaPage>(phone.CurrentPage);
+        // back on the sheet dismisses it: no option is taken
+        phone.Tap("Ok");
+        phone.Tap("Enviar");
+        Assert.DoesNotContain("encima", phone.Back());
+        Assert.IsType<CuentaPage>(phone.CurrentPage);
     }
 
     [Fact]

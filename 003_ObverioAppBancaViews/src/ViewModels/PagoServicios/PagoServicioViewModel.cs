@@ -516,7 +516,7 @@ namespace Obverio.App.Banca.Views.ViewModels.PagoServicios
                             {
                                 var comprobanteRes = await _pagoServiciosService.PostComprobanteServicio(PagoServicio);
 
-                                var navigationParameterCuenta = new Dictionary<string, object>
+                                var navigationParameterCuenta = new ShellNavigationQueryParameters
                                 {
                                     { "account", CuentaAhorro},
                                     { "accounts", CuentasAhorro}
@@ -558,7 +558,7 @@ namespace Obverio.App.Banca.Views.ViewModels.PagoServicios
                             {
                                 var comprobanteRes = await _pagoServiciosService.PostComprobanteServicio(PagoServicio);
 
-                                var navigationParameterCuenta = new Dictionary<string, object>
+                                var navigationParameterCuenta = new ShellNavigationQueryParameters
                                 {
                                     { "account", CuentaAhorro},
                                     { "accounts", CuentasAhorro}
