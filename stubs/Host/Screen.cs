@@ -165,7 +165,7 @@ public partial class Phone
     {
         if (e is not ItemsView iv || !_laid.TryAdd(iv, null)) return;
         System.Collections.Specialized.INotifyCollectionChanged source = null;
-        void Changed(object _, EventArgs __) => _ui.Dispatch(() => Items(iv).Count());
+        void Changed(object _, EventArgs __) => _ui.Dispatch(() => { if (iv is CarouselView cv) Keep(cv); Items(iv).Count(); });
         void Source()
         {
             if (source != null) source.CollectionChanged -= Changed;
@@ -330,6 +330,17 @@ public partial class Phone
         if (to < 0 || to >= items.Count) throw new HostException("el carrusel no tiene más elementos hacia ese lado");
         carousel.Position = to;
         carousel.CurrentItem = items[to];
+    }
+
+    /// <summary>As the platform does when a carousel's items change: it stays on its item if that is still there, else on its
+    /// position (the last item at most), and CurrentItem is the item there; PositionChanged only if Position changed.</summary>
+    static void Keep(CarouselView carousel)
+    {
+        var items = (carousel.ItemsSource ?? Array.Empty<object>()).Cast<object>().ToList();
+        if (items.Count == 0) return;
+        var at = carousel.CurrentItem != null ? items.IndexOf(carousel.CurrentItem) : -1;
+        carousel.Position = at >= 0 ? at : Math.Min(carousel.Position, items.Count - 1);
+        carousel.CurrentItem = items[carousel.Position];
     }
 
     /// <summary>Touches a tab of the Shell's tab bar, by its title.</summary>
