@@ -137,15 +137,15 @@ public class ComprobanteResponse
         public string CuentaDestino{ get; set; }
 
         /// <summary>
-        /// Prefers CuentaDestino and falls back to CuentaEje. A null CuentaDestino throws before
-        /// the fallback is tried.
+        /// Prefers CuentaDestino and falls back to CuentaEje. A null CuentaDestino goes straight to
+        /// the fallback.
         /// </summary>
         [JsonIgnore]
         public string Cuenta4D
         {
             get
             {
-                if (this.CuentaDestino.Length > 4)
+                if (this.CuentaDestino?.Length > 4)
                     return this.CuentaDestino.Substring(this.CuentaDestino.Length - 4);
 
                 // Same rule as Ordenante: a length of four or less yields empty, not the whole
