@@ -74,9 +74,9 @@ namespace Obverio.App.Banca.Models.Services.PagoServicios
 
             // On a server error the caller gets a ComprobanteServicio carrying the error flag and
             // the server's message, which the payment page shows.
-            if (response.Error)
+            if (response == null || response.Error)
             {
-                var oComprobanteServicio = new ComprobanteServicio { error = true, message = response.Message };
+                var oComprobanteServicio = new ComprobanteServicio { error = true, message = response?.Message };
 
                 return oComprobanteServicio;
             }
