@@ -137,7 +137,7 @@ public partial class BottomSheetControl : ContentView
             // touches.
             BottomSheetRef.InputTransparent = true;
             BottomSheetRef.CascadeInputTransparent = false;
-            Backdrop.InputTransparent = false;
+            Backdrop.InputTransparent = true;
         }
         catch (Exception)
         {
