@@ -15,8 +15,8 @@ public partial class ContactView : ContentView
             SetValue(NombreProperty, value);
 
             // Empty and null names both count as a new contact and switch the tile to the dashed
-            // "add" layout. This runs only when the name is assigned through this property; a
-            // binding writes the value directly and leaves IsNueva unchanged.
+            // "add" layout. A binding writes the value directly, so the same rule is also
+            // applied in the PropertyChanged handler.
             if (String.IsNullOrEmpty(Nombre))
                 IsNueva = true;
             else
@@ -92,6 +92,8 @@ public partial class ContactView : ContentView
 
     void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
     {
+        if (e.PropertyName == nameof(Nombre))
+            IsNueva = String.IsNullOrEmpty(Nombre);
     }
 
     void TapGestureRecognizer_Tapped(object sender, TappedEventArgs e)
