@@ -20,10 +20,9 @@ public partial class SegmentedSwitch : Grid
      BindableProperty.Create(nameof(FontSize), typeof(double), typeof(SegmentedSwitch), 14.0,
     BindingMode.OneWay, default);
     /// <summary>
-    /// The public wrapper is FontFamily, so bindings and XAML use that name rather than this
-    /// field's.
+    /// The public wrapper is FontFamily, so XAML looks up this field by the name FontFamilyProperty.
     /// </summary>
-    public static BindableProperty FontFamiltyProperty =
+    public static BindableProperty FontFamilyProperty =
      BindableProperty.Create(nameof(FontFamily), typeof(string), typeof(SegmentedSwitch), "",
     BindingMode.OneWay, default);
     public static BindableProperty TextColorProperty =
@@ -105,8 +104,8 @@ public partial class SegmentedSwitch : Grid
     }
     public string FontFamily
     {
-        get => (string)GetValue(FontFamiltyProperty);
-        set => SetValue(FontFamiltyProperty, value);
+        get => (string)GetValue(FontFamilyProperty);
+        set => SetValue(FontFamilyProperty, value);
     }
     public Color TextColor
     {
