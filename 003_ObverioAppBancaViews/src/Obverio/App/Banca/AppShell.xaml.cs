@@ -79,6 +79,7 @@ public partial class AppShell : Shell
 					if (!toLocation.EndsWith("false"))
 					{
 						e.Cancel();
+						deferral.Complete();
 						GoToAsync("..?newLogin=false");
 						return;
 					}
@@ -92,6 +93,7 @@ public partial class AppShell : Shell
 					if (!toLocation.EndsWith("true"))
 					{
 						e.Cancel();
+						deferral.Complete();
 						GoToAsync("..?newLogin=true");
 						return;
 					}
