@@ -53,8 +53,8 @@ public partial class QRScanPage : ContentPage
         var status = await Permissions.CheckStatusAsync<Permissions.Camera>();
         if (status != PermissionStatus.Granted)
         {
-            var request_status = await Permissions.RequestAsync<Permissions.Camera>();
-            if (request_status != PermissionStatus.Granted)
+            status = await Permissions.RequestAsync<Permissions.Camera>();
+            if (status != PermissionStatus.Granted)
             {
                 // Notificar al usuario que necesita habilitar los permisos
                 await DisplayAlert("Permisos necesarios", "Para usar la cámara, necesitas habilitar los permisos. Por favor, ve a la configuración de la aplicación y habilita los permisos de la cámara.",
@@ -64,7 +64,7 @@ public partial class QRScanPage : ContentPage
                 await OpenAppSettings();
             }
         }
-        else
+        if (status == PermissionStatus.Granted)
         {
             _reader = new CameraBarcodeReaderView();
             _reader.IsDetecting = true;
