@@ -74,15 +74,14 @@ public partial class TransferenciaPage : ContentPage
         {
             string text = entry.Text;
 
-            // Single-character text is never parsed, so typing just "5" or "0" leaves Monto
-            // unchanged until a second character arrives.
+            // Single-character or empty text is parsed directly without touching the entry.
             if (text.Length > 1)
             {
                 if (text.StartsWith("0"))
                 {
                     string value = entry.Text.Substring(1, entry.Text.Length - 1);
                     // A leading zero before a decimal point, as in "0.5", stays in the entry and
-                    // only Monto is set; "0." alone sets nothing.
+                    // only Monto is set; "0." alone sets Monto to 0.
                     if (value.StartsWith("."))
                     {
                         if (value.Substring(1, value.Length - 1).Length > 0)
@@ -92,7 +91,15 @@ public partial class TransferenciaPage : ContentPage
                             {
                                 _viewModel.Monto = isDecimalValue;
                             }
+                            else
+                            {
+                                _viewModel.Monto = 0;
+                            }
 
+                        }
+                        else
+                        {
+                            _viewModel.Monto = 0;
                         }
                     }
                     else
@@ -124,7 +131,16 @@ public partial class TransferenciaPage : ContentPage
                     {
                         _viewModel.Monto = isDecimalValue;
                     }
+                    else
+                    {
+                        _viewModel.Monto = 0;
+                    }
                 }
+            }
+            else
+            {
+                decimal isDecimalValue = isDecimalInput(text);
+                _viewModel.Monto = isDecimalValue != -1 ? isDecimalValue : 0;
             }
 
 

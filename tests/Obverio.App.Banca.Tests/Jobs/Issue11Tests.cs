@@ -88,6 +88,8 @@ public class Issue11Tests
         phone.Aviso("Continuar", "Es necesario ingresar un monto mayor a 0");
         phone.Type("EntryCantidad", "20000");
         phone.Aviso("Continuar", "El monto no puede ser  mayor al saldo total de la cuenta");
+        phone.Type("EntryCantidad", "5"); // one digit left is the amount, not the 20000 before it
+        phone.Aviso("Continuar", "Es necesario ingresar un concepto");
         phone.Type("EntryCantidad", "300");
         phone.Aviso("Continuar", "Es necesario ingresar un concepto");
         phone.Type("Ingresa el concepto", "Renta-mayo");
