@@ -54,9 +54,9 @@ namespace Obverio.App.Banca.Views.ViewModels
                     return;
                 }
 
-                // The Url is appended to the route as is, without encoding. Characters such as '&'
-                // or '?' inside it change how the query is split.
-                await Shell.Current.GoToAsync("WebViewPage?url=" + Asistencia.Url);
+                // The Url is escaped, so characters such as '&' or '?' inside it stay part of the
+                // query value.
+                await Shell.Current.GoToAsync("WebViewPage?url=" + Uri.EscapeDataString(Asistencia.Url));
             });
         }
 

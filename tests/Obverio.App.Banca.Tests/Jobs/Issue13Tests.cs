@@ -135,7 +135,8 @@ public class Issue13Tests
     [Fact]
     public void J32_Asistencia_con_llamada_y_terminos()
     {
-        using var a = new Ana();
+        const string Terminos = "https://www.obverio.example/membresia/vial.html?zona=CDMX&v=2";
+        using var a = new Ana(x => x.Membresia.Por("AsistenciasLista", "Id", 902)["Url"] = Terminos);
         a.Phone.Tap("Asistencias");
         a.Phone.Tap("Asistencia vial");
         a.Phone.En<AsistenciaPage>();
@@ -143,7 +144,7 @@ public class Issue13Tests
         a.Phone.Tap("Llamar");
         Assert.Contains("(dispositivo) llama a 5555123404", a.Phone.Log);
         a.Phone.Tap("Términos y Condiciones");
-        a.Phone.Ve("(web: https://www.obverio.example/membresia/vial.html)");
+        a.Phone.Ve($"(web: {Terminos})");
     }
 
     [Fact]
