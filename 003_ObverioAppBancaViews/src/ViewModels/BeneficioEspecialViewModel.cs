@@ -57,9 +57,8 @@ namespace Obverio.App.Banca.Views.ViewModels
                     return;
                 }
 
-                // The Url is appended unencoded, so '&' or '?' inside it change how the route
-                // query is parsed.
-                await Shell.Current.GoToAsync("WebViewPage?url=" + BeneficioEspecial.Url);
+                // The Url is escaped so '&' or '?' inside it stay part of the query value.
+                await Shell.Current.GoToAsync("WebViewPage?url=" + Uri.EscapeDataString(BeneficioEspecial.Url));
             });
         }
 
@@ -73,8 +72,8 @@ namespace Obverio.App.Banca.Views.ViewModels
             await IsBusyFor(async () =>
             {
                 // Both commands open links inside the app's WebViewPage, not the external browser.
-                // The raw url is used as the query value.
-                await Shell.Current.GoToAsync("WebViewPage?url=" + url);
+                // The escaped url is used as the query value.
+                await Shell.Current.GoToAsync("WebViewPage?url=" + Uri.EscapeDataString(url ?? string.Empty));
             });
         }
 
