@@ -372,11 +372,11 @@ namespace Obverio.App.Banca.Views.ViewModels
             Cupones = beneficiosEspeciales.Cupones;
 
             // All four branches require the same date check and together cover every flag
-            // combination. A coupon is therefore kept exactly when its Fecha_fin midnight is later
-            // than now, so it disappears at the start of its end day.
+            // combination. A coupon is therefore kept exactly when the end of its Fecha_fin day is
+            // later than now, so it disappears once its end day is over.
             List<Cupon> filteredCupones = Cupones.Where(cupone => 
             {
-                DateTime fecha_vencimiento = DateTime.ParseExact(cupone.Fecha_fin, "yyyyMMdd", null);
+                DateTime fecha_vencimiento = DateTime.ParseExact(cupone.Fecha_fin, "yyyyMMdd", null).AddDays(1);
                 DateTime fecha_actual = DateTime.Now;
                 var comparidation = CompareDates(fecha_vencimiento, fecha_actual);
 

@@ -105,7 +105,7 @@ public class Issue13Tests
     [Fact]
     public void J30_Cupon_rechazado_avisa_y_los_cupones_vencidos_no_se_muestran()
     {
-        using var a = new Ana(x => x.Cupon(602)["VigenciaDias"] = 0);
+        using var a = new Ana(x => (x.Cupon(602)["VigenciaDias"], x.Cupon(601)["VigenciaDias"]) = (-1, 0)); // 601 ends today
         a.Phone.Tap("Beneficios");
         a.Phone.Ve("Obtener cupón");
         Assert.DoesNotContain("Café gratis", a.Phone.Show());
