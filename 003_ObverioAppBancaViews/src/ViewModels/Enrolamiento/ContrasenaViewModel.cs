@@ -292,10 +292,16 @@ public class ContrasenaViewModel : ViewModelBase
                                 
             }
             
-            // ObtenerInfoCliente is not awaited, so this lambda finishes at once and the outer
-            // IsBusyFor ends before registration completes; the call then runs under its own
-            // IsBusyFor, and its exceptions are not observed here.
-            ObtenerInfoCliente(OnBoardingModel.DatosPersonales.Contrasenia, OnBoardingModel.DatosPersonales.ConfirmarContrasenia);                            
+            // ObtenerInfoCliente is awaited, so the outer IsBusyFor ends only after registration
+            // completes; any exception it raises shows the generic error message.
+            try
+            {
+                await ObtenerInfoCliente(OnBoardingModel.DatosPersonales.Contrasenia, OnBoardingModel.DatosPersonales.ConfirmarContrasenia);
+            }
+            catch (Exception)
+            {
+                await popupNavigation.PushAsync(new PopUpPage("Información", "Ocurrió un error al procesar la información"));
+            }
         });
     }
 
