@@ -443,15 +443,16 @@ public class DatosPersonalesViewModel : ViewModelBase
         {
             try
             {
-                // Both conditions match whenever Destado contains Estado, so the last matching
-                // entity wins. An empty Estado matches every entity. A null Estado makes Contains
-                // throw.
+                // An exact match wins; otherwise the first entity whose Destado contains Estado is
+                // used. An empty Estado matches no entity by containment. A null Estado makes
+                // Contains throw.
                 var entidades = await _paisService.EntidadFederativaGetAsync();
+                this.entidadClave = null;
                 entidades.ForEach(x =>{
                     // Entities are appended on every call without clearing the collection, so the
                     // list grows with each press of Continuar.
                     EntidadFederativa.Add(x);
-                    if (x.Destado.Contains(this.Estado) || x.Destado.Equals(this.Estado))
+                    if (x.Destado.Equals(this.Estado) || (this.Estado != string.Empty && this.entidadClave == null && x.Destado.Contains(this.Estado)))
                     {
                         this.entidadClave = x.ClaveEstado;
                         Console.WriteLine($"Nombre de la entidad federativa: {x.ClaveEstado} -> {idNacionalidad}");
