@@ -163,7 +163,8 @@ namespace Obverio.App.Banca.Views.ViewModels.Enrolamiento
                     // Reuses the model passed in by navigation when it already carries personal
                     // data, so values not filled from the service, such as the passwords and the
                     // state, are kept.
-                    OnBoardingModel modelo = OnBoarding.DatosPersonales != null ? OnBoarding : new OnBoardingModel();
+                    OnBoardingModel modelo = OnBoarding;
+                    modelo.DatosPersonales ??= new();
                     modelo.DatosPersonales.Nombre = DatoCliente.Nombre;
                     modelo.DatosPersonales.ApellidoPaterno = DatoCliente.ApellidoPaterno;
                     modelo.DatosPersonales.ApellidoMaterno = DatoCliente.ApellidoMaterno;
