@@ -53,8 +53,8 @@ namespace Obverio.App.Banca.Views.ViewModels.Enrolamiento
         private bool _isAceptarOnboButtonEnabled;
         /// <summary>
         /// Holds "0" to "4", copied from PantallaOb in Continue and read by the switch in
-        /// Validacion. It starts at "0" and is never reset, so after a Refresh it still holds the
-        /// last resumed step.
+        /// Validacion. It starts at "0" and is set back to "0" when Continue registers a new
+        /// enrolment.
         /// </summary>
         private string _onboardingStatus;
 
@@ -343,12 +343,12 @@ namespace Obverio.App.Banca.Views.ViewModels.Enrolamiento
                     string telefonoCompleto = PaisSeleccionado.Codigo + Telefono;
 
                     //Coordenadas
-                    var location = await Geolocation.Default.GetLastKnownLocationAsync();
+                    var location = await Geolocation.Default.GetLastKnownLocationAsync() ?? await Geolocation.Default.GetLocationAsync();
                     Guid guid = Guid.NewGuid();
-                    // Location can be null when the device has no cached fix. Dereferencing it
-                    // then throws, and the catch block shows the generic error. A new GUID is sent
+                    // Location can be null when the device has no cached fix and no current fix.
+                    // The coordinates are then sent as null. A new GUID is sent
                     // as the device id on every attempt.
-                    var response = await _onBoardingService.NuevoRegistro(new RegisterRequest() { Email = Email.Trim(), Telefono = Telefono, OnBoardingType = "NuevoRegistro", Longitud = location.Longitude.ToString(), Latitud = location.Latitude.ToString(), IdDispositivo = guid.ToString() });
+                    var response = await _onBoardingService.NuevoRegistro(new RegisterRequest() { Email = Email.Trim(), Telefono = Telefono, OnBoardingType = "NuevoRegistro", Longitud = location?.Longitude.ToString(), Latitud = location?.Latitude.ToString(), IdDispositivo = guid.ToString() });
                     if (response != null)
                     {
 
@@ -371,6 +371,7 @@ namespace Obverio.App.Banca.Views.ViewModels.Enrolamiento
 
                             if (response.Result.PantallaOb == 0)
                             {
+                                _onboardingStatus = "0";
                                 // These run inside IsBusyFor, so IsBusy is already true. Each
                                 // sender therefore takes its wait-and-retry branch instead of
                                 // calling the service directly.
