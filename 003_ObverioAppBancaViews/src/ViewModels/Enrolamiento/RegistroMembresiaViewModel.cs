@@ -75,7 +75,7 @@ namespace Obverio.App.Banca.Views.ViewModels.Enrolamiento
                     //Coordenadas
                     var location = await Geolocation.Default.GetLastKnownLocationAsync();
                     Guid guid = Guid.NewGuid();
-                    var responseNewRegistro = await _onBoardingService.NuevoRegistro(new RegisterRequest() { Membresia = OnBoardingModel.DatosMembresia.Numero, Codigo = OnBoardingModel.DatosMembresia.Folio, OnBoardingType = "Membresia", Tipo = "0", Longitud = location.Longitude.ToString(), Latitud = location.Latitude.ToString(), IdDispositivo = guid.ToString() });
+                    var responseNewRegistro = await _onBoardingService.NuevoRegistro(new RegisterRequest() { Membresia = OnBoardingModel.DatosMembresia.Numero, Codigo = OnBoardingModel.DatosMembresia.Folio, OnBoardingType = "Membresia", Tipo = "0", Longitud = location?.Longitude.ToString(), Latitud = location?.Latitude.ToString(), IdDispositivo = guid.ToString() });
 
                     if (responseNewRegistro.Error)
                     {
