@@ -211,8 +211,8 @@ namespace Obverio.App.Banca.Views.ViewModels.Enrolamiento
             {
                 try
                 {
-                    // GetLastKnownLocationAsync can return null when no cached fix exists, and
-                    // reading Latitude below would then throw into the catch block.
+                    // GetLastKnownLocationAsync can return null when no cached fix exists; the
+                    // coordinates are then sent as null.
                     var responsedataLocation = await Geolocation.Default.GetLastKnownLocationAsync();
                     // A new random device id is generated on each attempt, unlike UpdateDataAsync,
                     // which uses GetDeviceInfo.
@@ -226,8 +226,8 @@ namespace Obverio.App.Banca.Views.ViewModels.Enrolamiento
                         Telefono = Telefono,
                         OnBoardingType = "Monedero",
                         Tipo = "1",
-                        Latitud = responsedataLocation.Latitude.ToString(),
-                        Longitud = responsedataLocation.Longitude.ToString(),
+                        Latitud = responsedataLocation?.Latitude.ToString(),
+                        Longitud = responsedataLocation?.Longitude.ToString(),
                         IdDispositivo = idDispositivo
                     };
 
