@@ -112,8 +112,8 @@ public class SelfieViewModel : ViewModelBase
 
     /// <summary>
     /// The comparison runs against the customer identified by IdCliente, which Convert.ToInt32
-    /// parses; an empty or non-numeric id throws, the catch below absorbs it, and the flow stops
-    /// with no message.
+    /// parses; an empty or non-numeric id throws, the catch below shows a message, and the flow
+    /// stops.
     /// </summary>
     async Task ComparacionFacialAsync(IDictionary<string, object> parameters)
     {
@@ -153,6 +153,7 @@ public class SelfieViewModel : ViewModelBase
             }
             catch (Exception ex)
             {
+                await popupNavigation.PushAsync(new PopUpPage("Información", "Ocurrió un error al procesar la información"), true);
                 return;
             }
         });
