@@ -420,10 +420,7 @@ namespace Obverio.App.Banca.Views.ViewModels
                 }
                 catch (Exception exp)
                 {
-                    if(location!=null)
-                    {
-                        await popupNavigation.PushAsync(new PopUpPage("Información", "Usuario o contraseña incorrectos."), true);
-                    }
+                    await popupNavigation.PushAsync(new PopUpPage("Información", "Usuario o contraseña incorrectos."), true);
                 }
             });
 
@@ -621,6 +618,8 @@ namespace Obverio.App.Banca.Views.ViewModels
             // exception path in validatePermission runs, location is set back to null before
             // returning here.
             await validatePermission();
+            if (location == null)
+                return;
             var deviceInfo = new GetDeviceInfo().GetDeviceId();
             //Respuesta
             GeolocalizacionResponse geoResponse = await _geolocalizacionService.PostGeolocalizacionServicio(new GeolocalizacionRequest()
