@@ -192,6 +192,7 @@ public class MovimientosViewModel : ViewModelBase
             }
             catch (Exception ex)
             {
+                Pagination--;
                 if (ex.Message.IndexOf("Obverio.ApiGateway") > 0)
                 {
                     await popupNavigation.PushAsync(new PopUpPage("Información", "-Ocurrió un error al obtener la información-"));
