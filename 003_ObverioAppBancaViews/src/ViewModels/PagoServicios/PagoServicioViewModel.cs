@@ -716,7 +716,8 @@ namespace Obverio.App.Banca.Views.ViewModels.PagoServicios
                 GeolocationRequest request = new(GeolocationAccuracy.Medium, TimeSpan.FromSeconds(10));
 
                 cts2 = new CancellationTokenSource();
-                // If this call throws, location is not reassigned here.
+                location = null;
+                // If this call throws, location stays null.
                 location = await Geolocation.GetLocationAsync(request, cts2.Token);
 
                 if (location != null)
