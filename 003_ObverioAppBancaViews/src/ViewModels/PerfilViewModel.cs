@@ -137,10 +137,16 @@ namespace Obverio.App.Banca.Views.ViewModels
         }
 
         /// <summary>
-        /// Each call makes a new timer and sheet; earlier ones are not stopped here.
+        /// Each call makes a new timer and sheet; an earlier timer is stopped and disposed first.
         /// </summary>
         private async Task OpenTokenOtpAsync()
         {
+            if (_timer != null)
+            {
+                _timer.Elapsed -= Timer_Elapsed;
+                _timer.Stop();
+                _timer.Dispose();
+            }
             sheet = new TokenOtpSheet(this);
             sheet.ShowAsync(true);
 
