@@ -145,6 +145,7 @@ namespace Obverio.App.Banca.Views.ViewModels.Prestamo
         {
             
             _creditoService = creditoService;
+            this.popupNavigation = popupNavigation;
 
             RefreshCommand = new AsyncRelayCommand(async () => await Refresh());
             OpenDetailCommand = new AsyncRelayCommand<PrestamoDetalle>(async (projecto) => await OpenDetail(projecto));
@@ -154,7 +155,6 @@ namespace Obverio.App.Banca.Views.ViewModels.Prestamo
             IsCkeckedActive = true;
             IsCkeckedPending = false;
             IsCkeckedHistory = false;
-            this.popupNavigation = popupNavigation;
         }
         /// <summary>
         /// Closes the topmost Mopups popup, for example the error popup shown by Refresh or
