@@ -121,6 +121,10 @@ namespace Obverio.App.Banca.Views.ViewModels.Prestamo
             get => _convenio;
             set
             {
+                if (!ReferenceEquals(_convenio, value))
+                {
+                    Plazo = null;
+                }
                 _convenio = value;
                 OnPropertyChanged(nameof(Convenio));
                 if (value != null)
@@ -407,9 +411,13 @@ namespace Obverio.App.Banca.Views.ViewModels.Prestamo
 
             await IsBusyFor(async () =>
             {
-                // This assumes Convenio, Plazo and SelectedClabe are all set. SolicitarAsync
-                // checks only the first two, so no selected account makes SelectedClabe.Clabe
-                // throw here.
+                // This assumes Convenio and Plazo are set, as SolicitarAsync checks them before the
+                // loan popup opens; the selected account is checked here.
+                if (SelectedClabe == null)
+                {
+                    await popupNavigation.PushAsync(new PopUpPage("Información", "Seleccione la cuenta CLABE"));
+                    return;
+                }
                 Obverio.App.Banca.Models.Entities.Credito.InfoPrestamo infoPrestamo = new Obverio.App.Banca.Models.Entities.Credito.InfoPrestamo
                 {
                     IdConvenioEmpresa = Convenio.IdConvenioEmpresa,
