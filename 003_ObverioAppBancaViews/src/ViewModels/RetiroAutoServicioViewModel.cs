@@ -196,9 +196,13 @@ public class RetiroAutoServicioViewModel : ViewModelBase
             return;
         }
 
-        // Convert.ToDecimal uses the current culture and throws on text that is not a number, and
-        // nothing here catches that.
-        decimal amount = Convert.ToDecimal(AmountString);
+        // decimal.TryParse uses the current culture; text that is not a number is rejected here.
+        if (!decimal.TryParse(AmountString, out decimal amount))
+        {
+            await popupNavigation.PushAsync(new PopUpPage("Información", "Es necesario ingresar un monto mayor a 0"));
+            Amount = 0.00m;
+            return;
+        }
         Amount = amount;
 
         // The amount is rounded to two decimals for this check only, so 0.004 is rejected while
