@@ -32,7 +32,7 @@ public class SeguroViewModel : ViewModelBase, IQueryAttributable
         {
             // An empty Url leaves the screen without navigating.
             if (string.IsNullOrEmpty(Seguro.Url)) return;
-            await Shell.Current.GoToAsync($"WebViewPage?url={Seguro.Url}");
+            await Shell.Current.GoToAsync($"WebViewPage?url={Uri.EscapeDataString(Seguro.Url)}");
         });
     }
     

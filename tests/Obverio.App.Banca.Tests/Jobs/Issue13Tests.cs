@@ -119,7 +119,8 @@ public class Issue13Tests
     [Fact]
     public void J31_Seguro_con_coberturas_llamada_enlace_y_terminos()
     {
-        using var a = new Ana();
+        const string Terminos = "https://www.obverio.example/seguros/gma-terminos.pdf?plan=plus&v=2";
+        using var a = new Ana(x => x.Membresia.Por("SegurosLista", "Id", 802)["Url"] = Terminos);
         a.Phone.Tap("Seguros");
         a.Phone.Tap("Gastos médicos por accidente");
         a.Phone.En<SeguroPage>();
@@ -129,7 +130,7 @@ public class Issue13Tests
         Assert.Contains("(dispositivo) llama a 5555123402", a.Phone.Log);
         Assert.Contains("(dispositivo) abre https://www.obverio.example/seguros/reembolso", a.Phone.Log);
         a.Phone.Tap("Términos y Condiciones");
-        a.Phone.Ve("(web: https://www.obverio.example/seguros/gma-terminos.pdf)");
+        a.Phone.Ve($"(web: {Terminos})");
     }
 
     [Fact]
