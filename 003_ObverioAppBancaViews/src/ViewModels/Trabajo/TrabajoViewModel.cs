@@ -214,16 +214,23 @@ public class TrabajoViewModel : ViewModelBase
                 IdDispositivo = deviceInfo.GetDeviceId()
             };
 
-            var resp = await _relojChecadorService.CompletaEnrolamiento(requestEnrolamiento);
-
-            //Verificamos si la respuesta del servicio no fue exitosa, muestra el mensaje y detiene la ejecución
-            if (resp.Error)
+            try
             {
-                await popupNavigation.PushAsync(new PopUpPage("Información", $"-{resp.Message}-"));
-                return;
-            }
+                var resp = await _relojChecadorService.CompletaEnrolamiento(requestEnrolamiento);
 
-            await popupNavigation.PushAsync(new PopUpPage("Información", "Enrolamiento completado exitosamente."));
+                //Verificamos si la respuesta del servicio no fue exitosa, muestra el mensaje y detiene la ejecución
+                if (resp.Error)
+                {
+                    await popupNavigation.PushAsync(new PopUpPage("Información", $"-{resp.Message}-"));
+                    return;
+                }
+
+                await popupNavigation.PushAsync(new PopUpPage("Información", "Enrolamiento completado exitosamente."));
+            }
+            catch (Exception)
+            {
+                await popupNavigation.PushAsync(new PopUpPage("Información", "Ocurrió un error al obtener la información, verifica tu conexión a internet"));
+            }
         });
     }
 
