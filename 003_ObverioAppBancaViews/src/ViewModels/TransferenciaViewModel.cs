@@ -1091,12 +1091,19 @@ public class TransferenciaViewModel : ViewModelBase
 
     public async void ConsultarBancos()
     {
-        var response = await _bancoService.GetAsync();
+        try
+        {
+            var response = await _bancoService.GetAsync();
 
-            response.ForEach(x =>
+            response?.ForEach(x =>
             {
                 Bancos.Add(x);
             });
+        }
+        catch (Exception)
+        {
+            await popupNavigation.PushAsync(new PopUpPage("Información", $"Ocurrió un error al obtener la información"));
+        }
     }
 
     public async Task<Dictionary<string, string>> ConsultarDiccionarioBancos()
