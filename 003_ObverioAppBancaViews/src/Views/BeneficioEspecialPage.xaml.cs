@@ -36,8 +36,8 @@ public partial class BeneficioEspecialPage : ContentPageBase
             var coberturaBE = border.BindingContext as BeneficioEspecialCobertura;
             if(coberturaBE is not null)
             {
-                // Only an empty string gets the alert; a null phone number goes on to the dialer.
-                if(coberturaBE.Telefono == "")
+                // A null or empty phone number gets the alert; any other number goes on to the dialer.
+                if(string.IsNullOrEmpty(coberturaBE.Telefono))
                 {
 					await Application.Current.MainPage.DisplayAlert("Error", "No se cuenta con un número de teléfono.", "Ok");
 				}
