@@ -286,15 +286,15 @@ public partial class CardView : Grid
         // properties does not matter.
         if (e.PropertyName == nameof(NumeroTarjeta))
         {
-            // When masking is on, the number is trimmed first. Only a trimmed length of exactly 16
-            // is masked: "1234567812345678" becomes "**** **** **** 5678". Any other length is
-            // shown trimmed, with no mask and no spacing.
+            // When masking is on, the spaces are removed first. Any number longer than four
+            // characters is masked to its last four: "1234567812345678" becomes
+            // "**** **** **** 5678". Shorter values are shown with no mask and no spacing.
             if (!string.IsNullOrEmpty(NumeroTarjeta) && CensurarNumeroTarjeta)
             {
-                var numero = NumeroTarjeta.Trim();
-                if (numero.Length == 16)
+                var numero = NumeroTarjeta.Replace(" ", "").Trim();
+                if (numero.Length > 4)
                 {
-                    numero = $"**** **** **** {numero.Substring(12)}";
+                    numero = $"**** **** **** {numero.Substring(numero.Length - 4)}";
                 }
 
                 TarjetaNumero.Text = numero;
@@ -319,10 +319,10 @@ public partial class CardView : Grid
         {
             if (!string.IsNullOrEmpty(NumeroTarjeta) && CensurarNumeroTarjeta)
             {
-                var numero = NumeroTarjeta.Trim();
-                if (numero.Length == 16)
+                var numero = NumeroTarjeta.Replace(" ", "").Trim();
+                if (numero.Length > 4)
                 {
-                    numero = $"**** **** **** {numero.Substring(12)}";
+                    numero = $"**** **** **** {numero.Substring(numero.Length - 4)}";
                 }
 
                 TarjetaNumero.Text = numero;
