@@ -57,9 +57,36 @@ public class RatingControl : ContentView
 	{
         StackLayout stackLayout = new() { Orientation=StackOrientation.Horizontal, Spacing=1 };
 
-        // Labels are created once, using the Amount in effect at construction (5 by default).
-        // UpdateLayout only restyles the labels that already exist.
-        for (int i = 0; i < Amount; i++)
+        Content = stackLayout;
+
+        // Brings the filled and empty glyphs in line with CurrentValue right after the labels
+        // exist.
+        UpdateLayout();
+    }
+
+    /// <summary>
+    /// Shared by all four properties, so any change re-applies glyph, colour and size to every
+    /// star.
+    /// </summary>
+    private static void OnRefreshControl(BindableObject bindable, object oldValue, object newValue)
+    {
+        if (bindable is RatingControl ratingControl)
+        {
+            ratingControl.UpdateLayout();
+        }
+    }
+
+    /// <summary>
+    /// Adds or removes star labels so that there are Amount of them. UpdateLayout runs it first,
+    /// so the labels follow Amount at construction (5 by default) and on every change.
+    /// </summary>
+    private void SyncStarCount()
+    {
+        if (Content is not StackLayout stackLayout)
+        {
+            return;
+        }
+        for (int i = _starLabels.Count; i < Amount; i++)
         {
             Label starLabel = CreateStarLabel(StarState.Empty);
             // ClassId holds the 1-based position, so tapping the third star sets CurrentValue to
@@ -83,28 +110,18 @@ public class RatingControl : ContentView
             stackLayout.Children.Add(starLabel);
 
         }
-
-        Content = stackLayout;
-
-        // Brings the filled and empty glyphs in line with CurrentValue right after the labels
-        // exist.
-        UpdateLayout();
-    }
-
-    /// <summary>
-    /// Shared by all four properties, so any change re-applies glyph, colour and size to every
-    /// star.
-    /// </summary>
-    private static void OnRefreshControl(BindableObject bindable, object oldValue, object newValue)
-    {
-        if (bindable is RatingControl ratingControl)
+        while (_starLabels.Count > Amount)
         {
-            ratingControl.UpdateLayout();
+            Label lastLabel = _starLabels[_starLabels.Count - 1];
+            _starLabels.RemoveAt(_starLabels.Count - 1);
+            stackLayout.Children.Remove(lastLabel);
         }
     }
 
     private void UpdateLayout()
     {
+        SyncStarCount();
+
         // The cast truncates after clamping, so 3.7 fills 3 stars, -2 fills none, and 9 with
         // Amount 5 fills 5.
         int integerValue = (int)ClampValue(CurrentValue);
