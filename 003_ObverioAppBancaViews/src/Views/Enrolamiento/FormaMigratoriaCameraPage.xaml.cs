@@ -16,6 +16,8 @@ public partial class FormaMigratoriaCameraPage : ContentPage
 
 	private bool hasFlash = false;
 
+	private bool isPhotoResultSubscribed = false;
+
 	public FormaMigratoriaCameraPage()
 	{
 		InitializeComponent();
@@ -79,10 +81,14 @@ public partial class FormaMigratoriaCameraPage : ContentPage
         await CaptureButton.ScaleTo(0.8, 200);
         await CaptureButton.ScaleTo(1, 200);
 
-		CustomCamera.OnPhotoResult += result =>
+		if (!isPhotoResultSubscribed)
 		{
-			OnPhotoResult?.Invoke(result);
-        };
+			isPhotoResultSubscribed = true;
+			CustomCamera.OnPhotoResult += result =>
+			{
+				OnPhotoResult?.Invoke(result);
+			};
+		}
 
 
         CustomCamera.TakePhoto();
