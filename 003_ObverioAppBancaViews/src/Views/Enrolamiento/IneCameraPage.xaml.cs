@@ -13,6 +13,8 @@ namespace Obverio.App.Banca.Views.Views.Enrolamiento
     {
         public event PhotoResultEventHandler OnPhotoResult;
 
+        private bool photoResultHandlerAttached;
+
         public IneCameraPage(bool front = true)
         {
             InitializeComponent();
@@ -103,14 +105,18 @@ namespace Obverio.App.Banca.Views.Views.Enrolamiento
         {
             await CaptureButton.ScaleTo(0.8, 200);
             await CaptureButton.ScaleTo(1, 200);
-            // A new handler is added on every tap, so earlier handlers run again for later photos.
-            CustomCamera.OnPhotoResult += result =>
+            // The handler is added on the first tap only, so each photo is handled once.
+            if (!photoResultHandlerAttached)
             {
-                OnPhotoResult?.Invoke(result);
-                // Each read gets its own stream over the photo bytes. The Preview image starts
-                // hidden.
-                Preview.Source = ImageSource.FromStream(() => new MemoryStream(result.Image));
-            };
+                photoResultHandlerAttached = true;
+                CustomCamera.OnPhotoResult += result =>
+                {
+                    OnPhotoResult?.Invoke(result);
+                    // Each read gets its own stream over the photo bytes. The Preview image starts
+                    // hidden.
+                    Preview.Source = ImageSource.FromStream(() => new MemoryStream(result.Image));
+                };
+            }
             
             CustomCamera.TakePhoto();
         }
