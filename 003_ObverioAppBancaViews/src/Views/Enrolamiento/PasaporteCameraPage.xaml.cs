@@ -28,7 +28,7 @@ public partial class PasaporteCameraPage : ContentPage
 
         using SKPaint surfacePaint = new();
 
-        surfacePaint.BlendMode = SKBlendMode.Xor;
+        surfacePaint.BlendMode = SKBlendMode.SrcOut;
 
         surfacePaint.Color = SKColor.Parse("#66000000");
         int screenHeight = imageInfo.Height;
@@ -78,10 +78,13 @@ public partial class PasaporteCameraPage : ContentPage
     {
         await CaptureButton.ScaleTo(0.8, 200);
         await CaptureButton.ScaleTo(1, 200);
-        CustomCamera.OnPhotoResult += result =>
-        {
-            this.OnPhotoResult?.Invoke(result);
-        };
+        CustomCamera.OnPhotoResult -= CustomCamera_PhotoResult;
+        CustomCamera.OnPhotoResult += CustomCamera_PhotoResult;
         this.CustomCamera.TakePhoto();
+    }
+
+    private void CustomCamera_PhotoResult(PhotoResultEventArgs result)
+    {
+        this.OnPhotoResult?.Invoke(result);
     }
 }
