@@ -11,6 +11,8 @@ public partial class SelfieCameraPage
     public delegate void PhotoResultEventHandler(PhotoResultEventArgs result);
     public event PhotoResultEventHandler? OnPhotoResult;
 
+    private bool _photoResultSubscribed;
+
     public SelfieCameraPage()
     {
         InitializeComponent();
@@ -83,12 +85,15 @@ public partial class SelfieCameraPage
         await CaptureButton.ScaleTo(0.8, 200);
         await CaptureButton.ScaleTo(1, 200);
 
-        // A new handler is added on every tap and never removed, so each later capture raises
-        // OnPhotoResult once per earlier tap.
-        CustomCamera.OnPhotoResult += (result) =>
+        // The handler is added on the first tap only, so each capture raises OnPhotoResult once.
+        if (!_photoResultSubscribed)
         {
-            OnPhotoResult?.Invoke(result);
-        };
+            CustomCamera.OnPhotoResult += (result) =>
+            {
+                OnPhotoResult?.Invoke(result);
+            };
+            _photoResultSubscribed = true;
+        }
             
         CustomCamera.TakePhoto();
     }
