@@ -58,7 +58,7 @@ public partial class ServiciosRecurrentesPage : ContentPageBase
         base.OnSizeAllocated(width, height);
 
         DisplayInfo displayInfo = DeviceDisplay.MainDisplayInfo;
-        var _DisplayHeight = displayInfo.Height;
+        var _DisplayHeight = displayInfo.Height / displayInfo.Density;
 
         if (DeviceInfo.Platform == DevicePlatform.Android)
         {
