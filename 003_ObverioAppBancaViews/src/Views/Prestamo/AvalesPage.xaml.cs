@@ -34,10 +34,11 @@ public partial class AvalesPage : ContentPage
 
 
     /// <summary>
-    /// Appends each item to stackAvales without clearing the children already there.
+    /// Clears stackAvales and then appends each item to it.
     /// </summary>
     public void LoadStack()
     {
+        stackAvales.Children.Clear();
         foreach (var x in _viewModel.ListaAvales)
         {
             stackAvales.Children.Add(x);
