@@ -29,7 +29,7 @@ public partial class RecuperaCodigoPage : ContentPageBase
     
     private void GoBackPerfil_OnTapped(object sender, TappedEventArgs e)
     {
-        Shell.Current.GoToAsync($"RecuperaCodigoPage");
+        Shell.Current.GoToAsync("..");
     }
     
     private async void CancelButton_Clicked(object sender, EventArgs e)
