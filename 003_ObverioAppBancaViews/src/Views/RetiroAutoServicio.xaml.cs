@@ -55,13 +55,13 @@ public partial class RetiroAutoServicio : ContentPage
         // get your entry control
         OutlinedEntry entry = sender as OutlinedEntry;
         // if it is not null and text that we entered is not empty 
-        if (entry != null && entry.Text.Length > 1)
+        if (entry != null && !string.IsNullOrEmpty(entry.Text))
         {
             changeColorInput(entry.Text);
             string input = entry.Text;
 
             // a leading zero is stripped; if parsing fails the value is -1
-            if (input.StartsWith("0")) {
+            if (input.StartsWith("0") && input.Length > 1) {
                 string result = entry.Text.Substring(1, entry.Text.Length - 1);
                 if (result.StartsWith("."))
                 {
@@ -103,6 +103,11 @@ public partial class RetiroAutoServicio : ContentPage
                     _viewModel.Amount = valor;
             }
 
+        }
+        else if (entry != null)
+        {
+            changeColorInput(entry.Text);
+            _viewModel.Amount = 0m;
         }
 
     }
