@@ -109,7 +109,7 @@ namespace Obverio.App.Banca.Views.ViewModels
                     {
                         if (asistencia is not null)
                         {
-                            await Shell.Current.GoToAsync($"WebViewPage?url={asistencia[0].Url}");
+                            await Shell.Current.GoToAsync($"WebViewPage?url={Uri.EscapeDataString(asistencia[0].Url)}");
                         }
                     }
                     catch (Exception ex)

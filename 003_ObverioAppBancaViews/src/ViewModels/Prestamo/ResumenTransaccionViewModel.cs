@@ -490,7 +490,7 @@ public class ResumenTransaccionViewModel : ViewModelBase, IQueryAttributable
             {
                 // TermsCondicionesPrestamo is null until GetTerminosAsync succeeds; the button is
                 // hidden in that case, and if it is reached anyway the catch shows a message.
-                await Shell.Current.GoToAsync($"WebViewPage?url={TermsCondicionesPrestamo.UrlDocumentoContrato}");
+                await Shell.Current.GoToAsync($"WebViewPage?url={Uri.EscapeDataString(TermsCondicionesPrestamo.UrlDocumentoContrato)}");
             });
         }
         catch (Exception ex)
@@ -506,7 +506,7 @@ public class ResumenTransaccionViewModel : ViewModelBase, IQueryAttributable
 
             await IsBusyFor(async () =>
             {
-                await Shell.Current.GoToAsync($"WebViewPage?url={TermsCondicionesPrestamo.UrlTerminosCondiciones}");
+                await Shell.Current.GoToAsync($"WebViewPage?url={Uri.EscapeDataString(TermsCondicionesPrestamo.UrlTerminosCondiciones)}");
             });
         }
         catch (Exception ex)
