@@ -9,9 +9,9 @@ using static Server.J;
 
 namespace Obverio.App.Banca.Tests.Jobs;
 
-/// <summary>Sending money, QR and push authorisation, security code, support (issue 11).</summary>
+/// <summary>Sending money, QR and push authorisation, security code, support.</summary>
 [Collection(Telefono.Nombre)]
-public class Issue11Tests
+public class EnviosTests
 {
     const string Qr = "6f1c2d3e-0a4b-4c5d-9e8f-1a2b3c4d5e6f", Push = "a7d4e2f1-9c3b-4e5a-b6c7-d8e9f0a1b2c3";
 

@@ -7,9 +7,9 @@ using static Server.J;
 
 namespace Obverio.App.Banca.Tests.Jobs;
 
-/// <summary>Issue 12: paying a service (J23), as Ana from her account 2001.</summary>
+/// <summary>Paying a service (J23), as Ana from her account 2001.</summary>
 [Collection(Telefono.Nombre)]
-public class Issue12Tests
+public class PagoServiciosTests
 {
     /// <summary>Inicio: her card, the fingerprint, then the account's "Servicios" tile.</summary>
     static string Servicios(BancaPhone phone)

@@ -7,9 +7,9 @@ using static Server.J;
 
 namespace Obverio.App.Banca.Tests.Jobs;
 
-/// <summary>Issue 15: work — clock in/out with face and position, HR documents (as Ana).</summary>
+/// <summary>Work — clock in/out with face and position, HR documents (as Ana).</summary>
 [Collection(Telefono.Nombre)]
-public class Issue15Tests
+public class TrabajoTests
 {
     const string Entrada = "U+E998", Salida = "U+E999";
 

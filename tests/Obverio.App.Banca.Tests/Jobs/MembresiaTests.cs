@@ -11,9 +11,9 @@ using static Server.J;
 
 namespace Obverio.App.Banca.Tests.Jobs;
 
-/// <summary>Issue 13: membership, benefits and coupons, insurance, assistance, the discount network (as Ana).</summary>
+/// <summary>Membership, benefits and coupons, insurance, assistance, the discount network (as Ana).</summary>
 [Collection(Telefono.Nombre)]
-public class Issue13Tests
+public class MembresiaTests
 {
     /// <summary>The server (its data arranged first) and the app, signed in as Ana on her phone.</summary>
     sealed class Ana : IDisposable

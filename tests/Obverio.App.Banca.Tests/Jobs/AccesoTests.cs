@@ -9,9 +9,9 @@ using static Server.J;
 
 namespace Obverio.App.Banca.Tests.Jobs;
 
-/// <summary>Start, sign in, password recovery, session expiry, sign out, OTP token, biometrics (issue 8).</summary>
+/// <summary>Start, sign in, password recovery, session expiry, sign out, OTP token, biometrics.</summary>
 [Collection(Telefono.Nombre)]
-public class Issue8Tests
+public class AccesoTests
 {
     static string Pref(BancaPhone phone, string key) => phone.Ui(() => Microsoft.Maui.Storage.Preferences.Get(key, ""));
 

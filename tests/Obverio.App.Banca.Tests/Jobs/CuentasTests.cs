@@ -8,9 +8,9 @@ using static Server.J;
 
 namespace Obverio.App.Banca.Tests.Jobs;
 
-/// <summary>Issue 10: home, accounts, movements, receipts, statement, card lock, receive, notifications (as Bruno).</summary>
+/// <summary>Home, accounts, movements, receipts, statement, card lock, receive, notifications (as Bruno).</summary>
 [Collection(Telefono.Nombre)]
-public class Issue10Tests
+public class CuentasTests
 {
     const string Campana = "\uE95C";
 

@@ -10,10 +10,10 @@ using static Server.J;
 
 namespace Obverio.App.Banca.Tests.Jobs;
 
-/// <summary>Issue 9: enrolment of a new customer (wallet card, e-mail and phone, identity document, selfie, personal data,
+/// <summary>Enrolment of a new customer (wallet card, e-mail and phone, identity document, selfie, personal data,
 /// password and signature, membership and folio).</summary>
 [Collection(Telefono.Nombre)]
-public class Issue9Tests
+public class EnrolamientoTests
 {
     sealed class Nuevo : IDisposable
     {

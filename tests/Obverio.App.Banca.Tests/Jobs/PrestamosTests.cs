@@ -7,9 +7,9 @@ using static Server.J;
 
 namespace Obverio.App.Banca.Tests.Jobs;
 
-/// <summary>Issue 14: my loans (J35) and applying for a payroll loan (J36), as Ana.</summary>
+/// <summary>My loans (J35) and applying for a payroll loan (J36), as Ana.</summary>
 [Collection(Telefono.Nombre)]
-public class Issue14Tests
+public class PrestamosTests
 {
     const string Documento = "\uE93B";
 
