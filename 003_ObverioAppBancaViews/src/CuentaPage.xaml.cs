@@ -30,7 +30,7 @@ public partial class CuentaPage : ContentPage
 
         InitializeComponent();
 
-        // The card, action tiles and movement views are built in code (CuentaPage.2/.3/.4).
+        // The card, action tiles and movement views are built in code (CuentaPage.Tarjeta/.Acciones/.Movimientos).
         carouselCards.ItemTemplate = new DataTemplate(CrearPlantillaTarjeta);
         accionesView.Content = (View)CreateAccionesTemplate().CreateContent();
         BindableLayout.SetItemTemplate(movimientosList, new DataTemplate(CreateMovimientoTemplate));

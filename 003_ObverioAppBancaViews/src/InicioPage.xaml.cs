@@ -30,7 +30,7 @@ public partial class InicioPage : ContentPageBase
         // Inicialización del XAML
         InitializeComponent();
 
-        // The shortcut tiles and the discount cards are built in code (InicioPage.3 and
+        // The shortcut tiles and the discount cards are built in code (InicioPage.Atajos and
         // InicioPage.xaml.g.cs).
         collectionOpciones.ItemTemplate = new DataTemplate(new cq { parentValues = new object[] { this }, root = this }.LoadDataTemplate);
         collectionDescuentos.ItemTemplate = new DataTemplate(new cp { parentValues = new object[] { this }, root = this }.LoadDataTemplate);

@@ -16,7 +16,7 @@ public partial class TransferenciaPage : ContentPage
         Shell.SetTabBarIsVisible(this, false);
         Shell.SetNavBarIsVisible(this, false);
         InitializeComponent();
-        // The contact tiles and the recipient rows are built in code (TransferenciaPage.2 and
+        // The contact tiles and the recipient rows are built in code (TransferenciaPage.Contactos and
         // TransferenciaPage.xaml.sg.cs).
         contactosList.ItemTemplate = CrearContactoTemplate();
         destinatariosList.ItemTemplate = new DataTemplate(new dj().LoadDataTemplate);

@@ -15,7 +15,7 @@ public partial class PrestamosPage : ContentPage
         // against the view model as they are created.
         BindingContext = _viewModel;
         InitializeComponent();
-        // The account and term rows are built in code (PrestamosPage.2 and PrestamosPage.3).
+        // The account and term rows are built in code (PrestamosPage.CuentasClabe and PrestamosPage.Plazos).
         clabesList.ItemTemplate = CrearPlantillaCuentaClabe();
         plazosList.ItemTemplate = CreatePlazoTemplate();
     }
