@@ -16,7 +16,7 @@ public class AccesoTests
     static string Pref(BancaPhone phone, string key) => phone.Ui(() => Microsoft.Maui.Storage.Preferences.Get(key, ""));
 
     [Fact]
-    public void J1_Intro_con_version_nueva_pide_actualizar_y_no_abre_Login()
+    public void Intro_con_version_nueva_pide_actualizar_y_no_abre_Login()
     {
         var (phone, server, _) = Telefono.Iniciar();
         using var __ = server;
@@ -31,7 +31,7 @@ public class AccesoTests
     }
 
     [Fact]
-    public void J2_Dispositivo_nuevo_pasa_por_el_codigo_SMS_y_recuerda_al_usuario()
+    public void Dispositivo_nuevo_pasa_por_el_codigo_SMS_y_recuerda_al_usuario()
     {
         var (phone, server, estado) = Telefono.Iniciar();
         using var _ = server;
@@ -62,7 +62,7 @@ public class AccesoTests
     }
 
     [Fact]
-    public void J2_Errores_de_acceso_y_bloqueo_por_intentos()
+    public void Errores_de_acceso_y_bloqueo_por_intentos()
     {
         var (phone, server, estado) = Telefono.Iniciar();
         using var _ = server;
@@ -87,7 +87,7 @@ public class AccesoTests
     }
 
     [Fact]
-    public void J3_Recupera_la_contrasena_por_correo_y_avisa_el_telefono_desconocido()
+    public void Recupera_la_contrasena_por_correo_y_avisa_el_telefono_desconocido()
     {
         var (phone, server, estado) = Telefono.Iniciar();
         using var _ = server;
@@ -106,7 +106,7 @@ public class AccesoTests
     }
 
     [Fact]
-    public void J4_Cada_toque_renueva_la_sesion_que_al_expirar_vuelve_con_la_huella()
+    public void Cada_toque_renueva_la_sesion_que_al_expirar_vuelve_con_la_huella()
     {
         var (phone, server, _) = Telefono.Iniciar();
         using var __ = server;
@@ -127,7 +127,7 @@ public class AccesoTests
     }
 
     [Fact]
-    public void J4_Otro_dispositivo_en_la_cuenta_regresa_a_iniciar_sesion()
+    public void Otro_dispositivo_en_la_cuenta_regresa_a_iniciar_sesion()
     {
         var (phone, server, estado) = Telefono.Iniciar();
         using var _ = server;
@@ -141,7 +141,7 @@ public class AccesoTests
     }
 
     [Fact]
-    public void J5_Cerrar_sesion_borra_el_token_y_vuelve_al_inicio()
+    public void Cerrar_sesion_borra_el_token_y_vuelve_al_inicio()
     {
         var (phone, server, _) = Telefono.Iniciar();
         using var __ = server;
@@ -157,7 +157,7 @@ public class AccesoTests
     }
 
     [Fact]
-    public void J39_Token_OTP_muestra_el_codigo_de_la_sesion_y_cuenta_atras()
+    public void Token_OTP_muestra_el_codigo_de_la_sesion_y_cuenta_atras()
     {
         var (phone, server, estado) = Telefono.Iniciar();
         using var _ = server;
@@ -174,7 +174,7 @@ public class AccesoTests
     }
 
     [Fact]
-    public void J40_Biometria_desactivada_no_ofrece_la_huella_al_expirar()
+    public void Biometria_desactivada_no_ofrece_la_huella_al_expirar()
     {
         var (phone, server, _) = Telefono.Iniciar();
         using var __ = server;

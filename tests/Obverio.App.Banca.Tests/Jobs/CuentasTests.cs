@@ -36,7 +36,7 @@ public class CuentasTests
     }
 
     [Fact]
-    public void J13_Inicio_muestra_cliente_tarjeta_con_imagenes_atajos_descuentos_y_Prestamo()
+    public void Inicio_muestra_cliente_tarjeta_con_imagenes_atajos_descuentos_y_Prestamo()
     {
         using var b = new Bruno();
         b.Phone.Ve("Hola, Bruno");
@@ -50,7 +50,7 @@ public class CuentasTests
     }
 
     [Fact]
-    public void J13_Inicio_sin_NIP_pide_crearlo_y_sin_prestamos_oculta_atajo_y_pestana()
+    public void Inicio_sin_NIP_pide_crearlo_y_sin_prestamos_oculta_atajo_y_pestana()
     {
         using var b = new Bruno((c, _) =>
         {
@@ -64,7 +64,7 @@ public class CuentasTests
     }
 
     [Fact]
-    public void J14_Abrir_cuenta_con_NIP_Ver_todos_pagina_de_20_y_busca_y_cambia_de_cuenta()
+    public void Abrir_cuenta_con_NIP_Ver_todos_pagina_de_20_y_busca_y_cambia_de_cuenta()
     {
         using var b = new Bruno((c, cta) =>
         {
@@ -112,7 +112,7 @@ public class CuentasTests
     }
 
     [Fact]
-    public void J15_Comprobante_de_cada_movimiento_tocado_desde_la_cuenta()
+    public void Comprobante_de_cada_movimiento_tocado_desde_la_cuenta()
     {
         using var b = new Bruno();
         b.Phone.AbrirCuenta("5775");
@@ -132,7 +132,7 @@ public class CuentasTests
     }
 
     [Fact]
-    public void J16_Estado_de_cuenta_del_mes_con_NIP_y_OTP_se_guarda_y_se_abre()
+    public void Estado_de_cuenta_del_mes_con_NIP_y_OTP_se_guarda_y_se_abre()
     {
         using var b = new Bruno();
         b.Phone.AbrirCuenta("5775");
@@ -150,7 +150,7 @@ public class CuentasTests
     }
 
     [Fact]
-    public void J17_Candado_con_NIP_bloquea_la_tarjeta_en_el_servidor_y_en_la_tarjeta()
+    public void Candado_con_NIP_bloquea_la_tarjeta_en_el_servidor_y_en_la_tarjeta()
     {
         using var b = new Bruno();
         b.Phone.Ve("Bloquear");
@@ -177,7 +177,7 @@ public class CuentasTests
     }
 
     [Fact]
-    public void J18_Recibir_lista_CLABE_y_tarjeta_y_copiar_avisa()
+    public void Recibir_lista_CLABE_y_tarjeta_y_copiar_avisa()
     {
         using var b = new Bruno();
         b.Phone.AbrirCuenta("5775");
@@ -192,7 +192,7 @@ public class CuentasTests
     }
 
     [Fact]
-    public void J26_Campana_lista_notificaciones_y_abre_el_detalle()
+    public void Campana_lista_notificaciones_y_abre_el_detalle()
     {
         using var b = new Bruno();
         b.Phone.Tap(Campana);

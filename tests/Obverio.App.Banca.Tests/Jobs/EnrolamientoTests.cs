@@ -60,7 +60,7 @@ public class EnrolamientoTests
     }
 
     [Fact]
-    public void J6_J8_J9_J10_J11_Monedero_de_la_tarjeta_a_la_firma_continua_lo_pendiente_y_entra()
+    public void Monedero_de_la_tarjeta_a_la_firma_continua_lo_pendiente_y_entra()
     {
         using var t = new Nuevo();
         var (p, cara) = (t.Phone, Sesion.Foto("arriba"));
@@ -70,7 +70,7 @@ public class EnrolamientoTests
         p.Tap("Continuar");
         p.Aviso("El Número de monedero es requerido");
 
-        // J6: card, activation code, phone, e-mail → SMS code (a wrong one first) → TipoIDPage
+        // card, activation code, phone, e-mail → SMS code (a wrong one first) → TipoIDPage
         p.Type("EntryWallet", "5315129999000017");
         p.Type("EntryCodeVerify", "ACT123");
         p.Type("Ingresa tu teléfono", "5522221111");
@@ -96,7 +96,7 @@ public class EnrolamientoTests
         p.Tap("Aceptar");
         p.En<TipoIDPage>();
 
-        // J8: INE front and back → OCR fills the personal data → SelfiePage
+        // INE front and back → OCR fills the personal data → SelfiePage
         p.Tap("Continuar");
         p.En<IneCameraPage>();
         t.Captura(cara, () => p.Show().Contains("Reverso de la ID"));
@@ -104,7 +104,7 @@ public class EnrolamientoTests
         Assert.Equal(File.ReadAllBytes(cara), t.Documento(id, 1));
         Assert.NotNull(t.Documento(id, 2));
 
-        // J9: the face challenges match the ID photo; the three selfies are uploaded → DatosPersonalesPage
+        // the face challenges match the ID photo; the three selfies are uploaded → DatosPersonalesPage
         p.Tap("Continuar");
         p.Retos(cara);
         p.En<DatosPersonalesPage>();
@@ -112,7 +112,7 @@ public class EnrolamientoTests
         Assert.All(new[] { 3, 4, 5 }, tipo => Assert.NotNull(t.Documento(id, tipo)));
         Assert.Equal(3, c.L("PantallaOb"));
 
-        // J10: the postal code fills the town and neighbourhoods; activity search; address → ContrasenaPage
+        // the postal code fills the town and neighbourhoods; activity search; address → ContrasenaPage
         p.Ve("(opciones: México |");
         p.Type("EntryCodigoPostal", "03100");
         p.Ve("Benito Juárez");
@@ -128,7 +128,7 @@ public class EnrolamientoTests
         Assert.Equal("Del Valle Norte", c["Direccion"].S("Colonia"));
         Assert.Equal("Comercio al por menor de ropa y calzado", c.S("OcupacionActividad"));
 
-        // J11: password, terms and contract, signature → BienvenidoPage; then the new customer signs in (J2)
+        // password, terms and contract, signature → BienvenidoPage; then the new customer signs in
         p.Tap("Continuar");
         p.Aviso("Es necesario ingresar la contraseña");
         p.Type("Ingresa tu contraseña", "Luis2025");
@@ -159,11 +159,11 @@ public class EnrolamientoTests
     }
 
     [Fact]
-    public void J7_J8_J9_Correo_y_telefono_documento_ilegible_pasaporte_rostro_distinto_y_forma_migratoria()
+    public void Correo_y_telefono_documento_ilegible_pasaporte_rostro_distinto_y_forma_migratoria()
     {
         using var t = new Nuevo();
         var (p, cara, otra) = (t.Phone, Sesion.Foto("arriba"), Sesion.Foto("izquierda"));
-        // J7 has no entry in the app: its page is reachable by its route only
+        // The e-mail and phone registration has no entry in the app: its page is reachable by its route only
         p.Run("ruta RegistroEmailTelefonoPage");
         p.En<RegistroEmailTelefonoPage>();
         p.Type("Ingresa tu teléfono", "5533332222");
@@ -175,7 +175,7 @@ public class EnrolamientoTests
         p.En<TipoIDPage>();
         var id = t.Cliente("Email", "eva.soto@correo.mx").L("IdCliente");
 
-        // J8: an unreadable document, then the passport (its photo is uploaded)
+        // an unreadable document, then the passport (its photo is uploaded)
         p.Tap("Continuar");
         t.Captura(Sesion.Foto("oscura"), () => p.Show().Contains("se tomaron de manera errónea los datos"));
         p.Tap("Ok");
@@ -185,7 +185,7 @@ public class EnrolamientoTests
         t.Captura(cara, () => p.CurrentPage is SelfiePage);
         Assert.Equal(File.ReadAllBytes(cara), t.Documento(id, 1));
 
-        // J9: a face that does not match the document goes back, nothing is uploaded
+        // a face that does not match the document goes back, nothing is uploaded
         p.Tap("Continuar");
         p.Retos(otra);
         p.Aviso("Tu rostro no coincide con la foto de tu identificación");
@@ -210,7 +210,7 @@ public class EnrolamientoTests
     }
 
     [Fact]
-    public void J12_Membresia_y_folio_formulario_prellenado_codigo_SMS_y_registro()
+    public void Membresia_y_folio_formulario_prellenado_codigo_SMS_y_registro()
     {
         using var t = new Nuevo();
         var p = t.Phone;

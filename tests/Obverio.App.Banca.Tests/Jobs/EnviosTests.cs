@@ -35,7 +35,7 @@ public class EnviosTests
     static string Codigo(global::Server.Estado estado) => Regex.Match(estado.Enviados.Last(), @"es (\d+)\.").Groups[1].Value;
 
     [Fact]
-    public void J19_J20_Transferencia_a_cuenta_nueva_la_guarda_descuenta_y_abre_el_comprobante()
+    public void Transferencia_a_cuenta_nueva_la_guarda_descuenta_y_abre_el_comprobante()
     {
         var (phone, server, estado) = Entrar();
         using var _ = server;
@@ -59,7 +59,7 @@ public class EnviosTests
 
         phone.En<ComprobantePage>();
         Assert.Contains("Carla Méndez", phone.Show());
-        // J15: the receipt is shared as the image of the page, and its button comes back
+        // the receipt is shared as the image of the page, and its button comes back
         Assert.NotNull(phone.Compartir());
         Assert.Contains("Compartir", phone.Show());
         var cuenta = Cuenta(estado);
@@ -76,7 +76,7 @@ public class EnviosTests
     }
 
     [Fact]
-    public void J20_Reglas_de_la_transferencia_y_NIP_incorrecto()
+    public void Reglas_de_la_transferencia_y_NIP_incorrecto()
     {
         var (phone, server, estado) = Entrar();
         using var _ = server;
@@ -115,7 +115,7 @@ public class EnviosTests
     }
 
     [Fact]
-    public void J21_Busca_un_destinatario_y_lo_elimina_deslizando()
+    public void Busca_un_destinatario_y_lo_elimina_deslizando()
     {
         var (phone, server, estado) = Entrar();
         using var _ = server;
@@ -131,7 +131,7 @@ public class EnviosTests
     }
 
     [Fact]
-    public void J19_J22_Retiro_sin_tarjeta_da_el_codigo_y_respeta_sus_reglas()
+    public void Retiro_sin_tarjeta_da_el_codigo_y_respeta_sus_reglas()
     {
         var (phone, server, estado) = Entrar();
         using var _ = server;
@@ -170,7 +170,7 @@ public class EnviosTests
     }
 
     [Fact]
-    public void J19_Envio_desactivado_o_grupo_sin_opciones_muestra_el_aviso()
+    public void Envio_desactivado_o_grupo_sin_opciones_muestra_el_aviso()
     {
         var (phone, server, estado) = Entrar();
         using var _ = server;
@@ -189,7 +189,7 @@ public class EnviosTests
     }
 
     [Fact]
-    public void J24_Autoriza_un_QR_con_la_huella_y_rechaza_lo_que_no_es_GUID()
+    public void Autoriza_un_QR_con_la_huella_y_rechaza_lo_que_no_es_GUID()
     {
         var (phone, server, estado) = Entrar();
         using var _ = server;
@@ -208,7 +208,7 @@ public class EnviosTests
     }
 
     [Fact]
-    public void J25_Notificacion_de_autorizacion_solo_con_sesion_y_se_acepta_con_la_huella()
+    public void Notificacion_de_autorizacion_solo_con_sesion_y_se_acepta_con_la_huella()
     {
         var (phone, server, estado) = Telefono.Iniciar();
         using var _ = server;
@@ -228,7 +228,7 @@ public class EnviosTests
     }
 
     [Fact]
-    public void J27_Olvide_mi_codigo_desde_el_QR_lo_cambia_por_correo_y_el_nuevo_autoriza()
+    public void Olvide_mi_codigo_desde_el_QR_lo_cambia_por_correo_y_el_nuevo_autoriza()
     {
         var (phone, server, estado) = Entrar();
         using var _ = server;
@@ -258,7 +258,7 @@ public class EnviosTests
     }
 
     [Fact]
-    public void J27_Sin_codigo_la_cuenta_pide_crearlo_por_SMS_y_un_envio_fallido_no_se_da_por_hecho()
+    public void Sin_codigo_la_cuenta_pide_crearlo_por_SMS_y_un_envio_fallido_no_se_da_por_hecho()
     {
         var (phone, server, estado) = Entrar();
         using var _ = server;
@@ -280,7 +280,7 @@ public class EnviosTests
     }
 
     [Fact]
-    public void J28_Soporte_abre_WhatsApp_y_el_telefono_guardados_al_entrar()
+    public void Soporte_abre_WhatsApp_y_el_telefono_guardados_al_entrar()
     {
         var (phone, server, _) = Entrar();
         using var __ = server;

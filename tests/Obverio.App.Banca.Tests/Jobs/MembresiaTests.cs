@@ -46,7 +46,7 @@ public class MembresiaTests
     }
 
     [Fact]
-    public void J29_Membresia_muestra_los_mosaicos_de_sus_banderas_y_los_terminos_en_WebView()
+    public void Membresia_muestra_los_mosaicos_de_sus_banderas_y_los_terminos_en_WebView()
     {
         using var a = new Ana(x => x.Membresia["Seguros"] = false);
         a.Membresia_();
@@ -62,7 +62,7 @@ public class MembresiaTests
     }
 
     [Fact]
-    public void J29_Sin_membresia_solo_Beneficios_Especiales_y_los_terminos_avisan()
+    public void Sin_membresia_solo_Beneficios_Especiales_y_los_terminos_avisan()
     {
         using var a = new Ana(x => x.Cliente["IdMembresia"] = 0);
         a.Phone.Tab("Membresía");
@@ -74,7 +74,7 @@ public class MembresiaTests
     }
 
     [Fact]
-    public void J30_Obtener_cupon_da_folio_vigencia_y_codigo_128_el_servidor_lo_cuenta_y_el_beneficio_se_abre()
+    public void Obtener_cupon_da_folio_vigencia_y_codigo_128_el_servidor_lo_cuenta_y_el_beneficio_se_abre()
     {
         using var a = new Ana();
         a.Phone.Tap("Beneficios");
@@ -103,7 +103,7 @@ public class MembresiaTests
     }
 
     [Fact]
-    public void J30_Cupon_rechazado_avisa_y_los_cupones_vencidos_no_se_muestran()
+    public void Cupon_rechazado_avisa_y_los_cupones_vencidos_no_se_muestran()
     {
         using var a = new Ana(x => (x.Cupon(602)["VigenciaDias"], x.Cupon(601)["VigenciaDias"]) = (-1, 0)); // 601 ends today
         a.Phone.Tap("Beneficios");
@@ -117,7 +117,7 @@ public class MembresiaTests
     }
 
     [Fact]
-    public void J31_Seguro_con_coberturas_llamada_enlace_y_terminos()
+    public void Seguro_con_coberturas_llamada_enlace_y_terminos()
     {
         const string Terminos = "https://www.obverio.example/seguros/gma-terminos.pdf?plan=plus&v=2";
         using var a = new Ana(x => x.Membresia.Por("SegurosLista", "Id", 802)["Url"] = Terminos);
@@ -134,7 +134,7 @@ public class MembresiaTests
     }
 
     [Fact]
-    public void J32_Asistencia_con_llamada_y_terminos()
+    public void Asistencia_con_llamada_y_terminos()
     {
         const string Terminos = "https://www.obverio.example/membresia/vial.html?zona=CDMX&v=2";
         using var a = new Ana(x => x.Membresia.Por("AsistenciasLista", "Id", 902)["Url"] = Terminos);
@@ -149,7 +149,7 @@ public class MembresiaTests
     }
 
     [Fact]
-    public void J33_Tarjetas_cercanas_like_al_deslizar_y_categorias_con_sus_marcas()
+    public void Tarjetas_cercanas_like_al_deslizar_y_categorias_con_sus_marcas()
     {
         using var a = new Ana(x => x.Cliente.A("Likes").Add(1L)); // Cafetería La Esquina, a favourite
         a.Membresia_();
@@ -175,7 +175,7 @@ public class MembresiaTests
     }
 
     [Fact]
-    public void J33_Filtro_por_subcategoria_punto_del_mapa_y_sin_coincidencias()
+    public void Filtro_por_subcategoria_punto_del_mapa_y_sin_coincidencias()
     {
         using var a = new Ana();
         a.Phone.Tap("Ver categorías");
@@ -202,7 +202,7 @@ public class MembresiaTests
     }
 
     [Fact]
-    public void J34_Like_mapa_y_cupon_sin_calificacion_previa_con_imagen_y_calificacion()
+    public void Like_mapa_y_cupon_sin_calificacion_previa_con_imagen_y_calificacion()
     {
         using var a = new Ana();
         a.Phone.Tap("Tacos El Güero");
@@ -229,7 +229,7 @@ public class MembresiaTests
     }
 
     [Fact]
-    public void J34_Calificacion_previa_se_actualiza_y_el_reporte_pide_foto_y_comentario()
+    public void Calificacion_previa_se_actualiza_y_el_reporte_pide_foto_y_comentario()
     {
         using var a = new Ana(x => x.Cliente.A("Calificaciones").Add(new JsonObject { ["Id"] = 77, ["IdDescuento"] = 1, ["Calificacion"] = "3" }));
         a.Phone.Tap("Cafetería La Esquina");

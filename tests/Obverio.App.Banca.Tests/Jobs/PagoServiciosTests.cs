@@ -7,7 +7,7 @@ using static Server.J;
 
 namespace Obverio.App.Banca.Tests.Jobs;
 
-/// <summary>Paying a service (J23), as Ana from her account 2001.</summary>
+/// <summary>Paying a service, as Ana from her account 2001.</summary>
 [Collection(Telefono.Nombre)]
 public class PagoServiciosTests
 {
@@ -27,7 +27,7 @@ public class PagoServiciosTests
     }
 
     [Fact]
-    public void J23_Paga_un_servicio_nuevo_lo_guarda_como_frecuente_y_Finalizar_vuelve_a_Inicio()
+    public void Paga_un_servicio_nuevo_lo_guarda_como_frecuente_y_Finalizar_vuelve_a_Inicio()
     {
         var (phone, server, estado) = Telefono.Iniciar();
         using var _ = server;
@@ -79,7 +79,7 @@ public class PagoServiciosTests
     }
 
     [Fact]
-    public void J23_Servicio_apagado_datos_incompletos_NIP_y_pago_rechazado_muestran_su_mensaje()
+    public void Servicio_apagado_datos_incompletos_NIP_y_pago_rechazado_muestran_su_mensaje()
     {
         var (phone, server, estado) = Telefono.Iniciar();
         using var _ = server;

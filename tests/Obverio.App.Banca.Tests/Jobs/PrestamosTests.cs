@@ -7,7 +7,7 @@ using static Server.J;
 
 namespace Obverio.App.Banca.Tests.Jobs;
 
-/// <summary>My loans (J35) and applying for a payroll loan (J36), as Ana.</summary>
+/// <summary>My loans and applying for a payroll loan, as Ana.</summary>
 [Collection(Telefono.Nombre)]
 public class PrestamosTests
 {
@@ -50,7 +50,7 @@ public class PrestamosTests
     }
 
     [Fact]
-    public void J35_MisPrestamos_separa_activos_pendientes_e_historial_con_su_estatus_y_abre_el_detalle()
+    public void MisPrestamos_separa_activos_pendientes_e_historial_con_su_estatus_y_abre_el_detalle()
     {
         var (phone, server, estado) = Telefono.Iniciar();
         using var _ = server;
@@ -75,7 +75,7 @@ public class PrestamosTests
     }
 
     [Fact]
-    public void J36_Solicita_prestamo_de_nomina_a_una_CLABE_nueva_y_queda_pendiente()
+    public void Solicita_prestamo_de_nomina_a_una_CLABE_nueva_y_queda_pendiente()
     {
         var (phone, server, estado) = Telefono.Iniciar();
         using var _ = server;
@@ -113,7 +113,7 @@ public class PrestamosTests
     }
 
     [Fact]
-    public void J36_Con_aval_valida_cada_aval_y_solo_con_el_NIP_correcto_solicita()
+    public void Con_aval_valida_cada_aval_y_solo_con_el_NIP_correcto_solicita()
     {
         var (phone, server, estado) = Telefono.Iniciar();
         using var _ = server;
@@ -141,7 +141,7 @@ public class PrestamosTests
     }
 
     [Fact]
-    public void J36_Plazo_CLABE_preguntas_y_terminos_se_exigen_y_sin_convenios_vuelve_a_Inicio()
+    public void Plazo_CLABE_preguntas_y_terminos_se_exigen_y_sin_convenios_vuelve_a_Inicio()
     {
         var (phone, server, estado) = Telefono.Iniciar();
         using var _ = server;

@@ -33,7 +33,7 @@ public class TrabajoTests
     }
 
     [Fact]
-    public void J37_Enrolamiento_facial_luego_entrada_y_salida_con_rostro_y_posicion()
+    public void Enrolamiento_facial_luego_entrada_y_salida_con_rostro_y_posicion()
     {
         using var a = new Ana();
         var cara = Sesion.Foto("izquierda");
@@ -60,7 +60,7 @@ public class TrabajoTests
     }
 
     [Fact]
-    public void J37_Rostro_distinto_y_sin_posicion_no_registran()
+    public void Rostro_distinto_y_sin_posicion_no_registran()
     {
         using var a = new Ana(e => e.Documentos["1001:rostro"] = File.ReadAllBytes(Sesion.Foto("izquierda")));
         a.Phone.Tap(Entrada);
@@ -76,7 +76,7 @@ public class TrabajoTests
     }
 
     [Fact]
-    public void J38_Documentos_de_RH_en_el_cajon_se_abren_y_categoria_vacia_no_muestra_nada()
+    public void Documentos_de_RH_en_el_cajon_se_abren_y_categoria_vacia_no_muestra_nada()
     {
         using var a = new Ana();
         Assert.DoesNotContain("Uso interno RH", a.Phone.Show());
