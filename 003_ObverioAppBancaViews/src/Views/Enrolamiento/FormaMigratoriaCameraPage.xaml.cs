@@ -16,11 +16,15 @@ public partial class FormaMigratoriaCameraPage : ContentPage
 
 	private bool hasFlash = false;
 
-	private bool isPhotoResultSubscribed = false;
-
 	public FormaMigratoriaCameraPage()
 	{
 		InitializeComponent();
+
+		// Subscribed once, so each photo result fires the page event once.
+		CustomCamera.OnPhotoResult += result =>
+		{
+			OnPhotoResult?.Invoke(result);
+        };
 	}
 
 	private void OnCanvasViewPaintSurface(object? sender, SkiaSharp.Views.Maui.SKPaintSurfaceEventArgs args)
@@ -81,14 +85,6 @@ public partial class FormaMigratoriaCameraPage : ContentPage
         await CaptureButton.ScaleTo(0.8, 200);
         await CaptureButton.ScaleTo(1, 200);
 
-		if (!isPhotoResultSubscribed)
-		{
-			isPhotoResultSubscribed = true;
-			CustomCamera.OnPhotoResult += result =>
-			{
-				OnPhotoResult?.Invoke(result);
-			};
-		}
 
 
         CustomCamera.TakePhoto();

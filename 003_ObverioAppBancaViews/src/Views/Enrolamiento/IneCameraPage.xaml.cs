@@ -13,8 +13,6 @@ namespace Obverio.App.Banca.Views.Views.Enrolamiento
     {
         public event PhotoResultEventHandler OnPhotoResult;
 
-        private bool photoResultHandlerAttached;
-
         public IneCameraPage(bool front = true)
         {
             InitializeComponent();
@@ -24,6 +22,14 @@ namespace Obverio.App.Banca.Views.Views.Enrolamiento
 
             showSwitchCamera();
 
+            // Subscribed once, so each photo is handled once.
+            CustomCamera.OnPhotoResult += result =>
+            {
+                OnPhotoResult?.Invoke(result);
+                // Each read gets its own stream over the photo bytes. The Preview image starts
+                // hidden.
+                Preview.Source = ImageSource.FromStream(() => new MemoryStream(result.Image));
+            };
         }
 
         private void showSwitchCamera()
@@ -105,18 +111,6 @@ namespace Obverio.App.Banca.Views.Views.Enrolamiento
         {
             await CaptureButton.ScaleTo(0.8, 200);
             await CaptureButton.ScaleTo(1, 200);
-            // The handler is added on the first tap only, so each photo is handled once.
-            if (!photoResultHandlerAttached)
-            {
-                photoResultHandlerAttached = true;
-                CustomCamera.OnPhotoResult += result =>
-                {
-                    OnPhotoResult?.Invoke(result);
-                    // Each read gets its own stream over the photo bytes. The Preview image starts
-                    // hidden.
-                    Preview.Source = ImageSource.FromStream(() => new MemoryStream(result.Image));
-                };
-            }
             
             CustomCamera.TakePhoto();
         }

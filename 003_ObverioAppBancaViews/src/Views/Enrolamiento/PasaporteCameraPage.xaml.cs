@@ -17,6 +17,11 @@ public partial class PasaporteCameraPage : ContentPage
     public PasaporteCameraPage()
     {
         InitializeComponent();
+        // Subscribed once, so each photo result fires the page event once.
+        CustomCamera.OnPhotoResult += result =>
+        {
+            this.OnPhotoResult?.Invoke(result);
+        };
     }
 
     private void OnCanvasViewPaintSurface(object sender, SKPaintSurfaceEventArgs args)
@@ -78,13 +83,6 @@ public partial class PasaporteCameraPage : ContentPage
     {
         await CaptureButton.ScaleTo(0.8, 200);
         await CaptureButton.ScaleTo(1, 200);
-        CustomCamera.OnPhotoResult -= CustomCamera_PhotoResult;
-        CustomCamera.OnPhotoResult += CustomCamera_PhotoResult;
         this.CustomCamera.TakePhoto();
-    }
-
-    private void CustomCamera_PhotoResult(PhotoResultEventArgs result)
-    {
-        this.OnPhotoResult?.Invoke(result);
     }
 }

@@ -11,11 +11,15 @@ public partial class SelfieCameraPage
     public delegate void PhotoResultEventHandler(PhotoResultEventArgs result);
     public event PhotoResultEventHandler? OnPhotoResult;
 
-    private bool _photoResultSubscribed;
-
     public SelfieCameraPage()
     {
         InitializeComponent();
+
+        // Subscribed once, so each capture raises OnPhotoResult once.
+        CustomCamera.OnPhotoResult += (result) =>
+        {
+            OnPhotoResult?.Invoke(result);
+        };
 
         var tapGestureRecognizer = new TapGestureRecognizer();
         tapGestureRecognizer.Tapped += (sender, args) =>
@@ -85,15 +89,6 @@ public partial class SelfieCameraPage
         await CaptureButton.ScaleTo(0.8, 200);
         await CaptureButton.ScaleTo(1, 200);
 
-        // The handler is added on the first tap only, so each capture raises OnPhotoResult once.
-        if (!_photoResultSubscribed)
-        {
-            CustomCamera.OnPhotoResult += (result) =>
-            {
-                OnPhotoResult?.Invoke(result);
-            };
-            _photoResultSubscribed = true;
-        }
             
         CustomCamera.TakePhoto();
     }
