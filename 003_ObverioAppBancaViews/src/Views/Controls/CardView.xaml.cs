@@ -281,10 +281,9 @@ public partial class CardView : Grid
             }
         }
 
-        // A new card number is formatted here, and the same logic runs again below when
-        // CensurarNumeroTarjeta changes. This way the order in which a binding sets the two
-        // properties does not matter.
-        if (e.PropertyName == nameof(NumeroTarjeta))
+        // A new card number, or toggling the mask, re-renders the number with the same rules. This
+        // way the order in which a binding sets the two properties does not matter.
+        if (e.PropertyName is nameof(NumeroTarjeta) or nameof(CensurarNumeroTarjeta))
         {
             // When masking is on, the spaces are removed first. Any number longer than four
             // characters is masked to its last four: "1234567812345678" becomes
@@ -313,31 +312,6 @@ public partial class CardView : Grid
             }
         }
 
-        // Toggling the mask re-renders the current number, using the same rules as a change of
-        // NumeroTarjeta.
-        if (e.PropertyName == nameof(CensurarNumeroTarjeta))
-        {
-            if (!string.IsNullOrEmpty(NumeroTarjeta) && CensurarNumeroTarjeta)
-            {
-                var numero = NumeroTarjeta.Replace(" ", "").Trim();
-                if (numero.Length > 4)
-                {
-                    numero = $"**** **** **** {numero.Substring(numero.Length - 4)}";
-                }
-
-                TarjetaNumero.Text = numero;
-            }
-            else if (NumeroTarjeta != null)
-            {
-                var numero = NumeroTarjeta;
-
-                for (int i = 4; i <= numero.Length; i += 5)
-                    numero = numero.Insert(i, " ");
-
-                TarjetaNumero.Text = numero;
-            }
-        }
-        
         // Both the path and the authentication flag feed the choice of loader, so a change to
         // either one reloads the background.
         if (e.PropertyName is nameof(ImagenFondo) or nameof(ImagenFondoNeedAuthentication))
