@@ -14,15 +14,6 @@ public partial class ContactView : ContentView
         {
             SetValue(NombreProperty, value);
 
-            // Empty and null names both count as a new contact and switch the tile to the dashed
-            // "add" layout. A binding writes the value directly, so the same rule is also
-            // applied in the PropertyChanged handler.
-            if (String.IsNullOrEmpty(Nombre))
-                IsNueva = true;
-            else
-                IsNueva = false;
-
-
             OnPropertyChanged(nameof(Nombre));
         }
     }
@@ -92,6 +83,9 @@ public partial class ContactView : ContentView
 
     void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
     {
+        // Empty and null names both count as a new contact and switch the tile to the dashed
+        // "add" layout. The rule runs here, so a binding, which writes the value directly, gets
+        // it as well as this property's setter.
         if (e.PropertyName == nameof(Nombre))
             IsNueva = String.IsNullOrEmpty(Nombre);
     }
