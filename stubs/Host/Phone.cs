@@ -123,15 +123,16 @@ public partial class Phone : IDisposable
     {
         var stack = new VerticalStackLayout();
         var page = new ContentPage { Title = title, Content = stack, Parent = App };
+        void Close(Action answer) { _dialogs.Remove(page); _dismiss.Remove(page); answer(); }
         if (!string.IsNullOrEmpty(message)) stack.Add(new Label { Text = message });
         foreach (var (text, answer) in buttons.Where(b => b.text != null))
         {
             var b = new Button { Text = text };
-            b.Clicked += (_, _) => { _dialogs.Remove(page); _dismiss.Remove(page); answer(); };
+            b.Clicked += (_, _) => Close(answer);
             stack.Add(b);
         }
         _dialogs.Add(page);
-        _dismiss[page] = () => { _dialogs.Remove(page); _dismiss.Remove(page); back(); };
+        _dismiss[page] = () => Close(back);
     }
 
     // MAUI asks the services of the window's context for these keyed handlers before it asks the platform
