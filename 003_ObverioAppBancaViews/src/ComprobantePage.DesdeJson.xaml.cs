@@ -36,6 +36,9 @@ public partial class ComprobantePage : ContentPageBase
     {
         InitializeComponent();
 
+        _fileService = App.Current.Services.GetRequiredService<IFile>();
+        _comprobanteService = App.Current.Services.GetRequiredService<IComprobante>();
+
         switch (tipoComprobante)
         {
             case Constants.TIPO_TRANS_SPEI:
@@ -82,8 +85,6 @@ public partial class ComprobantePage : ContentPageBase
         }
 
         ComprobanteViewModel = new ComprobanteViewModel(tipoComprobante, json);
-        _fileService = App.Current.Services.GetRequiredService<IFile>();
-        _comprobanteService = App.Current.Services.GetRequiredService<IComprobante>();
         BindingContext = ComprobanteViewModel;
         IsSegundoPlano = true;
     }

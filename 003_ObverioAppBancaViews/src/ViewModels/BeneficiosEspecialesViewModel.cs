@@ -430,6 +430,11 @@ namespace Obverio.App.Banca.Views.ViewModels
             }
         }
 
+        /// <summary>
+        /// Stops the countdown while the page is away; the refresh on its return starts it again.
+        /// </summary>
+        public void StopTimer() => _timer?.Dispose();
+
         private void StartTimer()
         {
             // Disposes the previous timer so each refresh leaves only one running.

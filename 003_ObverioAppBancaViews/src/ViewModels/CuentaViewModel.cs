@@ -309,7 +309,8 @@ namespace Obverio.App.Banca.Views.ViewModels
             ICodigoSeguridadService codigoSeguridadService,
             INewAppVersionService newAppVersionService,
             ITarjetaService tarjeta,
-            IAuthenticateService authenticateService)
+            IAuthenticateService authenticateService,
+            IFingerprint fingerprint)
             : base(dialogService,
                   navigationService,
                   settingsService)
@@ -320,6 +321,7 @@ namespace Obverio.App.Banca.Views.ViewModels
             _tarjetaService = tarjeta;
             _speiService = speiService;
             _authenticationService = authenticateService;
+            _fingerprint = fingerprint;
             // RefreshCommand reloads only the detail and the payment methods for the current
             // account. PositionChangedCommand makes the same call after switching accounts.
             RefreshCommand = new AsyncRelayCommand(getMovimientos);
@@ -705,7 +707,7 @@ namespace Obverio.App.Banca.Views.ViewModels
                     }
 
                     // The payment methods depend on the account's product. MostrarAsync reads this
-                    // list and will throw if the load never completed.
+                    // list (none while the load never completed).
                     var med = await _speiService.GetMedioPagoAgrupado(CuentaAhorro.IdProductoAhorroEmpresa);
                     MediosPagoAgrupado = med;
 
@@ -765,9 +767,9 @@ namespace Obverio.App.Banca.Views.ViewModels
             await IsBusyFor(async () =>
             {
                 var mediosNames = new List<string>();
-                // Throws if the payment methods have not been loaded yet. The catch inside covers
-                // only the code after the action sheet.
-                foreach (var item in _mediosPagoAgrupado)
+                // Until the payment methods have loaded, the sheet has no options. The catch inside
+                // covers only the code after the action sheet.
+                foreach (var item in _mediosPagoAgrupado ?? new())
                 {
                     mediosNames.Add(item.NombreMedioPago);
                 }
@@ -852,9 +854,9 @@ namespace Obverio.App.Banca.Views.ViewModels
                         { "account", CuentaAhorro }
                     };
                     // This reads the detail loaded by getMovimientos. If no load has succeeded
-                    // yet, detalleCuentaRes is null and this line throws.
-                    Console.WriteLine("Movimientos:" + detalleCuentaRes.Movimientos.Count);
-                    if (detalleCuentaRes.Movimientos.Count == 0)
+                    // yet, detalleCuentaRes is null and the account counts as having no movements.
+                    Console.WriteLine("Movimientos:" + detalleCuentaRes?.Movimientos.Count);
+                    if ((detalleCuentaRes?.Movimientos.Count ?? 0) == 0)
                     {
                         await popupNavigation.PushAsync(new PopUpPage("Información", "No se encontraron movimientos en esta cuenta"), true);
                     }
@@ -1202,6 +1204,7 @@ namespace Obverio.App.Banca.Views.ViewModels
                 }
                 catch (Exception)
                 {
+                    await popupNavigation.PushAsync(new PopUpPage("Información", "Ocurrió un error"));
                 }
             });
         }

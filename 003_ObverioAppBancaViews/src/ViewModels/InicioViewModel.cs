@@ -1024,7 +1024,8 @@ namespace Obverio.App.Banca.Views.ViewModels
 
                 catch (Exception )
                 {
-
+                    await CloseFloatingPopup();
+                    await popupNavigation.PushAsync(new PopUpPage("Información", "Ocurrió un error"));
                 }
             });
 
@@ -1053,7 +1054,7 @@ namespace Obverio.App.Banca.Views.ViewModels
                 }
                 catch (Exception )
                 {
-
+                    await popupNavigation.PushAsync(new PopUpPage("Información", "Ocurrió un error"));
                 }
             });
         }

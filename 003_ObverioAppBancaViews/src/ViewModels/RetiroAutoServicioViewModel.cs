@@ -307,7 +307,7 @@ public class RetiroAutoServicioViewModel : ViewModelBase
                     Email = Email,
                     Rfc = "",
                     Concepto = "Retiro autoservicio",
-                    Importe = (long)Amount,
+                    Importe = Amount,
                     CodigoSeguridad = Nip,
                     SoftToken = "",
                     ApellidoPaterno = "",

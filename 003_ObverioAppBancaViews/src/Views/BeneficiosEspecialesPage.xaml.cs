@@ -41,6 +41,7 @@ public partial class BeneficiosEspecialesPage : ContentPageBase
         base.OnDisappearing();
 
         _viewModel.closePopUps();
+        _viewModel.StopTimer();
         
  
 

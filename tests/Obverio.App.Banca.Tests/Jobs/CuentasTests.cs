@@ -19,11 +19,12 @@ public class CuentasTests
     {
         public readonly BancaPhone Phone;
         public JsonObject Cliente, Cuenta;
+        public global::Server.Estado Estado;
         readonly IDisposable server;
 
         public Bruno(Action<JsonObject, JsonObject> datos = null)
         {
-            (Phone, server, _) = Telefono.Iniciar(e =>
+            (Phone, server, Estado) = Telefono.Iniciar(e =>
             {
                 Cliente = e.Cliente(1002);
                 Cuenta = Cliente.Por("Cuentas", "IdCuentaAhorro", 2003);
@@ -236,6 +237,26 @@ public class CuentasTests
 
         b.Phone.Tap("Recibir");
         b.Phone.Ve("-Recibir no está disponible por ahora.");
+        Assert.IsType<CuentaPage>(b.Phone.CurrentPage);
+    }
+
+    [Fact]
+    public void Sesion_vencida_al_abrir_la_cuenta_avisa_cierra_la_espera_y_Ver_todos_y_Enviar_no_truenan()
+    {
+        using var b = new Bruno();
+        foreach (var sesion in b.Estado.Sesiones.Values) sesion.Expira = DateTime.Now;
+
+        b.Phone.AbrirCuenta("5775", "cancel");
+        b.Phone.Aviso("Ocurrió un error");
+        Assert.False(((InicioViewModel)b.Phone.CurrentPage.BindingContext).IsFloatingOpen);
+
+        b.Phone.AbrirCuenta("5775");
+        b.Phone.Aviso("Ocurrió un error al obtener la información");
+        b.Phone.Tap("Ver todos");
+        b.Phone.Aviso("No se encontraron movimientos en esta cuenta");
+        b.Phone.Tap("Enviar");
+        b.Phone.Ve("Selecciona un medio de pago");
+        b.Phone.Back();
         Assert.IsType<CuentaPage>(b.Phone.CurrentPage);
     }
 }

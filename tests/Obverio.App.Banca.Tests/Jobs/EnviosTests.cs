@@ -140,7 +140,7 @@ public class EnviosTests
 
         phone.Type("EntryImporte", "7000");
         phone.Aviso("Continuar", "El monto máximo por día es de: $6,000.00");
-        phone.Type("EntryImporte", "500");
+        phone.Type("EntryImporte", "500.50");
         phone.Type("EntryTelefono", "55443322");
         phone.Aviso("Continuar", "debes ingresar un número de teléfono de 10 dígitos.");
         phone.Type("EntryTelefono", "5544332211");
@@ -158,7 +158,7 @@ public class EnviosTests
         Assert.NotNull(vm.CodeImage);
         Assert.Equal(Codigo(estado), vm.SpeiDappResponse.Result.Codigo);
         Assert.StartsWith("[SMS 5544332211]", estado.Enviados.First(m => m.Contains("código de retiro")));
-        Assert.Equal(18500.75m - 515m, Cuenta(estado).D("SaldoAhorro"));
+        Assert.Equal(18500.75m - 515.50m, Cuenta(estado).D("SaldoAhorro"));
         Assert.NotNull(phone.Compartir());
 
         phone.Tap("U+E946");
@@ -222,6 +222,8 @@ public class EnviosTests
 
         phone.Notify("AutorizacionTransferencia", parametros, "Autoriza tu compra", "Compra en ModaMX");
         phone.Ve("Autorizar transferencia");
+        // while Inicio still loads, Aceptar consumes the code and sends nothing (as the view model says)
+        Assert.True(phone.WaitFor(() => !((InicioViewModel)phone.CurrentPage.BindingContext).IsBusy));
         phone.Tap("Aceptar");
         Assert.Contains("-Se autorizó el pago de $850.00 a Tienda en línea ModaMX.-", phone.Finger("ok"));
         Assert.Equal("Autorizada", estado.D.Por("Autorizaciones", "Codigo", Push).S("Estatus"));

@@ -7,7 +7,7 @@ public class SpeiDappRequest
 {
     public long IdCliente { get; set; }
     public long IdCuentaAhorro { get; set; }
-    public long Importe { get; set; }
+    public decimal Importe { get; set; }
     public int CuentaOrigen { get; set; }
     public int IdClienteSession { get; set; }
     public int TipoPersona { get; set; }

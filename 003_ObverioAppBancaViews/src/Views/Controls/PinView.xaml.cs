@@ -47,8 +47,7 @@ public partial class PinView : ContentView
                 BindingMode.OneWay);
 
         /// <summary>
-        /// The default of 3 does not raise PropertyChanged, so all six boxes stay visible until
-        /// CharNumber is set to a value that differs from it.
+        /// The default of 3 raises no PropertyChanged; the constructor applies it.
         /// </summary>
         public static BindableProperty CharNumberProperty =
             BindableProperty.Create(nameof(CharNumber), typeof(int), typeof(PinView), 3,
@@ -68,6 +67,7 @@ public partial class PinView : ContentView
             // Text and CharNumber changes are handled here in OnPropertyChanged, not in
             // property-changed callbacks.
             PropertyChanged += OnPropertyChanged;
+            OnPropertyChanged(this, new PropertyChangedEventArgs(nameof(CharNumber)));
             Char1.TextChanged += CharOnTextChanged;
             Char2.TextChanged += CharOnTextChanged;
             Char3.TextChanged += CharOnTextChanged;
@@ -150,43 +150,44 @@ public partial class PinView : ContentView
         private void SplitText()
         {
             {
-                // Text is indexed up to CharNumber - 1 with no length check. A Text shorter than
-                // CharNumber, such as "12" with CharNumber 4, throws at Text[2].
+                // A Text shorter than CharNumber, such as "12" with CharNumber 4, leaves the
+                // boxes past its end empty.
+                string At(int i) => i < Text.Length ? Text[i].ToString() : string.Empty;
                 if (!string.IsNullOrEmpty(Text))
                     switch (CharNumber)
                     {
                         case 1:
-                            Pin1 = Text[0].ToString();
+                            Pin1 = At(0);
                             return;
                         case 2:
-                            Pin1 = Text[0].ToString();
-                            Pin2 = Text[1].ToString();
+                            Pin1 = At(0);
+                            Pin2 = At(1);
                             return;
                         case 3:
-                            Pin1 = Text[0].ToString();
-                            Pin2 = Text[1].ToString();
-                            Pin3 = Text[2].ToString();
+                            Pin1 = At(0);
+                            Pin2 = At(1);
+                            Pin3 = At(2);
                             return;
                         case 4:
-                            Pin1 = Text[0].ToString();
-                            Pin2 = Text[1].ToString();
-                            Pin3 = Text[2].ToString();
-                            Pin4 = Text[3].ToString();
+                            Pin1 = At(0);
+                            Pin2 = At(1);
+                            Pin3 = At(2);
+                            Pin4 = At(3);
                             return;
                         case 5:
-                            Pin1 = Text[0].ToString();
-                            Pin2 = Text[1].ToString();
-                            Pin3 = Text[2].ToString();
-                            Pin4 = Text[3].ToString();
-                            Pin5 = Text[4].ToString();
+                            Pin1 = At(0);
+                            Pin2 = At(1);
+                            Pin3 = At(2);
+                            Pin4 = At(3);
+                            Pin5 = At(4);
                             return;
                         case 6:
-                            Pin1 = Text[0].ToString();
-                            Pin2 = Text[1].ToString();
-                            Pin3 = Text[2].ToString();
-                            Pin4 = Text[3].ToString();
-                            Pin5 = Text[4].ToString();
-                            Pin6 = Text[5].ToString();
+                            Pin1 = At(0);
+                            Pin2 = At(1);
+                            Pin3 = At(2);
+                            Pin4 = At(3);
+                            Pin5 = At(4);
+                            Pin6 = At(5);
                             return;
                         // A CharNumber outside 1 to 6 leaves every box as it is, even for a
                         // non-empty Text.
@@ -252,9 +253,7 @@ public partial class PinView : ContentView
                         // 7" makes "7 8", which trims and cuts to "8".
                         dd.Text = text.Trim();
                         dd.Text = dd.Text.Substring(dd.Text.Length - 1);
-                        // Focus does not advance past the last visible box. _characterNumber keeps
-                        // its default of 0 until CharNumber is first changed, so the compare only
-                        // takes effect after that.
+                        // Focus does not advance past the last visible box.
                         if (dd.ClassId != _characterNumber.ToString())
                         {
                             switch (dd.ClassId)
